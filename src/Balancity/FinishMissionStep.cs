@@ -1,0 +1,28 @@
+using UnityEngine;
+using System.Collections;
+
+namespace Balancity
+{
+
+	namespace LevelScript
+	{
+
+		/// <summary>
+		/// Shows the finish screen only if the game is not already over.
+		/// </summary>
+		public class FinishMissionStep : BaseStep
+		{
+			public override IEnumerator Run()
+			{
+				if (MonoSingleton<MainLoop>.Instance.State != MainLoop.MainLoopState.GameOver)
+				{
+					HudMenuManager hmm = (HudMenuManager)BaseMenuManager.Instance;
+					hmm.ShowMissionFinishScreen();
+					yield return null;
+				}
+			}
+		}
+
+	}
+
+}

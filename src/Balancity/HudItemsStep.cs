@@ -1,0 +1,25 @@
+using UnityEngine;
+using System.Collections;
+
+namespace Balancity
+{
+
+namespace LevelScript
+{
+	/// <summary>
+	/// Shows or hides the HUD scroll helper.
+	/// </summary>
+	internal class HudItemsStep : BaseStep
+	{
+
+		public override IEnumerator Run()
+		{
+			HudMenuManager hmm = BaseMenuManager.Instance as HudMenuManager;
+			hmm.m_scrollHelper.SetActive(m_scrollHelper);
+			yield return null;
+		}
+
+		public bool m_scrollHelper;
+	}
+}
+}

@@ -1,0 +1,24 @@
+using UnityEngine;
+using System.Collections;
+
+namespace Balancity
+{
+
+namespace LevelScript
+{
+	/// <summary>
+	/// Advances the milestone and extends the camera's vertical limit to the first milestone's max
+	/// height plus 5.
+	/// </summary>
+	internal class RaiseHeightStep : BaseStep
+	{
+
+		public override IEnumerator Run()
+		{
+			MonoSingleton<MainLoop>.Instance.m_currentMilestone++;
+			Camera.main.GetComponent<CameraController>().ExtendVerticalLimit(MonoSingleton<LevelConfig>.Instance.m_milestoneSetup.m_milestones[0].m_maxHeight + 5f);
+			yield return null;
+		}
+	}
+}
+}

@@ -1,0 +1,26 @@
+using UnityEngine;
+using Balancity;
+
+public class CheckForLastMilestone : StateMachineBehaviour {
+
+	MilestoneCelebration mc;
+
+	/// <summary>
+	/// Caches the component on first entry; the animator object must carry a MilestoneCelebration
+	/// or the next line throws.
+	/// </summary>
+	override public void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+	{
+
+		if(mc==null)
+			mc = animator.gameObject.GetComponent<MilestoneCelebration>();
+
+		animator.SetBool("IsLastMilestone",mc.IsTheLastMilestone);
+
+		// Set after the bool so transitions reading the trigger see the current IsLastMilestone
+		// value.
+		animator.SetTrigger("IsSet");
+
+	}
+
+}
