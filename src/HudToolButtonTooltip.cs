@@ -129,8 +129,8 @@ public class HudToolButtonTooltip : MonoBehaviour {
         // Special buildings use a fixed localization term for their name. Other block types take
         // the name from BaseBlock. The description is replaced by a lock message whenever the tool
         // is not Available.
-        ShowTooltip(toolButton.GetBlockType() != BlockType.SpecialBuilding ? BaseBlock.GetBlockName(toolButton.GetBlockType()) : LocalizationManager.GetTermTranslation("block_SpecialBuilding_Name"),
-            toolButton.GetToolButtonStatus() == HudToolButton.EToolButtonStatus.Available ? BaseBlock.GetBlockDescription(toolButton.GetBlockType()) : GetButtonLockMessage(toolButton), toolButton.GetTooltipAlignment(), position);
+        ShowTooltip(toolButton.GetBlockType() != BlockType.SpecialBuilding ? BaseBlock.GetBlockName(toolButton.GetBlockType(), toolButton.GetBlockLevel(), false) : LocalizationManager.GetTermTranslation("block_SpecialBuilding_Name"),
+            toolButton.GetToolButtonStatus() == HudToolButton.EToolButtonStatus.Available ? BaseBlock.GetBlockDescription(toolButton.GetBlockType(), toolButton.GetBlockLevel()) : GetButtonLockMessage(toolButton), toolButton.GetTooltipAlignment(), position);
     }
 
      public void ShowTooltip(string title, string description, ETooltipAlignment aligment, Vector3 position) {

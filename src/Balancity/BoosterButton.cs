@@ -1,11 +1,10 @@
-using BBB;
 using I2.Loc;
 using System.Collections;
 using System.Collections.Generic;
-using UIAnimation;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
+using Welsarex;
 
 //----------------------------------
 

@@ -1,12 +1,10 @@
-using BBB;
-using BBB.Services;
 using I2.Loc;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using UIAnimation;
 using UnityEngine;
 using UnityEngine.UI;
+using Welsarex;
 
 //-----------------------------------
 

@@ -27,7 +27,7 @@ namespace Balancity
                     break;
 
                 case EPurchasableState.Unlocked:
-					BBB.Loading.Instance.StartGame("Challenges/" + m_challengeInfo.m_levelUID, false);
+					Loading.Instance.StartGame("Challenges/" + m_challengeInfo.m_levelUID, false);
                     break;
             }
         }

@@ -100,7 +100,7 @@ namespace Balancity
             float maxDelta = objectRadius + m_coverageRadius;
             // Squared, so the distance check needs no square root; radii 0.5 and 5 give 30.25.
             maxDelta *= maxDelta;
-            return Math.GetIsInDistance2(pos.x, pos.y, blockX, blockY, maxDelta);
+            return Welsarex.Math.GetIsInDistance2(pos.x, pos.y, blockX, blockY, maxDelta);
         }
         public bool HasAvailableEnergy()
         {

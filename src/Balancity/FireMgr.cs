@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Utils;
 
 namespace Balancity {
     public class FireMgr : MonoSingleton<FireMgr> {

@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using Welsarex;
 
 namespace Balancity
 {

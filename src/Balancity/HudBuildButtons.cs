@@ -757,7 +757,7 @@ namespace Balancity
                 uiPos.x += m_draggCursorFix.x * phoneHealinessRatio;
                 uiPos.y += m_draggCursorFix.y * phoneHealinessRatio;
 
-                worldPos = GameInput.TouchState.UIToWorldPos(uiPos.x, uiPos.y);
+                worldPos = GameInput.TouchState.UIToWorldPos(uiPos.x, uiPos.y, 0f);
 
                 // Dragging a ghost below the toolbar's first child panel for over 0.5 s fades the
                 // toolbar out so it does not cover the build area. It is faded back in on release.
@@ -1093,7 +1093,7 @@ namespace Balancity
             if (m_draggingTime >= m_destroyBlockTime)
             {
                 StopDestroyBlock();
-                tappedBlock.DestroyBlock();
+                tappedBlock.DestroyBlock(true);
             }
             else
             {
@@ -1130,7 +1130,7 @@ namespace Balancity
         private void RunToolBuildBlock(Vector3 worldPosition)
         {
             // The block is placed unrotated with a fresh ID from the main loop.
-            BaseBlock.CreateBlock(m_blockToBuildType, worldPosition, Quaternion.identity, m_blockToBuildLevel, m_mainLoop.GetNewBlockID());
+            BaseBlock.CreateBlock(m_blockToBuildType, worldPosition, Quaternion.identity, m_blockToBuildLevel, m_mainLoop.GetNewBlockID(), true);
         }
 
         bool m_destroyingBlock = false;

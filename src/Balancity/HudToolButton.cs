@@ -33,6 +33,8 @@ namespace Balancity
             return m_blockType;
         }
 
+        public int GetBlockLevel() { return m_blockLevel; }
+
         public HudToolButtonTooltip.ETooltipAlignment GetTooltipAlignment()
         {
             return m_tooltipAlignment;

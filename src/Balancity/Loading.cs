@@ -83,8 +83,8 @@ namespace Balancity
             if (checkAutoSave && GameState.CheckForAutoSave(sceneName))
             {
                 GameState gs = new GameState();
-                GameState.Result result = gs.LoadAutoSave(sceneName);
-                if (result == GameState.Result.Ok)
+                GameState.LoadResult result = gs.LoadAutoSave(sceneName);
+                if (result == GameState.LoadResult.Sucessfull)
                 {
                     // Perform AutoLoad with new state
                     LoadGameState(gs);

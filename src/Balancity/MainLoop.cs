@@ -609,9 +609,9 @@ namespace Balancity
         {
             // Initialize Type lists
             m_blockListByType = new LinkedList<BaseBlock>[(int)BlockType.NUM_TYPES];
-            foreach (BlockType blockType in Enum.GetValues(typeof(BlockType)))
+            for (int i = 0; i < (int)BlockType.NUM_TYPES; i++)
             {
-                m_blockListByType[(int)blockType] = new LinkedList<BaseBlock>();
+                m_blockListByType[i] = new LinkedList<BaseBlock>();
             }
 
             gameObject.AddComponent<ResidentialManager>();
@@ -847,8 +847,8 @@ namespace Balancity
                 MonoSingleton<SolarPlantManager>.Instance.UpdateBurningBlocks();
             }
             MonoSingleton<GroundTransportationManager>.Instance.UpdateGroundTransportationState();
-            MonoSingleton<WindmillManager>.Instance.UpdateWindmillState(m_blockListByType[(int)BlockType.Wind]);
-            MonoSingleton<PlaneManager>.Instance.UpdatePlanes(m_blockListByType[(int)BlockType.Plane], m_blockListByType[(int)BlockType.SolarPower]);
+            MonoSingleton<WindmillManager>.Instance.UpdateWindmillState(m_blockListByType[(int)BlockType.Windmill]);
+            MonoSingleton<PlaneManager>.Instance.UpdatePlanes(m_blockListByType[(int)BlockType.PlaneTunnel], m_blockListByType[(int)BlockType.ControlTower]);
             if (m_mainLoopState == MainLoopState.Playing)
             {
                 GoalsManager.Instance.Update();
@@ -1277,7 +1277,7 @@ namespace Balancity
             {
                 Vector3 pivot = iterator.Value.GetWorldPivot();
 
-                if (Math.GetIsInDistance2(pivot.x, pivot.y, xPos, yPos, distance2))
+                if (Welsarex.Math.GetIsInDistance2(pivot.x, pivot.y, xPos, yPos, distance2))
                 {
                     if (considerMovingBlocks || !iterator.Value.IsMoving())
                     {
@@ -1298,7 +1298,7 @@ namespace Balancity
             {
                 Vector3 pivot = iterator.Value.GetWorldPivot();
 
-                if (Math.GetIsInDistance2(pivot.x, pivot.y, xPos, yPos, distance2))
+                if (Welsarex.Math.GetIsInDistance2(pivot.x, pivot.y, xPos, yPos, distance2))
                 {
                     if (considerMovingBlocks || !iterator.Value.IsMoving())
                     {
@@ -1656,7 +1656,7 @@ namespace Balancity
         public void LoadSlot(int slot)
         {
             m_debugGS = new GameState();
-            if (m_debugGS.Load("balance_" + slot.ToString("00")) == GameState.LoadResult.LR_SUCCESS)
+            if (m_debugGS.Load("balance_" + slot.ToString("00")) == GameState.LoadResult.Sucessfull)
             {
                 // Unpauses before loading so the loading steps run at normal time scale.
                 if(IsPaused())

@@ -1,9 +1,8 @@
 using UnityEngine;
 using Balancity.Services;
 using UnityEngine.UI;
-using DG.Tweening;
 using System;
-using DynamicText;
+using Welsarex;
 using System.Collections;
 
 namespace Balancity

@@ -106,7 +106,7 @@ namespace Balancity
             float distance = objectRadius + m_coverageRadius;
             distance *= distance;
 
-            return Balancity.Math.GetIsInDistance2( pos.x, pos.y, blockX, blockY, distance );
+            return Welsarex.Math.GetIsInDistance2( pos.x, pos.y, blockX, blockY, distance );
         }
         
         public bool HasAvailableWork()

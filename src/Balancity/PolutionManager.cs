@@ -20,7 +20,7 @@ namespace Balancity
                 float maxDistance2 = nearbDistance * nearbDistance;
                 Vector3 blockPos = b.transform.position;
 
-                if(Balancity.Math.GetIsInDistance2(blockPos.x, blockPos.y, m_pos.x, m_pos.y, maxDistance2))
+                if(Welsarex.Math.GetIsInDistance2(blockPos.x, blockPos.y, m_pos.x, m_pos.y, maxDistance2))
                 {
                     PowerPlant plant = (PowerPlant)(b);
                     m_amount += plant.m_polutionFactor;

@@ -11,6 +11,7 @@ namespace Balancity
     {
         public enum EPowerupType
         {
+            None = -1,
             SlowDown,
             Move,
             Rewind,

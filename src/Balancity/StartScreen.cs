@@ -353,7 +353,7 @@ namespace Balancity
 					{
 						if( i.Icon != null )
 						{
-							i.Icon.MoveTo( i.Icon.transform.position, 1.0f, delay: 0, animationDelay: 0, animationTime: 0.25f );
+							i.Icon.MoveTo( i.Icon.transform.position, 1f, 1f, 0f, 0.25f );
 						}
 					}
 					break;

@@ -1,9 +1,9 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Balancity;
-using New_Balancity;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using Welsarex;
 
 namespace Balancity
 {
@@ -69,7 +69,7 @@ public class BoosterIcon : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndD
     {
         m_moveStartPos = transform.position;
         m_moveTargetPos = pos;
-        m_moveInterpolator.Set(0f, 1f, t);
+        m_moveInterpolator.Set(0f, 1f, t, null);
 
         m_moveStartScale = new Vector3(transform.localScale.x, transform.localScale.y, transform.localScale.z);
         m_moveTargetScale = new Vector3(scale, scale, scale);

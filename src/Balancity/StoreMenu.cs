@@ -2,6 +2,7 @@ using UnityEngine;
 using Balancity.Services;
 using UnityEngine.UI;
 using Balancity;
+using Welsarex;
 
 namespace Balancity
 {

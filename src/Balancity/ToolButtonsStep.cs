@@ -79,7 +79,7 @@ namespace Balancity
 				if (m_enableDestroyButton)
 				{
 					// Reset destroy button
-					ToolStateInfo tsiDestroy = MonoSingleton<HudBuildButtons>.Instance.GetToolButton(HudBuildButtons.ToolMode.DestroyBlock, BlockType.Basic);
+					HudToolButton tsiDestroy = MonoSingleton<HudBuildButtons>.Instance.GetToolButton(HudBuildButtons.ToolMode.DestroyBlock, BlockType.Basic);
 					tsiDestroy.SetEnabled(true, false);
 				}
 

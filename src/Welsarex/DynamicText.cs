@@ -3,6 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using I2.Loc;
 using System.Globalization;
+using Balancity;
 
 namespace Welsarex
 {

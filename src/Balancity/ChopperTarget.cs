@@ -1,0 +1,54 @@
+using UnityEngine;
+
+namespace Balancity
+{
+    /// <summary>
+    /// Something a station's helicopter deals with: a fire, a riot, a robbery or a fallen citizen.
+    /// Subclasses set m_type in their own Start.
+    /// </summary>
+    public class ChopperTarget : MonoBehaviour
+    {
+        /// <summary>
+        /// The names build advisor terms and hint keys; the values are stored in goal assets.
+        /// </summary>
+        public enum Type
+        {
+            Fire,
+            Riot,
+            Robbery,
+            FallenCitizen
+        }
+
+        /// <summary>
+        /// Told when a target of its type is destroyed by a helicopter.
+        /// </summary>
+        public interface IChopperTargetDestroyedCallBack
+        {
+            void OnTargetDestroyed();
+            Type GetType();
+        }
+
+        protected Type m_type;
+
+        public static void RegisterTargetDestroyedCallBack(IChopperTargetDestroyedCallBack callBack)
+        {
+            throw new System.NotImplementedException();
+        }
+
+        /// <summary>
+        /// Also called from finalizers; an absent entry is no error.
+        /// </summary>
+        public static void UnregisterTargetDestroyedCallBack(IChopperTargetDestroyedCallBack callBack)
+        {
+            throw new System.NotImplementedException();
+        }
+
+        /// <summary>
+        /// Notifies the callbacks of this type, then destroys the target.
+        /// </summary>
+        protected virtual void OnTargetDestroyed()
+        {
+            throw new System.NotImplementedException();
+        }
+    }
+}
