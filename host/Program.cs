@@ -12,6 +12,7 @@ using System.Linq;
 using System.Text;
 using System.Threading;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
@@ -164,16 +165,19 @@ namespace Host
             }
         }
 
-        // Presses the Button on the active object named name.
+        // Presses the Button on the active object named name; of several, the one drawn on top
+        // (highest canvas sorting order) gets the press.
         public static bool Click(string name)
         {
             Button button = UnityEngine.Object.FindObjectsOfType<Button>()
-                .FirstOrDefault(b => b.gameObject.name == name && b.isActiveAndEnabled && b.interactable);
+                .Where(b => b.gameObject.name == name && b.isActiveAndEnabled && b.interactable)
+                .OrderByDescending(b => b.GetComponentInParent<Canvas>() == null ? 0 : b.GetComponentInParent<Canvas>().sortingOrder)
+                .FirstOrDefault();
             if (button == null)
             {
                 return false;
             }
-            button.onClick.Invoke();
+            button.OnPointerClick(new PointerEventData(EventSystem.current));
             return true;
         }
 

@@ -105,9 +105,6 @@ namespace Host
             Animation introAnimation = cameraObject.AddComponent<Animation>();
             introAnimation.AddClip(Host.Build.Clip("MainMenuCameraIn", 0.5f), "MainMenuCameraIn");
 
-            GameObject oneButtonBox = MessageBoxPrefab("MessageBox1", 1);
-            GameObject twoButtonBox = MessageBoxPrefab("MessageBox2", 2);
-
             SplashProxyPanel proxy = Host.Build.Panel<SplashProxyPanel>("SplashProxyPanel", root.transform);
             SplashPanel splash = Host.Build.Panel<SplashPanel>("SplashPanel", root.transform);
             BaseMenuPanel mainMenu = Host.Build.Panel<BaseMenuPanel>("MainMenuPanel", root.transform);
@@ -128,10 +125,10 @@ namespace Host
             Host.Build.Set(splash, "m_connectButton", connect.gameObject);
             Host.Build.Set(splash, "m_mainMenuPanel", mainMenu);
             Host.Build.Set(splash, "m_mainMenuIntroAnim", introAnimation);
-            Host.Build.Set(splash, "m_facebookConnectingPrefab", FacebookConnectingPrefab(oneButtonBox));
+            Host.Build.Set(splash, "m_facebookConnectingPrefab", FacebookConnectingPrefab());
             Host.Build.Set(splash, "m_updateAvailablePanel", update);
             Host.Build.Set(splash, "m_messageBoxLicenseTerms",
-                MessageBox("LicenseTermsBox", splash.transform, twoButtonBox, "gdpr/license_terms_message", -1,
+                MessageBox("LicenseTermsBox", splash.transform, "gdpr/license_terms_message", -1,
                     Tuple.Create<string, UnityEngine.Events.UnityAction>("gdpr/accept", splash.AcceptLicenseTerms),
                     Tuple.Create<string, UnityEngine.Events.UnityAction>("splash/terms_of_use", splash.OpenTermsOfUse)));
             Host.Build.Set(splash, "m_settingsPanel", settings);
@@ -145,7 +142,7 @@ namespace Host
             Host.Build.Set(settings, "m_musicOffIcon", Host.Build.Label("MusicOff", settings.transform, "settings/off").gameObject);
             Host.Build.Set(settings, "m_soundOffIcon", Host.Build.Label("SoundOff", settings.transform, "settings/off").gameObject);
             Host.Build.Set(settings, "m_adsConsentMessageBox",
-                MessageBox("AdsConsentBox", settings.transform, twoButtonBox, "gdpr/ads_consent_message", 1,
+                MessageBox("AdsConsentBox", settings.transform, "gdpr/ads_consent_message", 1,
                     Tuple.Create<string, UnityEngine.Events.UnityAction>("gdpr/accept", () => settings.CnnsentOrDeclineAds(true)),
                     Tuple.Create<string, UnityEngine.Events.UnityAction>("gdpr/decline", () => settings.CnnsentOrDeclineAds(false))));
 
@@ -181,7 +178,8 @@ namespace Host
             return panel.gameObject;
         }
 
-        static MessageBox MessageBox(string name, Transform parent, GameObject prefab, string messageTerm, int cancelButton,
+        // A message box with its own panel prefab, its buttons' clicks wired as in the inspector.
+        static MessageBox MessageBox(string name, Transform parent, string messageTerm, int cancelButton,
             params Tuple<string, UnityEngine.Events.UnityAction>[] buttons)
         {
             MessageBox box = Host.Build.Child(name, parent).AddComponent<MessageBox>();
@@ -197,18 +195,18 @@ namespace Host
                 definition.m_buttons[i].m_onClick.AddListener(buttons[i].Item2);
             }
             Host.Build.Set(box, "m_buttons", definition);
-            Host.Build.Set(box, "m_panelPrefab", prefab);
+            Host.Build.Set(box, "m_panelPrefab", MessageBoxPrefab(name + "Panel", buttons.Length));
             return box;
         }
 
-        static GameObject FacebookConnectingPrefab(GameObject errorBoxPrefab)
+        static GameObject FacebookConnectingPrefab()
         {
             FacebookConnectingPanel panel = Host.Build.Panel<FacebookConnectingPanel>("FacebookConnectingPanel", null);
             Host.Build.Set(panel, "m_enterTransition", Host.Build.Clip("PanelIn", 0.25f));
             panel.gameObject.AddComponent<UnscaledAnimation>();
             Host.Build.Label("ConnectingText", panel.transform, "facebook/connecting");
             MessageBox error = null;
-            error = MessageBox("ErrorBox", panel.transform, errorBoxPrefab, "facebook/error", 0,
+            error = MessageBox("ErrorBox", panel.transform, "facebook/error", 0,
                 Tuple.Create<string, UnityEngine.Events.UnityAction>("menu/ok", () => error.CloseMessageBox()));
             Host.Build.Set(panel, "m_messageBoxError", error);
             return panel.gameObject;

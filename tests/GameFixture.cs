@@ -36,12 +36,49 @@ namespace Game.Tests
             Debug.unityLogger.logEnabled = true;
             m_saveFolder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
             Application.persistentDataPath = m_saveFolder;
+            ResetRunStatics();
+        }
+
+        // The statics a new run of the program starts with.
+        static void ResetRunStatics()
+        {
+            ResetStatic(typeof(SplashProxyPanel), "m_shownSplash", false);
+            ResetStatic(typeof(SplashProxyPanel), "s_requestSplashMsg", null);
+            ResetStatic(typeof(SplashPanel), "s_displayedUpdateMenu", false);
         }
 
         // Sets a static field of a game type back to its start value, as a new run has it.
         protected static void ResetStatic(Type type, string field, object value)
         {
             type.GetField(field, BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).SetValue(null, value);
+        }
+
+        // A new run of the program: the statics a run starts with, then the first scene and the
+        // frames up to the main menu.
+        protected static void StartTheGame()
+        {
+            ResetRunStatics();
+            Host.Program.Start();
+            Frames(3f);
+        }
+
+        // Ends the run and starts a new one on the same save folder.
+        protected static void Restart()
+        {
+            EngineLoop.Reset();
+            StartTheGame();
+        }
+
+        protected static GameObject Active(string name)
+        {
+            GameObject go = GameObject.Find(name);
+            return go != null && go.activeInHierarchy ? go : null;
+        }
+
+        protected static void Click(string name)
+        {
+            Assert.True(Host.Commands.Click(name), "no active button " + name);
+            Frames(1f);
         }
 
         protected static void Frames(float seconds)

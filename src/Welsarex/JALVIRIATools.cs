@@ -362,6 +362,9 @@ namespace Welsarex
 		{
 			public override Type BindToType(string assemblyName, string typeName)
 			{
+				// The file's header holds only the version and the length, both ints.
+				if (typeName == typeof(int).FullName)
+					return typeof(int);
 				throw new SerializationException("Unexpected type in save file: " + typeName);
 			}
 		}

@@ -20,10 +20,26 @@ namespace UnityEngine
         internal bool m_destroyed;
         string m_name = "";
 
+        // A component's name is its game object's, as in the engine.
         public string name
         {
-            get { return m_name; }
-            set { m_name = value ?? ""; }
+            get
+            {
+                Component c = this as Component;
+                return c != null && !ReferenceEquals(c.m_gameObject, null) ? c.m_gameObject.name : m_name;
+            }
+            set
+            {
+                Component c = this as Component;
+                if (c != null && !ReferenceEquals(c.m_gameObject, null))
+                {
+                    c.m_gameObject.name = value;
+                }
+                else
+                {
+                    m_name = value ?? "";
+                }
+            }
         }
 
         public HideFlags hideFlags { get; set; }
@@ -35,7 +51,7 @@ namespace UnityEngine
 
         public override string ToString()
         {
-            return m_name + " (" + GetType().FullName + ")";
+            return name + " (" + GetType().FullName + ")";
         }
 
         internal static bool IsAlive(Object o)

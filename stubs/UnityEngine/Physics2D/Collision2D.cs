@@ -31,8 +31,6 @@ namespace UnityEngine
 
         public Vector2 relativeVelocity { get; set; }
 
-        public bool enabled { get; set; } = true;
-
         // The incoming body: the one set, or else the incoming collider's attached rigidbody.
         public Rigidbody2D rigidbody
         {

@@ -32,19 +32,16 @@ namespace UnityEngine
 
         public static int velocityIterations { get; set; } = 8;
 
-        public static int positionIterations { get; set; } = 3;
-
         public static bool queriesHitTriggers { get; set; } = true;
 
         public static bool queriesStartInColliders { get; set; } = true;
 
-        // Stand-in only: the settings back to the engine's defaults (gravity, iterations, query
-        // flags, every layer colliding with every layer). For tests that start a fresh engine.
+        // Stand-in only: the settings back to the engine's defaults (gravity, velocityIterations,
+        // query flags, every layer colliding with every layer). For tests that start a fresh engine.
         public static void ResetToDefaults()
         {
             gravity = new Vector2(0f, -9.81f);
             velocityIterations = 8;
-            positionIterations = 3;
             queriesHitTriggers = true;
             queriesStartInColliders = true;
             for (int i = 0; i < s_layerCollisionMasks.Length; i++)
@@ -388,12 +385,6 @@ namespace UnityEngine
             return Fill(RaycastAll(origin, direction, distance, layerMask, minDepth, maxDepth), results);
         }
 
-        public static RaycastHit2D Linecast(Vector2 start, Vector2 end, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
-        {
-            Vector2 delta = end - start;
-            return Raycast(start, delta, delta.magnitude, layerMask, minDepth, maxDepth);
-        }
-
         // The box (size, angle in degrees) swept from origin along direction. A turned box is swept
         // as its axis-aligned outline; a box already overlapping at the start is hit at distance 0.
         public static RaycastHit2D BoxCast(Vector2 origin, Vector2 size, float angle, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
@@ -401,7 +392,7 @@ namespace UnityEngine
             return FirstHit(BoxCastAll(origin, size, angle, direction, distance, layerMask, minDepth, maxDepth));
         }
 
-        public static RaycastHit2D[] BoxCastAll(Vector2 origin, Vector2 size, float angle, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
+        static RaycastHit2D[] BoxCastAll(Vector2 origin, Vector2 size, float angle, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
         {
             double rad = angle * Math.PI / 180.0;
             float cos = (float)Math.Abs(Math.Cos(rad)), sin = (float)Math.Abs(Math.Sin(rad));
@@ -410,9 +401,5 @@ namespace UnityEngine
             return Cast(origin, half, size, angle, true, direction, distance, layerMask, minDepth, maxDepth);
         }
 
-        public static int BoxCastNonAlloc(Vector2 origin, Vector2 size, float angle, Vector2 direction, RaycastHit2D[] results, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
-        {
-            return Fill(BoxCastAll(origin, size, angle, direction, distance, layerMask, minDepth, maxDepth), results);
-        }
     }
 }

@@ -151,11 +151,6 @@ namespace UnityEngine
             rotation = angle;
         }
 
-        public void MoveRotation(Quaternion rot)
-        {
-            rotation = rot.eulerAngles.z;
-        }
-
         public void Sleep()
         {
             m_sleeping = true;
@@ -169,11 +164,6 @@ namespace UnityEngine
         public bool IsSleeping()
         {
             return m_sleeping;
-        }
-
-        public bool IsAwake()
-        {
-            return !m_sleeping;
         }
 
         bool TakesForces

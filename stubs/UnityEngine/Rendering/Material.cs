@@ -111,12 +111,7 @@ namespace UnityEngine
             return m_textures.TryGetValue(name, out Texture t) ? t : null;
         }
 
-        public bool HasProperty(string name)
-        {
-            return name == "_Color" || name == "_MainTex" || m_floats.ContainsKey(name) || m_colors.ContainsKey(name) || m_textures.ContainsKey(name);
-        }
-
-        public void CopyPropertiesFromMaterial(Material mat)
+        void CopyPropertiesFromMaterial(Material mat)
         {
             m_floats = new Dictionary<string, float>(mat.m_floats);
             m_colors = new Dictionary<string, Color>(mat.m_colors);

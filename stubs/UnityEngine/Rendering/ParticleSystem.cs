@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's ParticleSystem with its main and emission modules. No particle
+// Stand-in for the Unity engine's ParticleSystem with its main module. No particle
 // is made. A played system counts as playing (and alive) for main.duration (default 1 s) of
 // scaled time (unscaled with main.useUnscaledTime), then stops by itself; with main.loop set it
 // plays until Stop. playOnAwake (default true) plays it when its object first becomes active.
@@ -16,18 +16,10 @@ namespace UnityEngine
         bool m_loop;
         bool m_playOnAwake = true;
         bool m_useUnscaledTime;
-        float m_simulationSpeed = 1f;
         MinMaxGradient m_startColor = new MinMaxGradient(Color.white);
-        MinMaxCurve m_startLifetime = new MinMaxCurve(5f);
-        MinMaxCurve m_startSpeed = new MinMaxCurve(5f);
-        MinMaxCurve m_startSize = new MinMaxCurve(1f);
-        MinMaxCurve m_rateOverTime = new MinMaxCurve(10f);
-        bool m_emissionEnabled = true;
 
         bool m_playing;
-        bool m_paused;
         float m_playStart;
-        float m_pausedElapsed;
 
         void Awake()
         {
@@ -44,7 +36,7 @@ namespace UnityEngine
 
         float Elapsed
         {
-            get { return m_paused ? m_pausedElapsed : (Now - m_playStart) * m_simulationSpeed; }
+            get { return Now - m_playStart; }
         }
 
         bool SelfPlaying
@@ -58,10 +50,8 @@ namespace UnityEngine
                 if (!m_loop && Elapsed >= m_duration)
                 {
                     m_playing = false;
-                    m_paused = false;
-                    return false;
                 }
-                return !m_paused;
+                return m_playing;
             }
         }
 
@@ -76,13 +66,6 @@ namespace UnityEngine
 
         void PlaySelf()
         {
-            if (m_paused)
-            {
-                m_playStart = Now - m_pausedElapsed / (m_simulationSpeed > 0f ? m_simulationSpeed : 1f);
-                m_paused = false;
-                m_playing = true;
-                return;
-            }
             if (SelfPlaying)
             {
                 return;
@@ -104,27 +87,10 @@ namespace UnityEngine
             foreach (ParticleSystem ps in Systems(withChildren))
             {
                 ps.m_playing = false;
-                ps.m_paused = false;
-            }
-        }
-
-        public void Pause(bool withChildren = true)
-        {
-            foreach (ParticleSystem ps in Systems(withChildren))
-            {
-                if (ps.SelfPlaying)
-                {
-                    ps.m_pausedElapsed = ps.Elapsed;
-                    ps.m_paused = true;
-                }
             }
         }
 
         public void Clear(bool withChildren = true)
-        {
-        }
-
-        public void Simulate(float t, bool withChildren = true, bool restart = true)
         {
         }
 
@@ -133,37 +99,17 @@ namespace UnityEngine
             get { return SelfPlaying; }
         }
 
-        public bool isPaused
-        {
-            get { return m_playing && m_paused; }
-        }
-
         public bool isStopped
         {
-            get { return !SelfPlaying && !m_paused; }
+            get { return !SelfPlaying; }
         }
 
-        public bool isEmitting
-        {
-            get { return SelfPlaying && m_emissionEnabled; }
-        }
-
-        public float time
-        {
-            get { return m_playing ? (m_loop && m_duration > 0f ? Elapsed % m_duration : System.Math.Min(Elapsed, m_duration)) : 0f; }
-        }
-
-        public int particleCount
-        {
-            get { return 0; }
-        }
-
-        // Alive while this system (or, with children, any system under it) is playing or paused.
+        // Alive while this system (or, with children, any system under it) is playing.
         public bool IsAlive(bool withChildren = true)
         {
             foreach (ParticleSystem ps in Systems(withChildren))
             {
-                if (ps.SelfPlaying || ps.isPaused)
+                if (ps.SelfPlaying)
                 {
                     return true;
                 }
@@ -174,11 +120,6 @@ namespace UnityEngine
         public MainModule main
         {
             get { return new MainModule(this); }
-        }
-
-        public EmissionModule emission
-        {
-            get { return new EmissionModule(this); }
         }
 
         public struct MainModule
@@ -214,84 +155,10 @@ namespace UnityEngine
                 set { m_ps.m_useUnscaledTime = value; }
             }
 
-            public float simulationSpeed
-            {
-                get { return m_ps.m_simulationSpeed; }
-                set { m_ps.m_simulationSpeed = value; }
-            }
-
             public MinMaxGradient startColor
             {
                 get { return m_ps.m_startColor; }
                 set { m_ps.m_startColor = value; }
-            }
-
-            public MinMaxCurve startLifetime
-            {
-                get { return m_ps.m_startLifetime; }
-                set { m_ps.m_startLifetime = value; }
-            }
-
-            public MinMaxCurve startSpeed
-            {
-                get { return m_ps.m_startSpeed; }
-                set { m_ps.m_startSpeed = value; }
-            }
-
-            public MinMaxCurve startSize
-            {
-                get { return m_ps.m_startSize; }
-                set { m_ps.m_startSize = value; }
-            }
-        }
-
-        public struct EmissionModule
-        {
-            readonly ParticleSystem m_ps;
-
-            internal EmissionModule(ParticleSystem ps)
-            {
-                m_ps = ps;
-            }
-
-            public bool enabled
-            {
-                get { return m_ps.m_emissionEnabled; }
-                set { m_ps.m_emissionEnabled = value; }
-            }
-
-            public MinMaxCurve rateOverTime
-            {
-                get { return m_ps.m_rateOverTime; }
-                set { m_ps.m_rateOverTime = value; }
-            }
-        }
-
-        public struct MinMaxCurve
-        {
-            public MinMaxCurve(float constant)
-            {
-                this.constant = constant;
-                constantMin = constant;
-                constantMax = constant;
-            }
-
-            public MinMaxCurve(float min, float max)
-            {
-                constant = max;
-                constantMin = min;
-                constantMax = max;
-            }
-
-            public float constant { get; set; }
-
-            public float constantMin { get; set; }
-
-            public float constantMax { get; set; }
-
-            public static implicit operator MinMaxCurve(float constant)
-            {
-                return new MinMaxCurve(constant);
             }
         }
 

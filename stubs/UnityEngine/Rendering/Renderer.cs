@@ -19,8 +19,6 @@ namespace UnityEngine
 
         public string sortingLayerName { get; set; } = "Default";
 
-        public int sortingLayerID { get; set; }
-
         public Material sharedMaterial
         {
             get { return m_sharedMaterial; }
