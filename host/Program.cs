@@ -192,6 +192,7 @@ namespace Host
             return text.ToString();
         }
 
+        // Writes the object if it or an object under it shows a text or a button.
         static void Describe(Transform t, int depth, StringBuilder text)
         {
             if (!t.gameObject.activeInHierarchy)
@@ -209,14 +210,15 @@ namespace Host
             {
                 parts.Append(button.interactable ? " [button]" : " [button, off]");
             }
-            bool hasChildren = t.childCount > 0;
-            if (parts.Length > 0 || (hasChildren && depth < 2))
-            {
-                text.Append(new string(' ', depth * 2)).Append(t.gameObject.name).Append(parts).AppendLine();
-            }
+            var children = new StringBuilder();
             foreach (Transform child in t)
             {
-                Describe(child, depth + 1, text);
+                Describe(child, depth + 1, children);
+            }
+            if (parts.Length > 0 || children.Length > 0)
+            {
+                text.Append(new string(' ', depth * 2)).Append(t.gameObject.name).Append(parts).AppendLine();
+                text.Append(children);
             }
         }
     }

@@ -2,6 +2,7 @@
 // builder makes its objects inactive, wires their serialized fields and inspector-wired
 // handlers, then activates them, as a scene load does.
 using System;
+using System.Linq;
 using Balancity;
 using UnityEngine;
 using UnityEngine.Audio;
@@ -121,6 +122,7 @@ namespace Host
             connect.transform.localPosition = new Vector3(200f, 0f, 0f);
             MenuButton("TermsOfUse", splash.transform, "splash/terms_of_use", splash.OpenTermsOfUse);
             MenuButton("PrivacyPolicy", splash.transform, "splash/privacy_policy", splash.OpenPrivacyPolicy);
+            MenuButton("Settings", splash.transform, "mainmenu/settings", () => manager.OpenPanel(settings));
             Host.Build.Set(splash, "m_playButton", play.gameObject);
             Host.Build.Set(splash, "m_connectButton", connect.gameObject);
             Host.Build.Set(splash, "m_mainMenuPanel", mainMenu);
@@ -162,14 +164,19 @@ namespace Host
             return button;
         }
 
-        static GameObject MessageBoxPrefab(string name, int buttons)
+        // A message box panel whose buttons are named after their terms, e.g. "gdpr/accept" makes
+        // "Accept"; their texts and clicks come from the box's definition when it opens.
+        static GameObject MessageBoxPrefab(string name, string[] buttonTerms)
         {
             MessageBoxPanel panel = Host.Build.Panel<MessageBoxPanel>(name, null);
+            int buttons = buttonTerms.Length;
             var buttonList = new Button[buttons];
             var texts = new Text[buttons];
             for (int i = 0; i < buttons; i++)
             {
-                buttonList[i] = MenuButton("Button" + i, panel.transform, null, null);
+                string term = buttonTerms[i].Substring(buttonTerms[i].LastIndexOf('/') + 1);
+                string buttonName = string.Concat(term.Split('_').Select(w => char.ToUpperInvariant(w[0]) + w.Substring(1)));
+                buttonList[i] = MenuButton(buttonName, panel.transform, null, null);
                 texts[i] = Host.Build.Label("Label", buttonList[i].transform, null);
             }
             Host.Build.Set(panel, "m_buttons", buttonList);
@@ -195,7 +202,7 @@ namespace Host
                 definition.m_buttons[i].m_onClick.AddListener(buttons[i].Item2);
             }
             Host.Build.Set(box, "m_buttons", definition);
-            Host.Build.Set(box, "m_panelPrefab", MessageBoxPrefab(name + "Panel", buttons.Length));
+            Host.Build.Set(box, "m_panelPrefab", MessageBoxPrefab(name + "Panel", buttons.Select(b => b.Item1).ToArray()));
             return box;
         }
 

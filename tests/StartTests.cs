@@ -52,7 +52,7 @@ namespace Game.Tests
             StartTheGame();
             Assert.NotNull(Active("LicenseTermsBoxPanel(Clone)"));
 
-            Click("Button0");
+            Click("Accept");
             Assert.Null(Active("LicenseTermsBoxPanel(Clone)"));
             Assert.True(PlayerProfile.HasAcceptedLicenseTerms);
             Assert.True(PlayerProfile.HasGivenAdsConsent);
@@ -94,11 +94,11 @@ namespace Game.Tests
             Assert.True(MonoSingleton<GeolocationServices>.Instance.IsGDPRCountry);
             Assert.False(MonoSingleton<GeolocationServices>.Instance.WasInEU);
 
-            Click("Button0");
+            Click("Accept");
             Assert.NotNull(Active("AdsConsentBoxPanel(Clone)"));
             Assert.False(PlayerProfile.HasGivenAdsConsent);
 
-            Click("Button1");
+            Click("Decline");
             Assert.Null(Active("AdsConsentBoxPanel(Clone)"));
             Assert.False(PlayerProfile.HasGivenAdsConsent);
         }
@@ -127,7 +127,7 @@ namespace Game.Tests
         public void PlayStartsTheTutorialForANewPlayerAndOpensTheMenuOnceItIsDone()
         {
             StartTheGame();
-            Click("Button0");
+            Click("Accept");
             Click("Play");
             Assert.Equal("FreeBuild", MonoSingleton<Loading>.Instance.GetLastLoadedSceneName());
 
@@ -142,7 +142,7 @@ namespace Game.Tests
         public void BackKeyClosesTheTopPanelAndButtonsPlayTheirClickSound()
         {
             StartTheGame();
-            Click("Button0");
+            Click("Accept");
             MonoSingleton<ProgressionManager>.Instance.AddFinishedLevel("T01");
             Click("Play");
             Assert.True(Host.Commands.Click("Settings"));
@@ -160,7 +160,7 @@ namespace Game.Tests
         public void MusicAndSoundSwitchesMuteTheMixerAndLastAcrossARestart()
         {
             StartTheGame();
-            Click("Button0");
+            Click("Accept");
             MonoSingleton<ProgressionManager>.Instance.AddFinishedLevel("T01");
             Click("Play");
             Click("Settings");
