@@ -157,6 +157,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AMessageBoxDefinitionWithAnotherButtonCountLeavesThePanelUnchanged()
+        {
+            StartTheGame();
+            MessageBoxPanel panel = Object.FindObjectOfType<MessageBoxPanel>();
+            string message = Host.Build.Get<UnityEngine.UI.Text>(panel, "m_messageText").text;
+            var definition = new MessageBox.Definition();
+            definition.m_messageTerm = "gdpr/ads_consent_message";
+            definition.m_buttons = new[] { new MessageBox.Button() };
+
+            panel.UpdateInfo(definition);
+            Assert.Equal(message, Host.Build.Get<UnityEngine.UI.Text>(panel, "m_messageText").text);
+        }
+
+        [Fact]
         public void MusicAndSoundSwitchesMuteTheMixerAndLastAcrossARestart()
         {
             StartTheGame();

@@ -33,11 +33,6 @@ namespace DeltaDNA
             HasStarted = true;
         }
 
-        public void StartSDK(string envKey, string collectUrl, string engageUrl)
-        {
-            HasStarted = true;
-        }
-
         /// <summary>
         /// Prints the event and drops it.
         /// </summary>
@@ -64,7 +59,7 @@ namespace DeltaDNA
             {
                 throw new ArgumentNullException("engagement");
             }
-            engagement.SetResponse(200, "{}", new Dictionary<string, object>());
+            engagement.SetResponse(new Dictionary<string, object>());
             if (onCompleted != null)
             {
                 onCompleted(engagement);
@@ -170,10 +165,8 @@ namespace DeltaDNA
         public string DecisionPoint { get; private set; }
 
         /// <summary>
-        /// The response: 0, null and null until the request has been answered.
+        /// The response's JSON: null until the request has been answered.
         /// </summary>
-        public int StatusCode { get; private set; }
-        public string Raw { get; private set; }
         public Dictionary<string, object> JSON { get; private set; }
 
         public Engagement AddParam(string key, object value)
@@ -182,10 +175,8 @@ namespace DeltaDNA
             return this;
         }
 
-        internal void SetResponse(int statusCode, string raw, Dictionary<string, object> json)
+        internal void SetResponse(Dictionary<string, object> json)
         {
-            StatusCode = statusCode;
-            Raw = raw;
             JSON = json;
         }
     }

@@ -10,9 +10,7 @@ namespace Facebook.Unity
 
     public enum HttpMethod
     {
-        GET,
-        POST,
-        DELETE
+        GET
     }
 
     public interface IResult
@@ -24,7 +22,6 @@ namespace Facebook.Unity
 
     public interface ILoginResult : IResult
     {
-        AccessToken AccessToken { get; }
     }
 
     public interface IGraphResult : IResult
@@ -34,11 +31,9 @@ namespace Facebook.Unity
 
     public class AccessToken
     {
-        internal AccessToken(string tokenString, string userId, IEnumerable<string> permissions)
+        internal AccessToken(string userId)
         {
-            TokenString = tokenString;
             UserId = userId;
-            Permissions = new List<string>(permissions ?? new string[0]);
         }
 
         /// <summary>
@@ -46,9 +41,7 @@ namespace Facebook.Unity
         /// </summary>
         public static AccessToken CurrentAccessToken { get; internal set; }
 
-        public string TokenString { get; private set; }
         public string UserId { get; private set; }
-        public IEnumerable<string> Permissions { get; private set; }
     }
 
     public static class FB
@@ -86,12 +79,12 @@ namespace Facebook.Unity
             LoginResult result;
             if (!IsInitialized)
             {
-                result = new LoginResult("FB.Init() has not been called", null);
+                result = new LoginResult("FB.Init() has not been called");
             }
             else
             {
-                AccessToken.CurrentAccessToken = new AccessToken("standin-token", LocalUserId, permissions);
-                result = new LoginResult(null, AccessToken.CurrentAccessToken);
+                AccessToken.CurrentAccessToken = new AccessToken(LocalUserId);
+                result = new LoginResult(null);
             }
             if (callback != null)
             {
@@ -164,17 +157,15 @@ namespace Facebook.Unity
 
     internal class LoginResult : ILoginResult
     {
-        public LoginResult(string error, AccessToken accessToken)
+        public LoginResult(string error)
         {
             Error = error;
-            AccessToken = accessToken;
             ResultDictionary = new Dictionary<string, object>();
         }
 
         public string Error { get; private set; }
         public bool Cancelled { get { return false; } }
         public IDictionary<string, object> ResultDictionary { get; private set; }
-        public AccessToken AccessToken { get; private set; }
     }
 
     internal class GraphResult : IGraphResult

@@ -12,28 +12,13 @@ namespace GooglePlayGames
     public class PlayGamesPlatform : ISocialPlatform
     {
         private static PlayGamesPlatform s_instance;
-        private static PlayGamesClientConfiguration s_configuration = PlayGamesClientConfiguration.DefaultConfiguration;
 
-        private readonly PlayGamesClientConfiguration m_configuration;
-
-        private PlayGamesPlatform(PlayGamesClientConfiguration configuration)
+        private PlayGamesPlatform()
         {
-            m_configuration = configuration;
         }
 
         /// <summary>
-        /// The configuration this instance was made with.
-        /// </summary>
-        internal PlayGamesClientConfiguration Configuration
-        {
-            get
-            {
-                return m_configuration;
-            }
-        }
-
-        /// <summary>
-        /// Made on first use with the configuration given to InitializeInstance (or the default).
+        /// Made on first use.
         /// </summary>
         public static PlayGamesPlatform Instance
         {
@@ -41,22 +26,17 @@ namespace GooglePlayGames
             {
                 if (s_instance == null)
                 {
-                    s_instance = new PlayGamesPlatform(s_configuration);
+                    s_instance = new PlayGamesPlatform();
                 }
                 return s_instance;
             }
         }
 
         /// <summary>
-        /// Ignored once the instance exists, as in the plugin.
+        /// The configuration changes nothing here.
         /// </summary>
         public static void InitializeInstance(PlayGamesClientConfiguration configuration)
         {
-            if (s_instance != null)
-            {
-                return;
-            }
-            s_configuration = configuration;
         }
 
         /// <summary>

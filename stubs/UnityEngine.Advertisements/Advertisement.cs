@@ -1,6 +1,6 @@
 // Stand-in for the Unity Ads SDK (UnityEngine.Advertisements): no ad is ever ready, unless a
 // test's own call (Advertisement.StandInMakeReady) makes one ready and sets its result; metadata
-// (GDPR consent) is stored.
+// (GDPR consent) is accepted and dropped.
 using System;
 using System.Collections.Generic;
 
@@ -20,49 +20,18 @@ namespace UnityEngine.Advertisements
 
     public class MetaData
     {
-        private readonly Dictionary<string, object> m_values = new Dictionary<string, object>();
-
         public MetaData(string category)
         {
-            this.category = category;
         }
-
-        public string category { get; private set; }
 
         public void Set(string key, object value)
         {
-            m_values[key] = value;
-        }
-
-        public object Get(string key)
-        {
-            object value;
-            return m_values.TryGetValue(key, out value) ? value : null;
-        }
-
-        internal IEnumerable<KeyValuePair<string, object>> Values
-        {
-            get
-            {
-                return m_values;
-            }
         }
     }
 
     public static class Advertisement
     {
         private static readonly Dictionary<string, Queue<ShowResult>> s_ready = new Dictionary<string, Queue<ShowResult>>();
-        private static readonly Dictionary<string, MetaData> s_metaData = new Dictionary<string, MetaData>();
-
-        public static bool isInitialized { get; private set; }
-
-        /// <summary>
-        /// Initializes at once; the game id and test mode change nothing here.
-        /// </summary>
-        public static void Initialize(string gameId, bool testMode)
-        {
-            isInitialized = true;
-        }
 
         /// <summary>
         /// False unless a test's own call made an ad ready for the placement.
@@ -91,24 +60,11 @@ namespace UnityEngine.Advertisements
             }
         }
 
-        /// <summary>
-        /// Merges the values into the stored metadata of the same category.
-        /// </summary>
         public static void SetMetaData(MetaData metaData)
         {
             if (metaData == null)
             {
                 throw new ArgumentNullException("metaData");
-            }
-            MetaData stored;
-            if (!s_metaData.TryGetValue(metaData.category ?? string.Empty, out stored))
-            {
-                stored = new MetaData(metaData.category);
-                s_metaData[metaData.category ?? string.Empty] = stored;
-            }
-            foreach (KeyValuePair<string, object> pair in metaData.Values)
-            {
-                stored.Set(pair.Key, pair.Value);
             }
         }
 
@@ -129,15 +85,6 @@ namespace UnityEngine.Advertisements
                 s_ready[placementId] = results;
             }
             results.Enqueue(result);
-        }
-
-        /// <summary>
-        /// Stand-in only, for tests: the metadata stored for the category (e.g. "gdpr"), or null.
-        /// </summary>
-        public static MetaData StandInGetMetaData(string category)
-        {
-            MetaData stored;
-            return s_metaData.TryGetValue(category ?? string.Empty, out stored) ? stored : null;
         }
     }
 }

@@ -10,15 +10,12 @@ namespace UnityEngine.Purchasing
 {
     public enum ProductType
     {
-        Consumable,
-        NonConsumable,
-        Subscription
+        Consumable
     }
 
     public enum PurchaseProcessingResult
     {
-        Complete,
-        Pending
+        Complete
     }
 
     public enum PurchaseFailureReason
@@ -114,7 +111,7 @@ namespace UnityEngine.Purchasing
                     return this;
                 }
             }
-            m_products.Add(new ProductDefinition(id, type));
+            m_products.Add(new ProductDefinition(id));
             return this;
         }
 
@@ -129,32 +126,26 @@ namespace UnityEngine.Purchasing
 
     public class ProductDefinition
     {
-        public ProductDefinition(string id, ProductType type)
+        public ProductDefinition(string id)
         {
             this.id = id;
-            this.type = type;
         }
 
         public string id { get; private set; }
-        public ProductType type { get; private set; }
     }
 
     public class ProductMetadata
     {
-        public ProductMetadata(string priceString, string title, string description, string currencyCode, decimal localizedPrice)
+        public ProductMetadata(string priceString, string title, string description)
         {
             localizedPriceString = priceString;
             localizedTitle = title;
             localizedDescription = description;
-            isoCurrencyCode = currencyCode;
-            this.localizedPrice = localizedPrice;
         }
 
         public string localizedPriceString { get; private set; }
         public string localizedTitle { get; private set; }
         public string localizedDescription { get; private set; }
-        public string isoCurrencyCode { get; private set; }
-        public decimal localizedPrice { get; private set; }
     }
 
     public class Product
@@ -169,16 +160,7 @@ namespace UnityEngine.Purchasing
         public ProductDefinition definition { get; private set; }
         public ProductMetadata metadata { get; private set; }
         public bool availableToPurchase { get; internal set; }
-        public string transactionID { get; internal set; }
         public string receipt { get; internal set; }
-
-        public bool hasReceipt
-        {
-            get
-            {
-                return !string.IsNullOrEmpty(receipt);
-            }
-        }
     }
 
     public class ProductCollection
@@ -249,7 +231,7 @@ namespace UnityEngine.Purchasing
             foreach (ProductDefinition definition in builder.Products)
             {
                 ProductMetadata metadata = new ProductMetadata(
-                    StandInStore.PriceString, definition.id, definition.id, StandInStore.CurrencyCode, StandInStore.Price);
+                    StandInStore.PriceString, definition.id, definition.id);
                 products.Add(new Product(definition, metadata));
             }
             StandInStoreController controller = new StandInStoreController(listener, new ProductCollection(products));
@@ -263,8 +245,6 @@ namespace UnityEngine.Purchasing
     public static class StandInStore
     {
         internal const string PriceString = "$0.99";
-        internal const string CurrencyCode = "USD";
-        internal const decimal Price = 0.99m;
 
         private static readonly object s_lock = new object();
         private static readonly Dictionary<string, string> s_paidReceipts = new Dictionary<string, string>(StringComparer.Ordinal);
@@ -302,9 +282,9 @@ namespace UnityEngine.Purchasing
             }
         }
 
-        internal static string MakeReceipt(string productId, out string transactionId)
+        internal static string MakeReceipt(string productId)
         {
-            transactionId = "standin." + Guid.NewGuid().ToString("N");
+            string transactionId = "standin." + Guid.NewGuid().ToString("N");
             string receipt = string.Format(CultureInfo.InvariantCulture,
                 "{{\"Store\":\"StandInStore\",\"TransactionID\":\"{0}\",\"ProductID\":\"{1}\",\"Payload\":\"paid by the stand-in\"}}",
                 transactionId, productId);
@@ -333,19 +313,6 @@ namespace UnityEngine.Purchasing
                 }
                 return null;
             }
-        }
-
-        internal static string TransactionIdOf(string receipt)
-        {
-            const string marker = "\"TransactionID\":\"";
-            int start = receipt.IndexOf(marker, StringComparison.Ordinal);
-            if (start < 0)
-            {
-                return null;
-            }
-            start += marker.Length;
-            int end = receipt.IndexOf('"', start);
-            return end < 0 ? null : receipt.Substring(start, end - start);
         }
     }
 
@@ -381,9 +348,7 @@ namespace UnityEngine.Purchasing
                 return;
             }
 
-            string transactionId;
-            product.receipt = StandInStore.MakeReceipt(product.definition.id, out transactionId);
-            product.transactionID = transactionId;
+            product.receipt = StandInStore.MakeReceipt(product.definition.id);
             m_listener.ProcessPurchase(new PurchaseEventArgs(product));
         }
     }

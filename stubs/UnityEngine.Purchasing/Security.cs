@@ -9,17 +9,11 @@ namespace UnityEngine.Purchasing.Security
 {
     public interface IPurchaseReceipt
     {
-        string transactionID { get; }
         string productID { get; }
-        DateTime purchaseDate { get; }
     }
 
     public class IAPSecurityException : Exception
     {
-        public IAPSecurityException()
-        {
-        }
-
         public IAPSecurityException(string message) : base(message)
         {
         }
@@ -44,23 +38,19 @@ namespace UnityEngine.Purchasing.Security
             }
             return new IPurchaseReceipt[]
             {
-                new StandInPurchaseReceipt(StandInStore.TransactionIdOf(unityIAPReceipt), productId, DateTime.UtcNow)
+                new StandInPurchaseReceipt(productId)
             };
         }
     }
 
     internal class StandInPurchaseReceipt : IPurchaseReceipt
     {
-        public StandInPurchaseReceipt(string transactionId, string productId, DateTime purchaseDate)
+        public StandInPurchaseReceipt(string productId)
         {
-            transactionID = transactionId;
             productID = productId;
-            this.purchaseDate = purchaseDate;
         }
 
-        public string transactionID { get; private set; }
         public string productID { get; private set; }
-        public DateTime purchaseDate { get; private set; }
     }
 
     public class GooglePlayTangle

@@ -10,7 +10,6 @@ namespace UnityEngine.SocialPlatforms
     public interface IUserProfile
     {
         string userName { get; }
-        string id { get; }
     }
 
     public interface ILocalUser : IUserProfile
@@ -40,7 +39,6 @@ namespace UnityEngine.SocialPlatforms
     public class Local : ISocialPlatform
     {
         public const string LocalUserName = "Player";
-        public const string LocalUserId = "local";
 
         private readonly LocalPlayer m_localUser = new LocalPlayer();
         private readonly List<LocalAchievement> m_achievements = new List<LocalAchievement>();
@@ -149,14 +147,6 @@ namespace UnityEngine.SocialPlatforms
             get
             {
                 return m_authenticated ? Local.LocalUserName : string.Empty;
-            }
-        }
-
-        public string id
-        {
-            get
-            {
-                return m_authenticated ? Local.LocalUserId : string.Empty;
             }
         }
 

@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
+    public enum RuntimePlatform { OSXPlayer = 1, IPhonePlayer = 8, Android = 11 }
 
     public static class Application
     {
@@ -32,8 +32,6 @@ namespace UnityEngine
         }
 
         public static string identifier { get; set; } = "com.standin.citystacker";
-
-        public static string version { get; set; } = "1.0";
 
         public static void OpenURL(string url)
         {

@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine's coroutine types and yield instructions.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -12,18 +11,15 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal readonly MonoBehaviour m_owner;
-        internal readonly IEnumerator m_root;
         internal readonly Stack<IEnumerator> m_stack = new Stack<IEnumerator>();
         internal bool m_done;
         object m_wait;
         int m_waitFrame;
         float m_waitUntil;
-        int m_waitFixedStep;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             m_owner = owner;
-            m_root = routine;
             m_stack.Push(routine);
         }
 
@@ -31,7 +27,6 @@ namespace UnityEngine
         {
             m_wait = instruction;
             m_waitFrame = Time.frameCount;
-            m_waitFixedStep = EngineLoop.FixedStepCount;
             if (instruction is WaitForSeconds w)
             {
                 m_waitUntil = Time.time + w.m_seconds;
@@ -40,12 +35,9 @@ namespace UnityEngine
 
         internal bool IsReady(EngineLoop.CoroutinePhase phase)
         {
-            switch (m_wait)
+            if (m_wait is WaitForEndOfFrame)
             {
-                case WaitForEndOfFrame _:
-                    return phase == EngineLoop.CoroutinePhase.EndOfFrame;
-                case WaitForFixedUpdate _:
-                    return phase == EngineLoop.CoroutinePhase.Fixed && EngineLoop.FixedStepCount > m_waitFixedStep;
+                return phase == EngineLoop.CoroutinePhase.EndOfFrame;
             }
             if (phase != EngineLoop.CoroutinePhase.Update)
             {
@@ -78,10 +70,6 @@ namespace UnityEngine
     }
 
     public sealed class WaitForEndOfFrame : YieldInstruction
-    {
-    }
-
-    public sealed class WaitForFixedUpdate : YieldInstruction
     {
     }
 
@@ -132,50 +120,13 @@ namespace UnityEngine
         }
     }
 
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> m_predicate;
-
-        public WaitUntil(Func<bool> predicate)
-        {
-            m_predicate = predicate;
-        }
-
-        public override bool keepWaiting
-        {
-            get { return !m_predicate(); }
-        }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> m_predicate;
-
-        public WaitWhile(Func<bool> predicate)
-        {
-            m_predicate = predicate;
-        }
-
-        public override bool keepWaiting
-        {
-            get { return m_predicate(); }
-        }
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
-        public float progress { get; internal set; }
-        public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
-
-        public event Action<AsyncOperation> completed;
 
         internal void Complete()
         {
-            progress = 1f;
             isDone = true;
-            completed?.Invoke(this);
         }
     }
 }

@@ -49,15 +49,5 @@ namespace UnityEngine
         {
             Write("Error: ", message);
         }
-
-        public static void LogFormat(string format, params object[] args)
-        {
-            Write("", string.Format(format, args));
-        }
-
-        public static void LogException(Exception e)
-        {
-            Write("Exception: ", e);
-        }
     }
 }

@@ -1,6 +1,6 @@
 // Stand-in-only part of the Unity engine stand-in: the frame loop that the engine runs.
 // The host and the tests are its only callers. Frame(dt): scene loads due, pending Starts,
-// FixedUpdate for each fixed step due, Update, invokes, coroutines, LateUpdate, end-of-frame
+// FixedUpdate for each fixed step due, Update, coroutines, LateUpdate, end-of-frame
 // coroutines, pending destroys. An exception thrown by a message or a coroutine is caught,
 // printed and kept in LoggedExceptions, as the engine logs and goes on.
 using System;
@@ -19,25 +19,15 @@ namespace UnityEngine
         static readonly List<Component> s_pendingStart = new List<Component>();
         static readonly List<Coroutine> s_coroutines = new List<Coroutine>();
         static readonly List<KeyValuePair<Object, float>> s_pendingDestroys = new List<KeyValuePair<Object, float>>();
-        static readonly List<InvokeEntry> s_invokes = new List<InvokeEntry>();
         static readonly Dictionary<(Type, string), MethodInfo> s_messages = new Dictionary<(Type, string), MethodInfo>();
         static float s_fixedAccumulator;
         static bool s_inFixedStep;
-        static int s_fixedStepCount;
 
         // Every exception a message or a coroutine threw since the last Reset.
         public static readonly List<Exception> LoggedExceptions = new List<Exception>();
 
         // Called after every frame, for the stand-ins that follow time (animations, tweens, audio).
         internal static event Action<float> Ticked;
-
-        class InvokeEntry
-        {
-            public MonoBehaviour m_owner;
-            public string m_method;
-            public float m_time;
-            public float m_repeat;
-        }
 
         public static bool InFixedStep
         {
@@ -58,16 +48,13 @@ namespace UnityEngine
                 s_fixedAccumulator -= step;
                 Time.BeginFixedStep();
                 s_inFixedStep = true;
-                s_fixedStepCount++;
                 CallAll("FixedUpdate");
                 s_inFixedStep = false;
                 Time.EndFixedStep();
-                RunCoroutines(CoroutinePhase.Fixed);
                 RunPendingStarts();
             }
 
             CallAll("Update");
-            RunInvokes();
             RunCoroutines(CoroutinePhase.Update);
             CallAll("LateUpdate");
             Ticked?.Invoke(deltaTime);
@@ -112,7 +99,6 @@ namespace UnityEngine
             s_pendingStart.Clear();
             s_coroutines.Clear();
             s_pendingDestroys.Clear();
-            s_invokes.Clear();
             LoggedExceptions.Clear();
             s_fixedAccumulator = 0f;
             Time.Reset();
@@ -133,7 +119,6 @@ namespace UnityEngine
         // ---- registration ----
         internal static void OnCreated(GameObject go)
         {
-            go.m_scene = SceneManagement.SceneManager.SceneForNewObjects;
             s_live.Add(go);
             s_live.Add(go.transform);
         }
@@ -158,10 +143,8 @@ namespace UnityEngine
 
         internal static void OnInstantiated(GameObject root)
         {
-            string scene = SceneManagement.SceneManager.SceneForNewObjects;
             foreach (GameObject go in Hierarchy(root))
             {
-                go.m_scene = scene;
                 s_live.Add(go);
                 foreach (Component c in go.m_components)
                 {
@@ -385,13 +368,13 @@ namespace UnityEngine
             return true;
         }
 
-        internal static void SendMessage(GameObject go, string name, object arg, SendMessageOptions options, bool broadcast)
+        internal static void SendMessage(GameObject go, string name, object arg, SendMessageOptions options)
         {
             if (!Object.IsAlive(go))
             {
                 return;
             }
-            var targets = broadcast ? go.GetComponentsInChildren<Behaviour>() : go.GetComponents<Behaviour>();
+            var targets = go.GetComponents<Behaviour>();
             bool received = false;
             foreach (Behaviour b in targets)
             {
@@ -486,47 +469,11 @@ namespace UnityEngine
             if (c is MonoBehaviour mb)
             {
                 StopAllCoroutines(mb);
-                s_invokes.RemoveAll(i => i.m_owner == (object)mb);
-            }
-        }
-
-        // ---- invokes ----
-        internal static void Invoke(MonoBehaviour owner, string method, float time, float repeat)
-        {
-            s_invokes.Add(new InvokeEntry { m_owner = owner, m_method = method, m_time = Time.time + time, m_repeat = repeat });
-        }
-
-        internal static void CancelInvoke(MonoBehaviour owner, string method)
-        {
-            s_invokes.RemoveAll(i => ReferenceEquals(i.m_owner, owner) && (method == null || i.m_method == method));
-        }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            return s_invokes.Any(i => ReferenceEquals(i.m_owner, owner) && i.m_method == method);
-        }
-
-        static void RunInvokes()
-        {
-            foreach (InvokeEntry i in s_invokes.Where(e => e.m_time <= Time.time).ToList())
-            {
-                if (i.m_repeat > 0f)
-                {
-                    i.m_time += i.m_repeat;
-                }
-                else
-                {
-                    s_invokes.Remove(i);
-                }
-                if (Object.IsAlive(i.m_owner) && i.m_owner.gameObject.IsLive)
-                {
-                    CallMessage(i.m_owner, i.m_method, null);
-                }
             }
         }
 
         // ---- coroutines ----
-        internal enum CoroutinePhase { Update, Fixed, EndOfFrame }
+        internal enum CoroutinePhase { Update, EndOfFrame }
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
@@ -551,14 +498,6 @@ namespace UnityEngine
             {
                 co.m_done = true;
                 s_coroutines.Remove(co);
-            }
-        }
-
-        internal static void StopCoroutine(MonoBehaviour owner, IEnumerator routine)
-        {
-            foreach (Coroutine co in s_coroutines.Where(c => ReferenceEquals(c.m_owner, owner) && ReferenceEquals(c.m_root, routine)).ToList())
-            {
-                StopCoroutine(owner, co);
             }
         }
 
@@ -620,11 +559,6 @@ namespace UnityEngine
                     Step(co);
                 }
             }
-        }
-
-        internal static int FixedStepCount
-        {
-            get { return s_fixedStepCount; }
         }
     }
 }

@@ -13,23 +13,10 @@ namespace UnityEngine
         internal bool m_activeSelf = true;
         internal bool m_dontDestroyOnLoad;
         internal bool m_isPrefab;
-        internal string m_scene;
         Transform m_transform;
-
-        public GameObject() : this("New Game Object")
-        {
-        }
 
         public GameObject(string name) : this(name, true)
         {
-        }
-
-        public GameObject(string name, params Type[] components) : this(name, true)
-        {
-            foreach (Type t in components)
-            {
-                AddComponent(t);
-            }
         }
 
         internal GameObject(string name, bool live)
@@ -90,11 +77,6 @@ namespace UnityEngine
             get { return !m_destroyed && !IsPrefab && activeInHierarchy; }
         }
 
-        public SceneManagement.Scene scene
-        {
-            get { return new SceneManagement.Scene(m_transform.root.gameObject.m_scene); }
-        }
-
         internal Transform ReplaceTransform(Transform source)
         {
             Transform t = (Transform)source.ShallowCopy();
@@ -119,11 +101,6 @@ namespace UnityEngine
             {
                 EngineLoop.OnActiveChanged(this, isLive);
             }
-        }
-
-        public bool CompareTag(string t)
-        {
-            return tag == t;
         }
 
         public T AddComponent<T>() where T : Component
@@ -176,11 +153,6 @@ namespace UnityEngine
             return default(T);
         }
 
-        public Component GetComponent(Type type)
-        {
-            return m_components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.m_destroyed);
-        }
-
         public T[] GetComponents<T>()
         {
             return m_components.Where(c => !c.m_destroyed).OfType<T>().ToArray();
@@ -226,44 +198,13 @@ namespace UnityEngine
 
         public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
         {
-            EngineLoop.SendMessage(this, methodName, value, options, false);
-        }
-
-        public void SendMessage(string methodName, SendMessageOptions options)
-        {
-            EngineLoop.SendMessage(this, methodName, null, options, false);
-        }
-
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            EngineLoop.SendMessage(this, methodName, value, options, true);
-        }
-
-        public void BroadcastMessage(string methodName, SendMessageOptions options)
-        {
-            EngineLoop.SendMessage(this, methodName, null, options, true);
+            EngineLoop.SendMessage(this, methodName, value, options);
         }
 
         public static GameObject Find(string name)
         {
             return EngineLoop.LiveObjects(typeof(GameObject), false).Cast<GameObject>()
                 .FirstOrDefault(g => g.activeInHierarchy && g.name == name);
-        }
-
-        public static GameObject FindWithTag(string tag)
-        {
-            return FindGameObjectsWithTag(tag).FirstOrDefault();
-        }
-
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            return FindWithTag(tag);
-        }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            return EngineLoop.LiveObjects(typeof(GameObject), false).Cast<GameObject>()
-                .Where(g => g.activeInHierarchy && g.tag == tag).ToArray();
         }
     }
 }

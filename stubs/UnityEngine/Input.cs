@@ -1,10 +1,10 @@
 // Stand-in for the Unity engine's Input, Touch, KeyCode and Screen. They answer what the host or
-// a test set through the stand-in-only setters (SetTouches, PressKey, SetMouse...).
+// a test set through the stand-in-only setters (SetTouches, PressKey, SetMouseButton).
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
+    public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3 }
 
     public enum KeyCode { None = 0, Backspace = 8, Return = 13, Escape = 27, Space = 32 }
 
@@ -19,7 +19,6 @@ namespace UnityEngine
     {
         static readonly List<Touch> s_touches = new List<Touch>();
         static readonly HashSet<KeyCode> s_keysDown = new HashSet<KeyCode>();
-        static readonly HashSet<KeyCode> s_keysHeld = new HashSet<KeyCode>();
         static int s_keyFrame = -1;
         static readonly bool[] s_mouse = new bool[3];
         static readonly bool[] s_mouseDown = new bool[3];
@@ -35,13 +34,6 @@ namespace UnityEngine
             return s_touches[index];
         }
 
-        public static Vector3 mousePosition { get; set; }
-
-        public static bool GetMouseButton(int button)
-        {
-            return s_mouse[button];
-        }
-
         public static bool GetMouseButtonDown(int button)
         {
             return s_mouseDown[button] && s_mouseFrame == Time.frameCount;
@@ -50,11 +42,6 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode key)
         {
             return s_keyFrame == Time.frameCount && s_keysDown.Contains(key);
-        }
-
-        public static bool GetKey(KeyCode key)
-        {
-            return s_keysHeld.Contains(key);
         }
 
         // Stand-in only: the touches of the coming frames.
@@ -84,7 +71,6 @@ namespace UnityEngine
         {
             s_touches.Clear();
             s_keysDown.Clear();
-            s_keysHeld.Clear();
             s_keyFrame = -1;
             s_mouseFrame = -1;
             for (int i = 0; i < 3; i++)

@@ -18,16 +18,6 @@ namespace UnityEngine.SceneManagement
 
         // The path the game asked for, e.g. "Scenes/MainMenu".
         public string path { get; }
-
-        public string name
-        {
-            get { return path.Substring(path.LastIndexOf('/') + 1); }
-        }
-
-        public bool IsValid()
-        {
-            return path.Length > 0;
-        }
     }
 
     public static class SceneManager
@@ -41,37 +31,19 @@ namespace UnityEngine.SceneManagement
         }
 
         static readonly List<Pending> s_pending = new List<Pending>();
-        static string s_activeScene = "";
-        static string s_loadingScene;
 
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
-
-        internal static string SceneForNewObjects
-        {
-            get { return s_loadingScene ?? s_activeScene; }
-        }
-
-        public static Scene GetActiveScene()
-        {
-            return new Scene(s_activeScene);
-        }
 
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
         {
             Pending p = new Pending { m_path = sceneName, m_mode = mode, m_op = new AsyncOperation(), m_frame = Time.frameCount };
-            p.m_op.progress = 0.9f;
             s_pending.Add(p);
             return p.m_op;
         }
 
-        public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
-        {
-            Load(sceneName, mode);
-        }
-
         internal static void ProcessPending()
         {
-            foreach (Pending p in s_pending.Where(p => p.m_frame < Time.frameCount && p.m_op.allowSceneActivation).ToList())
+            foreach (Pending p in s_pending.Where(p => p.m_frame < Time.frameCount).ToList())
             {
                 s_pending.Remove(p);
                 Load(p.m_path, p.m_mode);
@@ -90,9 +62,7 @@ namespace UnityEngine.SceneManagement
                         EngineLoop.DestroyNow(go);
                     }
                 }
-                s_activeScene = path;
             }
-            s_loadingScene = path;
             try
             {
                 sceneLoaded?.Invoke(new Scene(path), mode);
@@ -101,17 +71,11 @@ namespace UnityEngine.SceneManagement
             {
                 EngineLoop.LogException(e);
             }
-            finally
-            {
-                s_loadingScene = null;
-            }
         }
 
         internal static void Reset()
         {
             s_pending.Clear();
-            s_activeScene = "";
-            s_loadingScene = null;
         }
     }
 }

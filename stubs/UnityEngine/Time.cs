@@ -10,7 +10,6 @@ namespace UnityEngine
         public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float realtimeSinceStartup { get; private set; }
-        public static float fixedTime { get; private set; }
         public static int frameCount { get; private set; }
         public static float timeScale { get; set; } = 1f;
         public static float fixedDeltaTime { get; set; } = 0.02f;
@@ -33,7 +32,6 @@ namespace UnityEngine
 
         internal static void BeginFixedStep()
         {
-            fixedTime += fixedDeltaTime;
             s_deltaTime = fixedDeltaTime;
         }
 
@@ -44,7 +42,7 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            time = unscaledTime = unscaledDeltaTime = realtimeSinceStartup = fixedTime = 0f;
+            time = unscaledTime = unscaledDeltaTime = realtimeSinceStartup = 0f;
             s_deltaTime = s_frameDeltaTime = 0f;
             frameCount = 0;
             timeScale = 1f;

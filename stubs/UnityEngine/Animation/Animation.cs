@@ -1,11 +1,11 @@
 // Stand-in for the Unity engine's legacy Animation component and AnimationState (namespace
 // UnityEngine). Nothing moves. Clips are registered by name with AddClip (setting `clip` registers
-// the default clip too). A played state advances with scaled time times its speed; a Once/Clamp
+// the default clip too). A played state advances with scaled time times its speed; a Once
 // state stops when it passes its clip's end (or its start when played backwards) and its time goes
 // back to 0; a Loop/PingPong state plays until stopped; a ClampForever state stays playing at its
 // end. Each time a state plays through its clip, the clip's AnimationEvents are sent to the object
-// with SendMessage. With playAutomatically, the default clip plays when the component is enabled;
-// disabling stops every state.
+// with SendMessage. The default clip plays when the component is enabled; disabling stops every
+// state.
 using System;
 using System.Collections.Generic;
 
@@ -13,13 +13,11 @@ namespace UnityEngine
 {
     public sealed class AnimationState
     {
-        internal Animation m_owner;
         internal bool m_enabled;
         internal int m_playFrame = -1;
 
-        internal AnimationState(Animation owner, AnimationClip clip, string name)
+        internal AnimationState(AnimationClip clip, string name)
         {
-            m_owner = owner;
             this.clip = clip;
             this.name = name;
         }
@@ -28,21 +26,16 @@ namespace UnityEngine
         public string name { get; set; }
         public float speed { get; set; } = 1f;
         public float time { get; set; }
-        public float weight { get; set; }
-        public int layer { get; set; }
         public WrapMode wrapMode { get; set; } = WrapMode.Default;
 
-        public bool enabled
+        // Starts playing; a state that is already playing goes on.
+        internal void Enable()
         {
-            get { return m_enabled; }
-            set
+            if (!m_enabled)
             {
-                if (value && !m_enabled)
-                {
-                    m_playFrame = Time.frameCount;
-                }
-                m_enabled = value;
+                m_playFrame = Time.frameCount;
             }
+            m_enabled = true;
         }
 
         public float length
@@ -60,25 +53,14 @@ namespace UnityEngine
             set { time = value * length; }
         }
 
-        internal AnimationState CopyFor(Animation owner)
+        internal AnimationState Copy()
         {
-            return new AnimationState(owner, clip, name) { speed = speed, wrapMode = wrapMode, layer = layer };
+            return new AnimationState(clip, name) { speed = speed, wrapMode = wrapMode };
         }
 
         internal WrapMode EffectiveWrapMode
         {
-            get
-            {
-                if (wrapMode != WrapMode.Default)
-                {
-                    return wrapMode;
-                }
-                if (clip != null && clip.wrapMode != WrapMode.Default)
-                {
-                    return clip.wrapMode;
-                }
-                return m_owner != null && m_owner.wrapMode != WrapMode.Default ? m_owner.wrapMode : WrapMode.Once;
-            }
+            get { return wrapMode != WrapMode.Default ? wrapMode : WrapMode.Once; }
         }
     }
 
@@ -86,9 +68,6 @@ namespace UnityEngine
     {
         List<AnimationState> m_states = new List<AnimationState>();
         AnimationClip m_clip;
-
-        public bool playAutomatically { get; set; } = true;
-        public WrapMode wrapMode { get; set; } = WrapMode.Default;
 
         // The default clip; setting it also registers it under its name when no state has that name.
         public AnimationClip clip
@@ -114,12 +93,6 @@ namespace UnityEngine
             get { return m_states.Exists(s => s.m_enabled); }
         }
 
-        public bool IsPlaying(string name)
-        {
-            AnimationState s = this[name];
-            return s != null && s.m_enabled;
-        }
-
         public void AddClip(AnimationClip clip, string newName)
         {
             if (clip == null)
@@ -131,17 +104,7 @@ namespace UnityEngine
             {
                 m_states.Remove(old);
             }
-            m_states.Add(new AnimationState(this, clip, newName));
-        }
-
-        public AnimationClip GetClip(string name)
-        {
-            return this[name]?.clip;
-        }
-
-        public int GetClipCount()
-        {
-            return m_states.Count;
+            m_states.Add(new AnimationState(clip, newName));
         }
 
         public bool Play()
@@ -159,7 +122,8 @@ namespace UnityEngine
             return Play(animation, PlayMode.StopSameLayer);
         }
 
-        // A state that is already playing goes on from where it is, as in the engine.
+        // A state that is already playing goes on from where it is, as in the engine. Every state
+        // is on the same layer, so either mode stops the others.
         public bool Play(string animation, PlayMode mode)
         {
             AnimationState state = this[animation];
@@ -170,28 +134,18 @@ namespace UnityEngine
             }
             foreach (AnimationState s in m_states)
             {
-                if (s != state && (mode == PlayMode.StopAll || s.layer == state.layer))
+                if (s != state)
                 {
                     StopState(s);
                 }
             }
-            state.weight = 1f;
-            state.enabled = true;
+            state.Enable();
             return true;
         }
 
         public void Stop()
         {
             foreach (AnimationState s in m_states)
-            {
-                StopState(s);
-            }
-        }
-
-        public void Stop(string name)
-        {
-            AnimationState s = this[name];
-            if (s != null)
             {
                 StopState(s);
             }
@@ -205,7 +159,7 @@ namespace UnityEngine
 
         void OnEnable()
         {
-            if (playAutomatically && m_clip != null)
+            if (m_clip != null)
             {
                 Play();
             }
@@ -273,7 +227,7 @@ namespace UnityEngine
             var states = new List<AnimationState>();
             foreach (AnimationState s in m_states)
             {
-                states.Add(s.CopyFor(this));
+                states.Add(s.Copy());
             }
             m_states = states;
         }

@@ -7,7 +7,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+    public enum WrapMode { Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
 
     public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
 
@@ -19,7 +19,6 @@ namespace UnityEngine
         public float floatParameter { get; set; }
         public int intParameter { get; set; }
         public Object objectReferenceParameter { get; set; }
-        public SendMessageOptions messageOptions { get; set; } = SendMessageOptions.DontRequireReceiver;
 
         // The one parameter that is set (object reference, string, float, int), else null.
         internal object Parameter
@@ -63,29 +62,11 @@ namespace UnityEngine
             set { m_length = Math.Max(0f, value); }
         }
 
-        public float frameRate { get; set; } = 60f;
-        public bool legacy { get; set; }
-        public WrapMode wrapMode { get; set; } = WrapMode.Default;
-
-        public bool isLooping
-        {
-            get { return wrapMode == WrapMode.Loop || wrapMode == WrapMode.PingPong; }
-        }
-
         // A copy, sorted by time, as the engine gives.
         public AnimationEvent[] events
         {
             get { return (AnimationEvent[])m_events.Clone(); }
             set { m_events = (value ?? new AnimationEvent[0]).Where(e => e != null).OrderBy(e => e.time).ToArray(); }
-        }
-
-        public void AddEvent(AnimationEvent evt)
-        {
-            if (evt == null)
-            {
-                throw new ArgumentNullException(nameof(evt));
-            }
-            m_events = m_events.Concat(new[] { evt }).OrderBy(e => e.time).ToArray();
         }
 
         // Nothing is animated in the stand-in.

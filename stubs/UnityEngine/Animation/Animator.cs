@@ -1,54 +1,26 @@
-// Stand-in for the Unity engine's Animator, AnimatorStateInfo, AnimatorUpdateMode and
-// StateMachineBehaviour (namespace UnityEngine). There is no controller asset: the host registers
-// each state with its clip (and behaviours) through the stand-in-only StandInAddState, and may add
-// trigger and exit-time transitions and a default state. A played state lasts its clip's length
-// (0 when it has no clip or no length is set: done at the next frame), scaled by `speed`, in scaled
-// time unless updateMode is UnscaledTime; normalizedTime grows from 0 to 1 over it (and on, as in
-// the engine). When the clip has played through, its AnimationEvents are sent to the object with
-// SendMessage (once per loop for a looping clip). A state's behaviours get OnStateEnter when it is
-// played, OnStateUpdate each frame, OnStateExit when another state replaces it. Disabling the
-// Animator forgets its state and parameters, as the engine does.
+// Stand-in for the Unity engine's Animator, AnimatorStateInfo and StateMachineBehaviour (namespace
+// UnityEngine). There is no controller asset: the host registers each state with its clip (and
+// behaviours) through the stand-in-only StandInAddState, and may add trigger and exit-time
+// transitions and a default state. A played state lasts its clip's length (0 when it has no clip
+// or no length is set: done at the next frame), in scaled time; normalizedTime grows from 0 to 1
+// over it (and on, as in the engine). When the clip has played through, its AnimationEvents are
+// sent to the object with SendMessage. A state's behaviours get OnStateEnter when it is played.
+// Bool parameters are accepted; no transition reads them. Disabling the Animator forgets its state
+// and triggers, as the engine does.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine
 {
-    public enum AnimatorUpdateMode { Normal = 0, AnimatePhysics = 1, UnscaledTime = 2 }
-
     public struct AnimatorStateInfo
     {
-        internal string m_name;
-        internal string m_tag;
-
         public float normalizedTime { get; internal set; }
-        public float length { get; internal set; }
-        public float speed { get; internal set; }
-        public bool loop { get; internal set; }
-
-        // The state's name, or its path under the base layer ("Base Layer.Name").
-        public bool IsName(string name)
-        {
-            return m_name != null && (name == m_name || name == "Base Layer." + m_name);
-        }
-
-        public bool IsTag(string tag)
-        {
-            return m_tag != null && tag == m_tag;
-        }
     }
 
     public abstract class StateMachineBehaviour : ScriptableObject
     {
         public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
-        {
-        }
-
-        public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
-        {
-        }
-
-        public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
         {
         }
     }
@@ -59,17 +31,11 @@ namespace UnityEngine
         {
             public string m_name;
             public AnimationClip m_clip;
-            public string m_tag;
             public StateMachineBehaviour[] m_behaviours = new StateMachineBehaviour[0];
 
             public float Length
             {
                 get { return m_clip != null ? m_clip.length : 0f; }
-            }
-
-            public bool Loops
-            {
-                get { return m_clip != null && m_clip.isLooping && m_clip.length > 0f; }
             }
         }
 
@@ -77,25 +43,17 @@ namespace UnityEngine
         {
             public string m_trigger;
             public string m_state;
-            public string m_bool;
-            public bool m_boolValue;
         }
 
         Dictionary<string, State> m_states = new Dictionary<string, State>();
         List<TriggerTransition> m_triggerTransitions = new List<TriggerTransition>();
         Dictionary<string, string> m_exitTransitions = new Dictionary<string, string>();
-        Dictionary<string, bool> m_bools = new Dictionary<string, bool>();
-        Dictionary<string, float> m_floats = new Dictionary<string, float>();
-        Dictionary<string, int> m_ints = new Dictionary<string, int>();
         HashSet<string> m_triggers = new HashSet<string>();
 
         State m_current;
         float m_time;
         int m_playFrame = -1;
         bool m_ended;
-
-        public float speed { get; set; } = 1f;
-        public AnimatorUpdateMode updateMode { get; set; } = AnimatorUpdateMode.Normal;
 
         // ---- stand-in-only: the controller ----
 
@@ -114,15 +72,6 @@ namespace UnityEngine
             };
         }
 
-        // Stand-in-only: gives a registered state a tag (AnimatorStateInfo.IsTag).
-        public void StandInSetStateTag(string stateName, string tag)
-        {
-            if (m_states.TryGetValue(stateName, out State s))
-            {
-                s.m_tag = tag;
-            }
-        }
-
         // Stand-in-only: setting trigger plays stateName (and consumes the trigger). Without any
         // transition for a trigger, the trigger plays the registered state of its own name.
         public void StandInAddTrigger(string trigger, string stateName)
@@ -130,22 +79,10 @@ namespace UnityEngine
             m_triggerTransitions.Add(new TriggerTransition { m_trigger = trigger, m_state = stateName });
         }
 
-        // Stand-in-only: as above, only while the bool parameter boolName equals boolValue.
-        public void StandInAddTrigger(string trigger, string stateName, string boolName, bool boolValue)
-        {
-            m_triggerTransitions.Add(new TriggerTransition { m_trigger = trigger, m_state = stateName, m_bool = boolName, m_boolValue = boolValue });
-        }
-
-        // Stand-in-only: when fromState's clip has played to its end (not looping), toState plays.
+        // Stand-in-only: when fromState's clip has played to its end, toState plays.
         public void StandInAddTransition(string fromState, string toState)
         {
             m_exitTransitions[fromState] = toState;
-        }
-
-        // Stand-in-only: the name of the current state, or null.
-        public string StandInCurrentState
-        {
-            get { return m_current?.m_name; }
         }
 
         // ---- engine API ----
@@ -153,11 +90,6 @@ namespace UnityEngine
         public void Play(string stateName)
         {
             Play(stateName, -1, float.NegativeInfinity);
-        }
-
-        public void Play(string stateName, int layer)
-        {
-            Play(stateName, layer, float.NegativeInfinity);
         }
 
         // Without a normalizedTime, a state that is already playing and not finished goes on;
@@ -186,39 +118,9 @@ namespace UnityEngine
             EvaluateTriggers();
         }
 
-        public void ResetTrigger(string name)
-        {
-            m_triggers.Remove(name);
-        }
-
+        // No transition reads parameters here: the value changes nothing.
         public void SetBool(string name, bool value)
         {
-            m_bools[name] = value;
-        }
-
-        public bool GetBool(string name)
-        {
-            return m_bools.TryGetValue(name, out bool v) && v;
-        }
-
-        public void SetFloat(string name, float value)
-        {
-            m_floats[name] = value;
-        }
-
-        public float GetFloat(string name)
-        {
-            return m_floats.TryGetValue(name, out float v) ? v : 0f;
-        }
-
-        public void SetInteger(string name, int value)
-        {
-            m_ints[name] = value;
-        }
-
-        public int GetInteger(string name)
-        {
-            return m_ints.TryGetValue(name, out int v) ? v : 0;
         }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
@@ -232,28 +134,15 @@ namespace UnityEngine
         {
             if (s == null)
             {
-                return new AnimatorStateInfo { speed = speed };
+                return new AnimatorStateInfo();
             }
             float length = s.Length;
             float normalized = length > 0f ? m_time / length : (m_ended ? 1f : 0f);
-            return new AnimatorStateInfo
-            {
-                m_name = s.m_name,
-                m_tag = s.m_tag,
-                normalizedTime = normalized,
-                length = length,
-                speed = speed,
-                loop = s.Loops,
-            };
+            return new AnimatorStateInfo { normalizedTime = normalized };
         }
 
         void Enter(State state, float normalizedTime)
         {
-            State previous = m_current;
-            if (previous != null)
-            {
-                CallBehaviours(previous, (b, info) => b.OnStateExit(this, info, 0));
-            }
             m_current = state;
             m_time = normalizedTime * state.Length;
             m_ended = false;
@@ -293,13 +182,9 @@ namespace UnityEngine
                 bool hasTransition = false;
                 foreach (TriggerTransition t in m_triggerTransitions)
                 {
-                    if (t.m_trigger != trigger)
+                    if (t.m_trigger == trigger)
                     {
-                        continue;
-                    }
-                    hasTransition = true;
-                    if (t.m_bool == null || GetBool(t.m_bool) == t.m_boolValue)
-                    {
+                        hasTransition = true;
                         target = t.m_state;
                         break;
                     }
@@ -335,25 +220,8 @@ namespace UnityEngine
                 return;
             }
             State s = m_current;
-            float dt = (updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime) * speed;
             float length = s.Length;
-            float before = m_time;
-            m_time += dt;
-            CallBehaviours(s, (b, info) => b.OnStateUpdate(this, info, 0));
-            if (m_current != s)
-            {
-                return;
-            }
-            if (s.Loops)
-            {
-                // One round of events for each pass through the clip.
-                int laps = (int)Math.Floor(m_time / length) - (int)Math.Floor(before / length);
-                for (int i = 0; i < laps && m_current == s; i++)
-                {
-                    s.m_clip.SendEvents(gameObject, false);
-                }
-                return;
-            }
+            m_time += Time.deltaTime;
             if (m_ended || m_time < length)
             {
                 return;
@@ -371,9 +239,6 @@ namespace UnityEngine
             m_current = null;
             m_ended = false;
             m_time = 0f;
-            m_bools.Clear();
-            m_floats.Clear();
-            m_ints.Clear();
             m_triggers.Clear();
         }
 
@@ -381,7 +246,7 @@ namespace UnityEngine
         {
             base.ResetEngineState(owner);
             // A copy made by Instantiate gets its own controller: states (with their own
-            // behaviours), transitions and parameters, and no current state.
+            // behaviours), transitions and triggers, and no current state.
             var states = new Dictionary<string, State>();
             foreach (var pair in m_states)
             {
@@ -389,16 +254,12 @@ namespace UnityEngine
                 {
                     m_name = pair.Value.m_name,
                     m_clip = pair.Value.m_clip,
-                    m_tag = pair.Value.m_tag,
                     m_behaviours = pair.Value.m_behaviours.Select(b => (StateMachineBehaviour)b.ShallowCopy()).ToArray(),
                 };
             }
             m_states = states;
             m_triggerTransitions = new List<TriggerTransition>(m_triggerTransitions);
             m_exitTransitions = new Dictionary<string, string>(m_exitTransitions);
-            m_bools = new Dictionary<string, bool>(m_bools);
-            m_floats = new Dictionary<string, float>(m_floats);
-            m_ints = new Dictionary<string, int>(m_ints);
             m_triggers = new HashSet<string>(m_triggers);
             m_current = null;
             m_time = 0f;

@@ -39,15 +39,12 @@ namespace UnityEngine.Audio
         {
         }
 
-        // Stand-in-only: makes a group of mixer.
+        // Stand-in-only: makes a group of mixer (the group does not keep it: nothing reads it).
         public static AudioMixerGroup StandInCreate(string name, AudioMixer mixer)
         {
             AudioMixerGroup group = new AudioMixerGroup();
             group.name = name;
-            group.audioMixer = mixer;
             return group;
         }
-
-        public AudioMixer audioMixer { get; private set; }
     }
 }

@@ -1,7 +1,5 @@
 // Stand-in for the Unity engine's AudioSource and AudioClip (namespace UnityEngine). Nothing is
-// heard: a played source counts as playing until its clip's length has passed at its pitch (in
-// unscaled time, as audio is not slowed by Time.timeScale), then stops, unless it loops. A null
-// clip plays nothing. A source with playOnAwake and a clip starts playing when it is enabled.
+// heard: a source holds its settings, and a clip its settable length.
 using System;
 using UnityEngine.Audio;
 
@@ -34,17 +32,11 @@ namespace UnityEngine
 
     public sealed class AudioSource : Behaviour
     {
-        bool m_playing;
-        bool m_paused;
-        float m_time;
         float m_volume = 1f;
-        float m_pitch = 1f;
-        int m_playFrame = -1;
 
         public AudioClip clip { get; set; }
         public bool loop { get; set; }
-        public bool mute { get; set; }
-        public bool playOnAwake { get; set; } = true;
+        public float pitch { get; set; } = 1f;
         public float spatialBlend { get; set; }
         public AudioMixerGroup outputAudioMixerGroup { get; set; }
 
@@ -54,90 +46,13 @@ namespace UnityEngine
             set { m_volume = Mathf.Clamp01(value); }
         }
 
-        public float pitch
-        {
-            get { return m_pitch; }
-            set { m_pitch = value; }
-        }
-
-        public bool isPlaying
-        {
-            get { return m_playing && !m_paused; }
-        }
-
-        // Playback position in seconds.
-        public float time
-        {
-            get { return m_time; }
-            set { m_time = Math.Max(0f, value); }
-        }
-
+        // Nothing is heard and nothing reads whether a source is playing.
         public void Play()
         {
-            m_paused = false;
-            m_time = 0f;
-            m_playing = clip != null;
-            m_playFrame = Time.frameCount;
         }
 
         public void Stop()
         {
-            m_playing = false;
-            m_paused = false;
-            m_time = 0f;
-        }
-
-        public void Pause()
-        {
-            if (m_playing)
-            {
-                m_paused = true;
-            }
-        }
-
-        public void UnPause()
-        {
-            m_paused = false;
-        }
-
-        void OnEnable()
-        {
-            if (playOnAwake && clip != null)
-            {
-                Play();
-            }
-        }
-
-        void OnDisable()
-        {
-            Stop();
-        }
-
-        void Update()
-        {
-            if (!m_playing || m_paused || m_playFrame == Time.frameCount)
-            {
-                return;
-            }
-            if (clip == null)
-            {
-                Stop();
-                return;
-            }
-            float length = clip.length;
-            m_time += Time.unscaledDeltaTime * Math.Abs(m_pitch);
-            if (m_time >= length)
-            {
-                if (loop && length > 0f)
-                {
-                    m_time %= length;
-                }
-                else if (!loop)
-                {
-                    m_playing = false;
-                    m_time = 0f;
-                }
-            }
         }
     }
 }

@@ -38,22 +38,6 @@ namespace UnityEngine
             Encapsulate(bounds.center + bounds.extents);
         }
 
-        public bool Contains(Vector3 point)
-        {
-            Vector3 mn = min, mx = max;
-            return point.x >= mn.x && point.x <= mx.x
-                && point.y >= mn.y && point.y <= mx.y
-                && point.z >= mn.z && point.z <= mx.z;
-        }
-
-        public bool Intersects(Bounds bounds)
-        {
-            Vector3 mn = min, mx = max, omn = bounds.min, omx = bounds.max;
-            return mn.x <= omx.x && mx.x >= omn.x
-                && mn.y <= omx.y && mx.y >= omn.y
-                && mn.z <= omx.z && mx.z >= omn.z;
-        }
-
         public override string ToString()
         {
             return "Center: " + m_Center.ToString() + ", Extents: " + m_Extents.ToString();

@@ -18,16 +18,10 @@ namespace UnityEngine
             m_Height = height;
         }
 
-        public Rect(Vector2 position, Vector2 size) : this(position.x, position.y, size.x, size.y) { }
-
         public float x { get { return m_XMin; } set { m_XMin = value; } }
         public float y { get { return m_YMin; } set { m_YMin = value; } }
         public float width { get { return m_Width; } set { m_Width = value; } }
         public float height { get { return m_Height; } set { m_Height = value; } }
-
-        public Vector2 position { get { return new Vector2(m_XMin, m_YMin); } }
-        public Vector2 size { get { return new Vector2(m_Width, m_Height); } }
-        public Vector2 center { get { return new Vector2(m_XMin + m_Width / 2f, m_YMin + m_Height / 2f); } }
 
         public float xMin { get { return Mathf.Min(m_XMin, m_XMin + m_Width); } }
         public float yMin { get { return Mathf.Min(m_YMin, m_YMin + m_Height); } }
@@ -35,7 +29,6 @@ namespace UnityEngine
         public float yMax { get { return Mathf.Max(m_YMin, m_YMin + m_Height); } }
 
         public Vector2 min { get { return new Vector2(xMin, yMin); } }
-        public Vector2 max { get { return new Vector2(xMax, yMax); } }
 
         public override string ToString()
         {

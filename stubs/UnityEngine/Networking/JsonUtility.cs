@@ -1,19 +1,14 @@
-// Stand-in for the Unity engine's JsonUtility, read and written with System.Text.Json. As the
-// engine's: an object's public fields and [SerializeField] private fields (base class first; not
-// static, readonly, const or [NonSerialized]) of these kinds: primitives, strings, enums (as
-// numbers), nested [Serializable] classes and structs (and the engine's value types such as
-// Vector3, Color), arrays and List<T> of those. A null string is written as "", a null nested
-// object as one with default values; engine objects as {"instanceID":id} (not read back).
-// Reading fills the fields it finds and leaves the rest at their defaults; values of the wrong
-// kind are skipped.
+// Stand-in for the Unity engine's JsonUtility, read with System.Text.Json. As the engine's: an
+// object's public fields and [SerializeField] private fields (base class first; not static,
+// readonly, const or [NonSerialized]) of these kinds: primitives, strings, enums (as numbers),
+// nested [Serializable] classes and structs (and the engine's value types such as Vector3,
+// Color), arrays and List<T> of those; engine objects are not read. Reading fills the fields it
+// finds and leaves the rest at their defaults; values of the wrong kind are skipped.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
 using System.Reflection;
-using System.Text;
-using System.Text.Encodings.Web;
 using System.Text.Json;
 
 namespace UnityEngine
@@ -21,33 +16,6 @@ namespace UnityEngine
     public static class JsonUtility
     {
         const int MaxDepth = 10;
-
-        public static string ToJson(object obj)
-        {
-            return ToJson(obj, false);
-        }
-
-        public static string ToJson(object obj, bool prettyPrint)
-        {
-            if (obj == null)
-            {
-                return "";
-            }
-            var options = new JsonWriterOptions
-            {
-                Indented = prettyPrint,
-                IndentSize = 4,
-                Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping
-            };
-            using (var stream = new MemoryStream())
-            {
-                using (var writer = new Utf8JsonWriter(stream, options))
-                {
-                    WriteObject(writer, obj, obj.GetType(), 0);
-                }
-                return Encoding.UTF8.GetString(stream.ToArray());
-            }
-        }
 
         public static T FromJson<T>(string json)
         {
@@ -68,19 +36,6 @@ namespace UnityEngine
             object target = NewInstance(type);
             Overwrite(json, target);
             return target;
-        }
-
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
-        {
-            if (objectToOverwrite == null)
-            {
-                throw new ArgumentNullException(nameof(objectToOverwrite));
-            }
-            if (string.IsNullOrEmpty(json))
-            {
-                return;
-            }
-            Overwrite(json, objectToOverwrite);
         }
 
         static void Overwrite(string json, object target)
@@ -191,98 +146,6 @@ namespace UnityEngine
                 return allowCollection && IsSupported(element, false);
             }
             return IsNestable(t);
-        }
-
-        // ---- writing ----
-        static void WriteObject(Utf8JsonWriter w, object obj, Type type, int depth)
-        {
-            w.WriteStartObject();
-            if (depth <= MaxDepth)
-            {
-                foreach (FieldInfo f in SerializedFields(type))
-                {
-                    w.WritePropertyName(f.Name);
-                    WriteValue(w, f.GetValue(obj), f.FieldType, depth);
-                }
-            }
-            w.WriteEndObject();
-        }
-
-        static void WriteValue(Utf8JsonWriter w, object value, Type type, int depth)
-        {
-            if (type == typeof(string))
-            {
-                w.WriteStringValue((string)value ?? "");
-                return;
-            }
-            if (type.IsEnum)
-            {
-                w.WriteNumberValue(Convert.ToInt64(value, CultureInfo.InvariantCulture));
-                return;
-            }
-            if (type.IsPrimitive)
-            {
-                WritePrimitive(w, value);
-                return;
-            }
-            if (typeof(Object).IsAssignableFrom(type))
-            {
-                Object o = value as Object;
-                w.WriteStartObject();
-                w.WriteNumber("instanceID", o == null ? 0 : o.GetInstanceID());
-                w.WriteEndObject();
-                return;
-            }
-            Type element = ElementType(type);
-            if (element != null)
-            {
-                w.WriteStartArray();
-                if (value is IList list)
-                {
-                    foreach (object item in list)
-                    {
-                        WriteValue(w, item, element, depth);
-                    }
-                }
-                w.WriteEndArray();
-                return;
-            }
-            if (value == null)
-            {
-                value = depth < MaxDepth ? NewInstance(type) : null;
-            }
-            if (value == null)
-            {
-                w.WriteStartObject();
-                w.WriteEndObject();
-                return;
-            }
-            WriteObject(w, value, type, depth + 1);
-        }
-
-        static void WritePrimitive(Utf8JsonWriter w, object value)
-        {
-            switch (value)
-            {
-                case bool b:
-                    w.WriteBooleanValue(b);
-                    break;
-                case float f:
-                    w.WriteNumberValue(float.IsFinite(f) ? f : 0f);
-                    break;
-                case double d:
-                    w.WriteNumberValue(double.IsFinite(d) ? d : 0.0);
-                    break;
-                case ulong ul:
-                    w.WriteNumberValue(ul);
-                    break;
-                case char c:
-                    w.WriteNumberValue((int)c);
-                    break;
-                default:
-                    w.WriteNumberValue(Convert.ToInt64(value, CultureInfo.InvariantCulture));
-                    break;
-            }
         }
 
         // ---- reading ----

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's 2D colliders: Collider2D, BoxCollider2D, CircleCollider2D.
+// Stand-in for the Unity engine's 2D colliders: Collider2D, BoxCollider2D.
 // They hold their shape; bounds is the world axis-aligned box of the shape placed by the object's
 // transform (position, rotation, lossyScale) and offset; empty when the collider is disabled or its
 // object inactive, as the engine's. Contacts and triggers are not simulated: whoever plays the
@@ -9,8 +9,6 @@ namespace UnityEngine
 {
     public class Collider2D : Behaviour
     {
-        public bool isTrigger { get; set; }
-
         public Vector2 offset { get; set; }
 
         public Rigidbody2D attachedRigidbody
@@ -34,17 +32,6 @@ namespace UnityEngine
         internal virtual Bounds ComputeWorldBounds()
         {
             return new Bounds(transform.TransformPoint((Vector3)offset), Vector3.zero);
-        }
-
-        // Whether the point lies inside this collider's world bounds.
-        public bool OverlapPoint(Vector2 point)
-        {
-            if (!enabled || !gameObject.activeInHierarchy)
-            {
-                return false;
-            }
-            Bounds b = ComputeWorldBounds();
-            return point.x >= b.min.x && point.x <= b.max.x && point.y >= b.min.y && point.y <= b.max.y;
         }
 
         // World box of local corners placed by the transform.
@@ -72,19 +59,6 @@ namespace UnityEngine
         internal override Bounds ComputeWorldBounds()
         {
             return BoundsOfLocalRect(offset, size);
-        }
-    }
-
-    public class CircleCollider2D : Collider2D
-    {
-        public float radius { get; set; } = 0.5f;
-
-        internal override Bounds ComputeWorldBounds()
-        {
-            Vector3 s = transform.lossyScale;
-            float r = radius * Math.Max(Math.Abs(s.x), Math.Abs(s.y));
-            Vector3 c = transform.TransformPoint((Vector3)offset);
-            return new Bounds(new Vector3(c.x, c.y, transform.position.z), new Vector3(2f * r, 2f * r, 0f));
         }
     }
 }

@@ -4,10 +4,6 @@ namespace UnityEngine
 {
     public class Joint2D : Behaviour
     {
-        public Rigidbody2D connectedBody { get; set; }
-
-        public bool enableCollision { get; set; }
-
     }
 
     public class Effector2D : Behaviour

@@ -1,8 +1,9 @@
 // Stand-in for the Unity engine's Physics2D: its settings (gravity, iterations, the layer
-// collision matrix) and its queries. Nothing is simulated. The queries answer from the world
-// bounds (Collider2D.bounds) of the enabled colliders on live, active objects whose rigidbody (if
-// any) is simulated, honouring the layer mask ((1 << layer) & mask), the depth range (transform z),
-// queriesHitTriggers and queriesStartInColliders. Overlap results come nearest first (by the
+// collision matrix: every layer collides with every layer) and its queries. Nothing is simulated.
+// The queries answer from the world bounds (Collider2D.bounds) of the enabled colliders on live,
+// active objects, honouring the layer mask ((1 << layer) & mask) and the depth range (transform
+// z); as with the engine's default settings, a cast that starts inside a collider hits it at
+// distance 0. Overlap results come nearest first (by the
 // distance from the query's centre to the bounds' centre); ray and box casts are a segment test
 // against each box (for a box cast, the box grown by the cast box's half size) ordered by distance.
 using System;
@@ -32,71 +33,16 @@ namespace UnityEngine
 
         public static int velocityIterations { get; set; } = 8;
 
-        public static bool queriesHitTriggers { get; set; } = true;
-
-        public static bool queriesStartInColliders { get; set; } = true;
-
-        // Stand-in only: the settings back to the engine's defaults (gravity, velocityIterations,
-        // query flags, every layer colliding with every layer). For tests that start a fresh engine.
-        public static void ResetToDefaults()
-        {
-            gravity = new Vector2(0f, -9.81f);
-            velocityIterations = 8;
-            queriesHitTriggers = true;
-            queriesStartInColliders = true;
-            for (int i = 0; i < s_layerCollisionMasks.Length; i++)
-            {
-                s_layerCollisionMasks[i] = AllLayers;
-            }
-        }
-
-        // ---- layer collision matrix (every layer collides with every layer unless set) ----
+        // ---- layer collision matrix (every layer collides with every layer) ----
         public static int GetLayerCollisionMask(int layer)
         {
             return s_layerCollisionMasks[layer];
         }
 
-        public static void SetLayerCollisionMask(int layer, int layerMask)
-        {
-            s_layerCollisionMasks[layer] = layerMask;
-            for (int other = 0; other < 32; other++)
-            {
-                SetBit(other, layer, (layerMask & (1 << other)) != 0);
-            }
-        }
-
-        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
-        {
-            SetBit(layer1, layer2, !ignore);
-            SetBit(layer2, layer1, !ignore);
-        }
-
-        public static bool GetIgnoreLayerCollision(int layer1, int layer2)
-        {
-            return (s_layerCollisionMasks[layer1] & (1 << layer2)) == 0;
-        }
-
-        static void SetBit(int layer, int other, bool collide)
-        {
-            if (collide)
-            {
-                s_layerCollisionMasks[layer] |= 1 << other;
-            }
-            else
-            {
-                s_layerCollisionMasks[layer] &= ~(1 << other);
-            }
-        }
-
         // ---- candidates ----
         internal static bool IsQueryable(Collider2D c)
         {
-            if (c == null || !c.enabled || c.gameObject == null || !c.gameObject.IsLive)
-            {
-                return false;
-            }
-            Rigidbody2D rb = c.attachedRigidbody;
-            return rb == null || rb.simulated;
+            return c != null && c.enabled && c.gameObject != null && c.gameObject.IsLive;
         }
 
         static List<Collider2D> Candidates(int layerMask, float minDepth, float maxDepth)
@@ -105,10 +51,6 @@ namespace UnityEngine
             foreach (Collider2D c in Object.FindObjectsOfType<Collider2D>())
             {
                 if (!IsQueryable(c))
-                {
-                    continue;
-                }
-                if (c.isTrigger && !queriesHitTriggers)
                 {
                     continue;
                 }
@@ -165,20 +107,10 @@ namespace UnityEngine
             return n;
         }
 
-        static T First<T>(T[] all) where T : class
-        {
-            return all.Length > 0 ? all[0] : null;
-        }
-
         // ---- point ----
         static bool ContainsPoint(Bounds b, Vector2 p)
         {
             return p.x >= b.min.x && p.x <= b.max.x && p.y >= b.min.y && p.y <= b.max.y;
-        }
-
-        public static Collider2D OverlapPoint(Vector2 point, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
-        {
-            return First(OverlapPointAll(point, layerMask, minDepth, maxDepth));
         }
 
         public static Collider2D[] OverlapPointAll(Vector2 point, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
@@ -198,11 +130,6 @@ namespace UnityEngine
             float y = Math.Max(b.min.y, Math.Min(c.y, b.max.y));
             float dx = c.x - x, dy = c.y - y;
             return dx * dx + dy * dy <= r * r;
-        }
-
-        public static Collider2D OverlapCircle(Vector2 point, float radius, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
-        {
-            return First(OverlapCircleAll(point, radius, layerMask, minDepth, maxDepth));
         }
 
         public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
@@ -238,11 +165,6 @@ namespace UnityEngine
             return true;
         }
 
-        public static Collider2D OverlapBox(Vector2 point, Vector2 size, float angle, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
-        {
-            return First(OverlapBoxAll(point, size, angle, layerMask, minDepth, maxDepth));
-        }
-
         public static Collider2D[] OverlapBoxAll(Vector2 point, Vector2 size, float angle, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
         {
             return Overlaps(point, layerMask, minDepth, maxDepth, b => BoxOverlaps(b, point, size, angle));
@@ -255,14 +177,13 @@ namespace UnityEngine
 
         // ---- casts ----
         // Segment from o along unit d for up to maxDist against the box [min, max] (slab test).
-        // Starting inside counts as a hit at 0 facing back along the cast.
-        static bool SegmentHitsBox(Vector2 o, Vector2 d, float maxDist, Vector2 min, Vector2 max, out float t, out Vector2 normal)
+        // Starting inside counts as a hit at 0.
+        static bool SegmentHitsBox(Vector2 o, Vector2 d, float maxDist, Vector2 min, Vector2 max, out float t)
         {
             t = 0f;
-            normal = -d;
             if (o.x >= min.x && o.x <= max.x && o.y >= min.y && o.y <= max.y)
             {
-                return queriesStartInColliders;
+                return true;
             }
             float tMin = 0f, tMax = maxDist;
             for (int axis = 0; axis < 2; axis++)
@@ -280,18 +201,15 @@ namespace UnityEngine
                     continue;
                 }
                 float t1 = (lo - oi) / di, t2 = (hi - oi) / di;
-                float sign = -1f;
                 if (t1 > t2)
                 {
                     float tmp = t1;
                     t1 = t2;
                     t2 = tmp;
-                    sign = 1f;
                 }
                 if (t1 > tMin)
                 {
                     tMin = t1;
-                    normal = axis == 0 ? new Vector2(sign, 0f) : new Vector2(0f, sign);
                 }
                 tMax = Math.Min(tMax, t2);
                 if (tMin > tMax)
@@ -313,17 +231,11 @@ namespace UnityEngine
                 Bounds b = c.bounds;
                 Vector2 bMin = b.min, bMax = b.max;
                 float t;
-                Vector2 normal;
                 if (isBox && BoxOverlaps(b, origin, size, angle))
                 {
-                    if (!queriesStartInColliders)
-                    {
-                        continue;
-                    }
                     t = 0f;
-                    normal = -d;
                 }
-                else if (!SegmentHitsBox(origin, d, maxDist, bMin - halfExtents, bMax + halfExtents, out t, out normal))
+                else if (!SegmentHitsBox(origin, d, maxDist, bMin - halfExtents, bMax + halfExtents, out t))
                 {
                     continue;
                 }
@@ -340,8 +252,6 @@ namespace UnityEngine
                 RaycastHit2D hit = new RaycastHit2D();
                 hit.collider = c;
                 hit.distance = t;
-                hit.fraction = float.IsInfinity(maxDist) || maxDist <= 0f ? 0f : t / maxDist;
-                hit.normal = normal;
                 hit.centroid = centroid;
                 hit.point = point;
                 hits.Add(hit);
@@ -368,11 +278,6 @@ namespace UnityEngine
         static RaycastHit2D FirstHit(RaycastHit2D[] all)
         {
             return all.Length > 0 ? all[0] : new RaycastHit2D();
-        }
-
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
-        {
-            return FirstHit(RaycastAll(origin, direction, distance, layerMask, minDepth, maxDepth));
         }
 
         public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)

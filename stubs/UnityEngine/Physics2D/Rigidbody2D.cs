@@ -1,28 +1,17 @@
-// Stand-in for the Unity engine's Rigidbody2D and its enums (RigidbodyType2D,
-// RigidbodyConstraints2D, ForceMode2D, RigidbodySleepMode2D). No physics is simulated: the body
-// holds its values and nothing moves by itself. position/rotation read and write the transform.
-// AddForce/AddTorque/AddForceAtPosition only do value bookkeeping on velocity/angularVelocity
-// (an impulse at once, a force as one fixed step's worth), on awake, simulated, dynamic bodies.
+// Stand-in for the Unity engine's Rigidbody2D and its enums (RigidbodyType2D, ForceMode2D,
+// RigidbodySleepMode2D). No physics is simulated: the body holds its values and nothing moves by
+// itself. position/rotation read and write the transform. AddTorque/AddForceAtPosition only do
+// value bookkeeping on velocity/angularVelocity (an impulse at once, a force as one fixed step's
+// worth), on dynamic bodies.
 using System;
 
 namespace UnityEngine
 {
     public enum RigidbodyType2D { Dynamic = 0, Kinematic = 1, Static = 2 }
 
-    [Flags]
-    public enum RigidbodyConstraints2D
-    {
-        None = 0,
-        FreezePositionX = 1,
-        FreezePositionY = 2,
-        FreezePosition = 3,
-        FreezeRotation = 4,
-        FreezeAll = 7
-    }
-
     public enum ForceMode2D { Force = 0, Impulse = 1 }
 
-    public enum RigidbodySleepMode2D { NeverSleep = 0, StartAwake = 1, StartAsleep = 2 }
+    public enum RigidbodySleepMode2D { StartAwake = 1, StartAsleep = 2 }
 
     public sealed class Rigidbody2D : Component
     {
@@ -38,8 +27,6 @@ namespace UnityEngine
             set { bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; }
         }
 
-        public bool simulated { get; set; } = true;
-
         public float mass
         {
             get { return m_mass; }
@@ -48,22 +35,11 @@ namespace UnityEngine
 
         public bool useAutoMass { get; set; }
 
-        public float gravityScale { get; set; } = 1f;
-
         public float drag { get; set; }
 
         public float angularDrag { get; set; } = 0.05f;
 
-        public RigidbodyConstraints2D constraints { get; set; }
-
-        public bool freezeRotation
-        {
-            get { return (constraints & RigidbodyConstraints2D.FreezeRotation) != 0; }
-            set
-            {
-                constraints = value ? constraints | RigidbodyConstraints2D.FreezeRotation : constraints & ~RigidbodyConstraints2D.FreezeRotation;
-            }
-        }
+        public bool freezeRotation { get; set; }
 
         public RigidbodySleepMode2D sleepMode { get; set; } = RigidbodySleepMode2D.StartAwake;
 
@@ -98,9 +74,8 @@ namespace UnityEngine
             }
         }
 
-        // Rotational inertia: the value set, or else one computed from the attached colliders
-        // (a box m(w^2+h^2)/12, a circle m r^2/2, in world size); a body without colliders counts as
-        // a unit square.
+        // Rotational inertia: the value set, or else one computed from the attached box colliders
+        // (m(w^2+h^2)/12, in world size); a body without colliders counts as a unit square.
         public float inertia
         {
             get { return m_inertia >= 0f ? m_inertia : AutoInertia(); }
@@ -141,16 +116,6 @@ namespace UnityEngine
             }
         }
 
-        public void MovePosition(Vector2 newPosition)
-        {
-            position = newPosition;
-        }
-
-        public void MoveRotation(float angle)
-        {
-            rotation = angle;
-        }
-
         public void Sleep()
         {
             m_sleeping = true;
@@ -168,7 +133,7 @@ namespace UnityEngine
 
         bool TakesForces
         {
-            get { return simulated && bodyType == RigidbodyType2D.Dynamic; }
+            get { return bodyType == RigidbodyType2D.Dynamic; }
         }
 
         float ModeFactor(ForceMode2D mode)
@@ -183,14 +148,6 @@ namespace UnityEngine
                 return;
             }
             Vector2 dv = force * (ModeFactor(mode) / mass);
-            if ((constraints & RigidbodyConstraints2D.FreezePositionX) != 0)
-            {
-                dv.x = 0f;
-            }
-            if ((constraints & RigidbodyConstraints2D.FreezePositionY) != 0)
-            {
-                dv.y = 0f;
-            }
             velocity = m_velocity + dv;
             m_sleeping = false;
         }
@@ -230,13 +187,7 @@ namespace UnityEngine
             foreach (Collider2D c in GetComponents<Collider2D>())
             {
                 Vector3 s = transform.lossyScale;
-                if (c is CircleCollider2D circle)
-                {
-                    float r = circle.radius * Math.Max(Math.Abs(s.x), Math.Abs(s.y));
-                    sum += 0.5f * r * r;
-                    count++;
-                }
-                else if (c is BoxCollider2D box)
+                if (c is BoxCollider2D box)
                 {
                     float w = box.size.x * Math.Abs(s.x), h = box.size.y * Math.Abs(s.y);
                     sum += (w * w + h * h) / 12f;

@@ -1,9 +1,10 @@
 // Stand-in for the Unity engine's Camera. Nothing is rendered. The point conversions are the
 // engine's projection from the camera's transform (position and rotation; it looks along its
 // local +z), orthographicSize (half the view height in world units) and the screen size
-// (Screen.width/height, or the target texture's), within rect (the viewport, normalized).
-// Cameras are orthographic unless set otherwise (the game is 2D); a perspective camera uses
-// fieldOfView. Camera.main is the first enabled, active camera tagged "MainCamera".
+// (Screen.width/height, or the target texture's); the viewport is the whole screen.
+// Cameras are orthographic unless set otherwise (the game is 2D); a perspective camera has the
+// engine's default 60 degree field of view. Camera.main is the first enabled, active camera
+// tagged "MainCamera".
 using System;
 
 namespace UnityEngine
@@ -27,30 +28,9 @@ namespace UnityEngine
             }
         }
 
-        // The camera rendering now: none, since nothing renders.
-        public static Camera current
-        {
-            get { return null; }
-        }
-
         public bool orthographic { get; set; } = true;
 
         public float orthographicSize { get; set; } = 5f;
-
-        public float fieldOfView { get; set; } = 60f;
-
-        public float nearClipPlane { get; set; } = 0.3f;
-
-        public float farClipPlane { get; set; } = 1000f;
-
-        public float depth { get; set; }
-
-        public int cullingMask { get; set; } = -1;
-
-        public Color backgroundColor { get; set; } = new Color(0.192157f, 0.3019608f, 0.4745098f, 0f);
-
-        // The viewport within the screen, normalized.
-        public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
 
         public RenderTexture targetTexture { get; set; }
 
@@ -64,26 +44,10 @@ namespace UnityEngine
             get { return targetTexture != null ? targetTexture.height : Screen.height; }
         }
 
-        // The viewport in pixels.
+        // The viewport in pixels: the whole screen (or target texture).
         public Rect pixelRect
         {
-            get
-            {
-                Rect r = rect;
-                float x0 = Mathf.Clamp01(r.xMin), y0 = Mathf.Clamp01(r.yMin);
-                float x1 = Mathf.Clamp01(r.xMax), y1 = Mathf.Clamp01(r.yMax);
-                return new Rect(x0 * TargetWidth, y0 * TargetHeight, (x1 - x0) * TargetWidth, (y1 - y0) * TargetHeight);
-            }
-        }
-
-        public int pixelWidth
-        {
-            get { return (int)pixelRect.width; }
-        }
-
-        public int pixelHeight
-        {
-            get { return (int)pixelRect.height; }
+            get { return new Rect(0f, 0f, TargetWidth, TargetHeight); }
         }
 
         // Width over height of the viewport, unless set.
@@ -101,11 +65,6 @@ namespace UnityEngine
             set { m_aspect = value; }
         }
 
-        public void ResetAspect()
-        {
-            m_aspect = -1f;
-        }
-
         // Draws nothing.
         public void Render()
         {
@@ -118,7 +77,7 @@ namespace UnityEngine
             {
                 return orthographicSize;
             }
-            return z * (float)Math.Tan(fieldOfView * 0.5 * Math.PI / 180.0);
+            return z * (float)Math.Tan(60.0 * 0.5 * Math.PI / 180.0);
         }
 
         public Vector3 WorldToViewportPoint(Vector3 position)
@@ -163,31 +122,6 @@ namespace UnityEngine
         public Vector3 ScreenToWorldPoint(Vector3 position)
         {
             return ViewportToWorldPoint(ScreenToViewportPoint(position));
-        }
-
-        // Whether a world box meets this camera's view (orthographic: its turned view rectangle's
-        // outline; perspective: always).
-        internal bool SeesBox(Bounds b)
-        {
-            if (!isActiveAndEnabled)
-            {
-                return false;
-            }
-            if (!orthographic)
-            {
-                return true;
-            }
-            float minX = float.PositiveInfinity, minY = float.PositiveInfinity;
-            float maxX = float.NegativeInfinity, maxY = float.NegativeInfinity;
-            for (int i = 0; i < 4; i++)
-            {
-                Vector3 p = ViewportToWorldPoint(new Vector3(i & 1, (i >> 1) & 1, 0f));
-                minX = Math.Min(minX, p.x);
-                maxX = Math.Max(maxX, p.x);
-                minY = Math.Min(minY, p.y);
-                maxY = Math.Max(maxY, p.y);
-            }
-            return b.min.x <= maxX && b.max.x >= minX && b.min.y <= maxY && b.max.y >= minY;
         }
     }
 }

@@ -1,6 +1,6 @@
-// Stand-in for the Unity engine's Material, Shader and Graphics. A material holds its shader and
-// the properties set on it (color is "_Color", mainTexture "_MainTex"); Shader.Find answers a
-// shader of that name; Graphics.Blit draws nothing.
+// Stand-in for the Unity engine's Material, Shader and Graphics. A material holds the properties
+// set on it (color is "_Color", mainTexture "_MainTex"); Shader.Find answers a shader of that
+// name; Graphics.Blit draws nothing.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -35,7 +35,6 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        Dictionary<string, float> m_floats = new Dictionary<string, float>();
         Dictionary<string, Color> m_colors = new Dictionary<string, Color>();
         Dictionary<string, Texture> m_textures = new Dictionary<string, Texture>();
         Dictionary<string, Vector2> m_offsets = new Dictionary<string, Vector2>();
@@ -43,18 +42,14 @@ namespace UnityEngine
 
         public Material(Shader shader)
         {
-            this.shader = shader;
             name = shader != null ? shader.name : "";
         }
 
         public Material(Material source)
         {
             CopyPropertiesFromMaterial(source);
-            shader = source.shader;
             name = source.name;
         }
-
-        public Shader shader { get; set; }
 
         public Color color
         {
@@ -80,14 +75,9 @@ namespace UnityEngine
             set { m_scales["_MainTex"] = value; }
         }
 
+        // Nothing reads float properties back here.
         public void SetFloat(string name, float value)
         {
-            m_floats[name] = value;
-        }
-
-        public float GetFloat(string name)
-        {
-            return m_floats.TryGetValue(name, out float v) ? v : 0f;
         }
 
         // A colour not set is white.
@@ -113,7 +103,6 @@ namespace UnityEngine
 
         void CopyPropertiesFromMaterial(Material mat)
         {
-            m_floats = new Dictionary<string, float>(mat.m_floats);
             m_colors = new Dictionary<string, Color>(mat.m_colors);
             m_textures = new Dictionary<string, Texture>(mat.m_textures);
             m_offsets = new Dictionary<string, Vector2>(mat.m_offsets);

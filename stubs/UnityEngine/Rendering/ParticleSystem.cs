@@ -1,42 +1,27 @@
-// Stand-in for the Unity engine's ParticleSystem with its main module. No particle
-// is made. A played system counts as playing (and alive) for main.duration (default 1 s) of
-// scaled time (unscaled with main.useUnscaledTime), then stops by itself; with main.loop set it
-// plays until Stop. playOnAwake (default true) plays it when its object first becomes active.
-// loop defaults to false here (the engine's default is true), so that an effect built in code
-// ends unless asked to repeat.
+// Stand-in for the Unity engine's ParticleSystem. No particle is made. A played system counts as
+// playing (and alive) for 1 s of scaled time, then stops by itself (it does not loop, so that an
+// effect built in code ends). It plays when its object first becomes active (play on awake).
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum ParticleSystemStopBehavior { StopEmittingAndClear = 0, StopEmitting = 1 }
+    public enum ParticleSystemStopBehavior { StopEmitting = 1 }
 
     public sealed class ParticleSystem : Component
     {
-        float m_duration = 1f;
-        bool m_loop;
-        bool m_playOnAwake = true;
-        bool m_useUnscaledTime;
-        MinMaxGradient m_startColor = new MinMaxGradient(Color.white);
+        const float Duration = 1f;
 
         bool m_playing;
         float m_playStart;
 
         void Awake()
         {
-            if (m_playOnAwake)
-            {
-                PlaySelf();
-            }
-        }
-
-        float Now
-        {
-            get { return m_useUnscaledTime ? Time.unscaledTime : Time.time; }
+            PlaySelf();
         }
 
         float Elapsed
         {
-            get { return Now - m_playStart; }
+            get { return Time.time - m_playStart; }
         }
 
         bool SelfPlaying
@@ -47,7 +32,7 @@ namespace UnityEngine
                 {
                     return false;
                 }
-                if (!m_loop && Elapsed >= m_duration)
+                if (Elapsed >= Duration)
                 {
                     m_playing = false;
                 }
@@ -71,7 +56,7 @@ namespace UnityEngine
                 return;
             }
             m_playing = true;
-            m_playStart = Now;
+            m_playStart = Time.time;
         }
 
         public void Play(bool withChildren = true)
@@ -90,18 +75,9 @@ namespace UnityEngine
             }
         }
 
-        public void Clear(bool withChildren = true)
-        {
-        }
-
         public bool isPlaying
         {
             get { return SelfPlaying; }
-        }
-
-        public bool isStopped
-        {
-            get { return !SelfPlaying; }
         }
 
         // Alive while this system (or, with children, any system under it) is playing.
@@ -115,79 +91,6 @@ namespace UnityEngine
                 }
             }
             return false;
-        }
-
-        public MainModule main
-        {
-            get { return new MainModule(this); }
-        }
-
-        public struct MainModule
-        {
-            readonly ParticleSystem m_ps;
-
-            internal MainModule(ParticleSystem ps)
-            {
-                m_ps = ps;
-            }
-
-            public float duration
-            {
-                get { return m_ps.m_duration; }
-                set { m_ps.m_duration = value; }
-            }
-
-            public bool loop
-            {
-                get { return m_ps.m_loop; }
-                set { m_ps.m_loop = value; }
-            }
-
-            public bool playOnAwake
-            {
-                get { return m_ps.m_playOnAwake; }
-                set { m_ps.m_playOnAwake = value; }
-            }
-
-            public bool useUnscaledTime
-            {
-                get { return m_ps.m_useUnscaledTime; }
-                set { m_ps.m_useUnscaledTime = value; }
-            }
-
-            public MinMaxGradient startColor
-            {
-                get { return m_ps.m_startColor; }
-                set { m_ps.m_startColor = value; }
-            }
-        }
-
-        public struct MinMaxGradient
-        {
-            public MinMaxGradient(Color color)
-            {
-                this.color = color;
-                colorMin = color;
-                colorMax = color;
-            }
-
-            public MinMaxGradient(Color min, Color max)
-            {
-                color = max;
-                colorMin = min;
-                colorMax = max;
-            }
-
-            public Color color { get; set; }
-
-            public Color colorMin { get; set; }
-
-            public Color colorMax { get; set; }
-
-            public static implicit operator MinMaxGradient(Color color)
-            {
-                return new MinMaxGradient(color);
-            }
         }
     }
 }

@@ -1,8 +1,7 @@
 // Stand-in for the Unity engine's Renderer, SpriteRenderer and ParticleSystemRenderer. Nothing is
-// drawn; they hold their values. material answers an instance of sharedMaterial owned by this
-// renderer (made on first read, as the engine's); bounds is the world box of what is drawn
-// (for a SpriteRenderer its sprite's bounds placed by the transform); isVisible tells whether
-// that box meets the view of an enabled orthographic camera.
+// drawn; they hold their values. material answers this renderer's own material (made on first
+// read, as the engine's); bounds is the world box of what is drawn (for a SpriteRenderer its
+// sprite's bounds placed by the transform).
 using System;
 
 namespace UnityEngine
@@ -13,23 +12,9 @@ namespace UnityEngine
         Material m_instance;
         int m_instanceOwnerId;
 
-        public bool enabled { get; set; } = true;
-
         public int sortingOrder { get; set; }
 
-        public string sortingLayerName { get; set; } = "Default";
-
-        public Material sharedMaterial
-        {
-            get { return m_sharedMaterial; }
-            set
-            {
-                m_sharedMaterial = value;
-                m_instance = null;
-            }
-        }
-
-        // This renderer's own copy of sharedMaterial (a default material when none is set).
+        // This renderer's own copy of the shared material (a default material when none is set).
         public Material material
         {
             get
@@ -57,65 +42,17 @@ namespace UnityEngine
         {
             get { return new Bounds(transform.position, Vector3.zero); }
         }
-
-        public bool isVisible
-        {
-            get
-            {
-                if (!enabled || gameObject == null || !gameObject.IsLive)
-                {
-                    return false;
-                }
-                Bounds b = bounds;
-                foreach (Camera cam in Object.FindObjectsOfType<Camera>())
-                {
-                    if (cam.enabled && cam.SeesBox(b))
-                    {
-                        return true;
-                    }
-                }
-                return false;
-            }
-        }
     }
-
-    public enum SpriteDrawMode { Simple = 0, Sliced = 1, Tiled = 2 }
 
     public class SpriteRenderer : Renderer
     {
-        Vector2 m_size = Vector2.one;
-        bool m_sizeSet;
-
         public Sprite sprite { get; set; }
 
         public Color color { get; set; } = Color.white;
 
         public bool flipX { get; set; }
 
-        public bool flipY { get; set; }
-
-        public SpriteDrawMode drawMode { get; set; }
-
-        // The drawn size in local units: the size set, or else the sprite's.
-        public Vector2 size
-        {
-            get
-            {
-                if (m_sizeSet || sprite == null)
-                {
-                    return m_size;
-                }
-                Bounds b = sprite.bounds;
-                return new Vector2(b.size.x, b.size.y);
-            }
-            set
-            {
-                m_size = value;
-                m_sizeSet = true;
-            }
-        }
-
-        // The sprite's bounds (mirrored by flipX/flipY) placed by the transform.
+        // The sprite's bounds (mirrored by flipX) placed by the transform.
         public override Bounds bounds
         {
             get
@@ -127,17 +64,9 @@ namespace UnityEngine
                 Bounds local = sprite.bounds;
                 Vector2 c = local.center;
                 Vector2 h = local.extents;
-                if (drawMode != SpriteDrawMode.Simple && m_sizeSet)
-                {
-                    h = m_size * 0.5f;
-                }
                 if (flipX)
                 {
                     c.x = -c.x;
-                }
-                if (flipY)
-                {
-                    c.y = -c.y;
                 }
                 Transform t = transform;
                 float minX = float.PositiveInfinity, minY = float.PositiveInfinity;

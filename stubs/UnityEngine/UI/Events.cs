@@ -10,8 +10,6 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction();
 
-    public delegate void UnityAction<T0>(T0 arg0);
-
     [Serializable]
     public abstract class UnityEventBase
     {
@@ -72,11 +70,6 @@ namespace UnityEngine.Events
             m_listeners.Add(call);
         }
 
-        public void RemoveListener(UnityAction call)
-        {
-            m_listeners.Remove(call);
-        }
-
         public void RemoveAllListeners()
         {
             m_listeners.Clear();
@@ -96,55 +89,6 @@ namespace UnityEngine.Events
         internal override UnityEventBase CloneListeners()
         {
             UnityEvent copy = (UnityEvent)Activator.CreateInstance(GetType(), true);
-            copy.m_listeners.AddRange(m_listeners);
-            return copy;
-        }
-
-        internal override List<Object> ListenerTargets()
-        {
-            return Targets(m_listeners);
-        }
-
-        internal override void RetargetListeners(List<Object> targets)
-        {
-            Retarget(m_listeners, targets);
-        }
-    }
-
-    [Serializable]
-    public class UnityEvent<T0> : UnityEventBase
-    {
-        readonly List<UnityAction<T0>> m_listeners = new List<UnityAction<T0>>();
-
-        public void AddListener(UnityAction<T0> call)
-        {
-            m_listeners.Add(call);
-        }
-
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            m_listeners.Remove(call);
-        }
-
-        public void RemoveAllListeners()
-        {
-            m_listeners.Clear();
-        }
-
-        public void Invoke(T0 arg0)
-        {
-            foreach (UnityAction<T0> call in m_listeners.ToArray())
-            {
-                if (call != null)
-                {
-                    Call(() => call(arg0));
-                }
-            }
-        }
-
-        internal override UnityEventBase CloneListeners()
-        {
-            UnityEvent<T0> copy = (UnityEvent<T0>)Activator.CreateInstance(GetType(), true);
             copy.m_listeners.AddRange(m_listeners);
             return copy;
         }

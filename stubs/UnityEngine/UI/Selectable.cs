@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine's UnityEngine.UI Selectable and Button. Button.onClick is a real
 // UnityEvent; Button.OnPointerClick presses the button only while it is active, enabled and
-// interactable (its own flag and every CanvasGroup above it), as the engine does. Each instantiated
+// interactable, as the engine does. Each instantiated
 // copy of a Button gets its own onClick with the original's listeners, those aimed at objects inside
 // the copied hierarchy pointed at their copies.
 using System.Collections.Generic;
@@ -13,7 +13,6 @@ namespace UnityEngine.UI
     {
         public Sprite highlightedSprite { get; set; }
         public Sprite pressedSprite { get; set; }
-        public Sprite selectedSprite { get; set; }
         public Sprite disabledSprite { get; set; }
     }
 
@@ -23,33 +22,10 @@ namespace UnityEngine.UI
 
         public SpriteState spriteState { get; set; }
 
-        // Own flag and the CanvasGroups above, walked as the engine does.
+        // The own flag (no CanvasGroup here takes interaction away).
         public virtual bool IsInteractable()
         {
-            if (!interactable)
-            {
-                return false;
-            }
-            for (Transform t = transform; t != null; t = t.parent)
-            {
-                bool stop = false;
-                foreach (CanvasGroup group in t.GetComponents<CanvasGroup>())
-                {
-                    if (group.enabled && !group.interactable)
-                    {
-                        return false;
-                    }
-                    if (group.ignoreParentGroups)
-                    {
-                        stop = true;
-                    }
-                }
-                if (stop)
-                {
-                    break;
-                }
-            }
-            return true;
+            return interactable;
         }
     }
 
@@ -81,10 +57,6 @@ namespace UnityEngine.UI
 
         public virtual void OnPointerClick(PointerEventData eventData)
         {
-            if (eventData != null && eventData.button != PointerEventData.InputButton.Left)
-            {
-                return;
-            }
             if (!IsActive() || !IsInteractable())
             {
                 return;
