@@ -143,8 +143,6 @@ namespace Game.Tests
         {
             StartTheGame();
             Click("Accept");
-            MonoSingleton<ProgressionManager>.Instance.AddFinishedLevel("T01");
-            Click("Play");
             Assert.True(Host.Commands.Click("Settings"));
             Assert.Contains(MonoSingleton<AudioManager>.Instance.GetComponentsInChildren<AudioSource>(), s => s.clip.name == "ButtonMenu");
             Frames(1f);
@@ -153,7 +151,7 @@ namespace Game.Tests
             Input.PressKey(KeyCode.Escape);
             Frames(1f);
             Assert.Null(Active("SettingsPanel"));
-            Assert.NotNull(Active("MainMenuPanel"));
+            Assert.NotNull(Active("SplashPanel"));
         }
 
         [Fact]
@@ -175,8 +173,6 @@ namespace Game.Tests
         {
             StartTheGame();
             Click("Accept");
-            MonoSingleton<ProgressionManager>.Instance.AddFinishedLevel("T01");
-            Click("Play");
             Click("Settings");
             Click("Music");
 

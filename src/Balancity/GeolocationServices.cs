@@ -10,13 +10,7 @@ namespace Balancity
     /// </summary>
     public class GeolocationServices : MonoSingleton<GeolocationServices>
     {
-        [System.Serializable]
-        public class SavedData
-        {
-            public bool m_wasInEU;
-        }
-
-        private const string SaveFileName = "geolocation.sav";
+        private const string WasInEUKey = "WasInEU";
 
         [SerializeField]
         [Tooltip("Address of the service answering {\"country\":\"<ISO code>\"}")]
@@ -32,8 +26,7 @@ namespace Balancity
         {
             transform.parent = null;
             DontDestroyOnLoad(gameObject);
-            SavedData saved = ProgressionManager.LoadFile<SavedData>(SaveFileName);
-            m_wasInEU = saved != null && saved.m_wasInEU;
+            m_wasInEU = PlayerPrefs.GetInt(WasInEUKey, 0) != 0;
         }
 
         void Start()
@@ -59,7 +52,8 @@ namespace Balancity
                 if (IsGDPRCountry)
                 {
                     // Remembered for the next runs; this run still answers as it started.
-                    ProgressionManager.SaveFile(SaveFileName, new SavedData { m_wasInEU = true });
+                    PlayerPrefs.SetInt(WasInEUKey, 1);
+                    PlayerPrefs.Save();
                 }
             }
         }

@@ -1,70 +1,56 @@
 using System;
 using System.Collections.Generic;
+using UnityEngine;
 
 namespace Balancity
 {
     /// <summary>
     /// Persisted player settings: licence and ads consent, audio switches, platform sign-in
-    /// choice and the booster loadout (ids in slot order). Each change is written to disk at once.
+    /// choice and the booster loadout (ids in slot order). Each change is saved at once.
     /// </summary>
     public static class PlayerProfile
     {
-        [Serializable]
-        public class ProfileData
+        private const string SelectedBoostersKey = "SelectedBoosters";
+
+        private static bool GetBool(string key, bool defaultValue)
         {
-            public bool m_acceptedLicenseTerms;
-            public bool m_adsConsent;
-            public bool m_musicEnabled = true;
-            public bool m_soundFxEnabled = true;
-            public bool m_autoSignInGameServices;
-            public List<string> m_selectedBoosters = new List<string>();
+            return PlayerPrefs.GetInt(key, defaultValue ? 1 : 0) != 0;
         }
 
-        private const string ProfileFileName = "profile.sav";
-
-        /// <summary>
-        /// Read from disk on every access, so the file is the only copy.
-        /// </summary>
-        private static ProfileData Data
+        private static void SetBool(string key, bool value)
         {
-            get { return ProgressionManager.LoadFile<ProfileData>(ProfileFileName) ?? new ProfileData(); }
-        }
-
-        private static void Change(Action<ProfileData> change)
-        {
-            ProfileData data = Data;
-            change(data);
-            ProgressionManager.SaveFile(ProfileFileName, data);
+            PlayerPrefs.SetInt(key, value ? 1 : 0);
+            PlayerPrefs.Save();
         }
 
         public static bool HasAcceptedLicenseTerms
         {
-            get { return Data.m_acceptedLicenseTerms; }
-            set { Change(d => d.m_acceptedLicenseTerms = value); }
+            get { return GetBool("AcceptedLicenseTerms", false); }
+            set { SetBool("AcceptedLicenseTerms", value); }
         }
 
         public static bool HasGivenAdsConsent
         {
-            get { return Data.m_adsConsent; }
-            set { Change(d => d.m_adsConsent = value); }
+            get { return GetBool("AdsConsent", false); }
+            set { SetBool("AdsConsent", value); }
         }
 
         public static bool MusicEnabled
         {
-            get { return Data.m_musicEnabled; }
-            set { Change(d => d.m_musicEnabled = value); }
+            get { return GetBool("MusicEnabled", true); }
+            set { SetBool("MusicEnabled", value); }
         }
 
         public static bool SoundFxEnabled
         {
-            get { return Data.m_soundFxEnabled; }
-            set { Change(d => d.m_soundFxEnabled = value); }
+            get { return GetBool("SoundFxEnabled", true); }
+            set { SetBool("SoundFxEnabled", value); }
         }
 
         public static bool AutoSignInGameServices
         {
-            get { return Data.m_autoSignInGameServices; }
-            set { Change(d => d.m_autoSignInGameServices = value); }
+            get { return GetBool("AutoSignInGameServices", false); }
+            set { SetBool("AutoSignInGameServices", value); }
         }
 
         // Booster loadout
@@ -74,7 +60,17 @@ namespace Balancity
         /// </summary>
         public static string SelectedBoosters
         {
-            get { return string.Join(",", Data.m_selectedBoosters); }
+            get { return PlayerPrefs.GetString(SelectedBoostersKey, ""); }
+        }
+
+        private static List<string> SelectedBoosterIds
+        {
+            get { return new List<string>(SelectedBoosters.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries)); }
+            set
+            {
+                PlayerPrefs.SetString(SelectedBoostersKey, string.Join(",", value));
+                PlayerPrefs.Save();
+            }
         }
 
         /// <summary>
@@ -87,7 +83,7 @@ namespace Balancity
                 return null;
             }
             List<BoosterBase> result = new List<BoosterBase>();
-            foreach (string id in Data.m_selectedBoosters)
+            foreach (string id in SelectedBoosterIds)
             {
                 BoosterBase booster = Array.Find(BoosterVault.Instance.m_boosts, b => b != null && b.m_boosterId == id);
                 if (booster != null)
@@ -100,17 +96,21 @@ namespace Balancity
 
         public static void ResetSelectedBoosters()
         {
-            Change(d => d.m_selectedBoosters.Clear());
+            SelectedBoosterIds = new List<string>();
         }
 
         public static void AddSelectedBoosterId(string boosterId)
         {
-            Change(d => d.m_selectedBoosters.Add(boosterId));
+            List<string> ids = SelectedBoosterIds;
+            ids.Add(boosterId);
+            SelectedBoosterIds = ids;
         }
 
         public static void RemoveSelectedBoosterId(string boosterId)
         {
-            Change(d => d.m_selectedBoosters.Remove(boosterId));
+            List<string> ids = SelectedBoosterIds;
+            ids.Remove(boosterId);
+            SelectedBoosterIds = ids;
         }
     }
 }

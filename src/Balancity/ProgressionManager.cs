@@ -56,7 +56,7 @@ namespace Balancity
         {
             transform.parent = null;
             DontDestroyOnLoad(gameObject);
-            m_data = LoadFile<SaveData>(SaveFileName);
+            m_data = ReadSaveFile();
             if (m_data == null)
             {
                 m_data = new SaveData();
@@ -65,23 +65,26 @@ namespace Balancity
             }
         }
 
+        private static string SaveFilePath
+        {
+            get { return Path.Combine(Application.persistentDataPath, SaveFileName); }
+        }
+
         /// <summary>
-        /// Reads a JSON object from an encrypted file under persistentDataPath; null when the file
-        /// is missing or unreadable.
+        /// The saved progress, or null when the file is missing or unreadable.
         /// </summary>
-        public static T LoadFile<T>(string fileName) where T : class
+        private static SaveData ReadSaveFile()
         {
             using (MemoryStream stream = new MemoryStream())
             {
                 int version;
-                string path = Path.Combine(Application.persistentDataPath, fileName);
-                if (JALVIRIATools.ReadToMemoryStream(path, stream, out version) != JALVIRIATools.IOResultCode.Ok)
+                if (JALVIRIATools.ReadToMemoryStream(SaveFilePath, stream, out version) != JALVIRIATools.IOResultCode.Ok)
                 {
                     return null;
                 }
                 try
                 {
-                    return JsonSerializer.Deserialize<T>(stream.ToArray(), s_jsonOptions);
+                    return JsonSerializer.Deserialize<SaveData>(stream.ToArray(), s_jsonOptions);
                 }
                 catch (Exception)
                 {
@@ -90,21 +93,18 @@ namespace Balancity
             }
         }
 
-        public static void SaveFile(string fileName, object data)
-        {
-            string path = Path.Combine(Application.persistentDataPath, fileName);
-            File.Delete(path);
-            using (MemoryStream stream = new MemoryStream(JsonSerializer.SerializeToUtf8Bytes(data, data.GetType(), s_jsonOptions)))
-            {
-                JALVIRIATools.WriteStreamToPorongedFile(path, SaveFileVersion, stream);
-            }
-        }
-
         private static readonly JsonSerializerOptions s_jsonOptions = new JsonSerializerOptions { IncludeFields = true };
 
+        /// <summary>
+        /// Writes the progress as JSON into the encrypted save file.
+        /// </summary>
         private void Save()
         {
-            SaveFile(SaveFileName, m_data);
+            File.Delete(SaveFilePath);
+            using (MemoryStream stream = new MemoryStream(JsonSerializer.SerializeToUtf8Bytes(m_data, s_jsonOptions)))
+            {
+                JALVIRIATools.WriteStreamToPorongedFile(SaveFilePath, SaveFileVersion, stream);
+            }
         }
 
         public GlobalConfig GetGlobalConfig()
