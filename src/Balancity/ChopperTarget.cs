@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace Balancity
@@ -30,9 +31,15 @@ namespace Balancity
 
         protected Type m_type;
 
+        // Locked: finalizers unregister from their own thread.
+        private static readonly List<IChopperTargetDestroyedCallBack> s_callBacks = new List<IChopperTargetDestroyedCallBack>();
+
         public static void RegisterTargetDestroyedCallBack(IChopperTargetDestroyedCallBack callBack)
         {
-            throw new System.NotImplementedException();
+            lock (s_callBacks)
+            {
+                s_callBacks.Add(callBack);
+            }
         }
 
         /// <summary>
@@ -40,7 +47,10 @@ namespace Balancity
         /// </summary>
         public static void UnregisterTargetDestroyedCallBack(IChopperTargetDestroyedCallBack callBack)
         {
-            throw new System.NotImplementedException();
+            lock (s_callBacks)
+            {
+                s_callBacks.Remove(callBack);
+            }
         }
 
         /// <summary>
@@ -48,7 +58,19 @@ namespace Balancity
         /// </summary>
         protected virtual void OnTargetDestroyed()
         {
-            throw new System.NotImplementedException();
+            IChopperTargetDestroyedCallBack[] callBacks;
+            lock (s_callBacks)
+            {
+                callBacks = s_callBacks.ToArray();
+            }
+            foreach (IChopperTargetDestroyedCallBack callBack in callBacks)
+            {
+                if (callBack.GetType() == m_type)
+                {
+                    callBack.OnTargetDestroyed();
+                }
+            }
+            Destroy(gameObject);
         }
     }
 }
