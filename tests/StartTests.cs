@@ -28,9 +28,8 @@ namespace Game.Tests
             Assert.False(MonoSingleton<Loading>.Instance.GetIsLoading());
             Assert.Null(Active("LoadingPanel"));
             Assert.NotNull(Active("SplashPanel"));
-            string hint = Object.FindObjectsOfType<Hint>().Length == 0
-                ? Host.Build.Get<UnityEngine.UI.Text>(Resources.FindObjectsOfTypeAll<Hint>()[0], "m_text").text : null;
-            Assert.StartsWith("hint", "hint" + hint);
+            string hint = Host.Build.Get<UnityEngine.UI.Text>(Resources.FindObjectsOfTypeAll<Hint>()[0], "m_text").text;
+            Assert.Contains(hint, new[] { "hints/hint00", "hints/hint01", "hints/hint02" }.Select(I2.Loc.LocalizationManager.GetTermTranslation));
         }
 
         [Fact]
