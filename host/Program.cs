@@ -50,10 +50,17 @@ namespace Host
                 {
                     if (lines.TryTake(out string line))
                     {
-                        float wait;
-                        if (!Commands.Run(line, Console.Out, out wait))
+                        float wait = 0f;
+                        try
                         {
-                            return 0;
+                            if (!Commands.Run(line, Console.Out, out wait))
+                            {
+                                return 0;
+                            }
+                        }
+                        catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException)
+                        {
+                            Console.WriteLine("bad command: " + line);
                         }
                         waitUntil = Time.unscaledTime + wait;
                     }
