@@ -21,8 +21,12 @@ namespace Host
             Build.Set(config, "m_achievements", new Achievement[0]);
             Build.Set(config, "m_cameraConfig", new GlobalConfig.CameraConfig());
             Build.Set(config, "m_polutionPrefabs", new GameObject[0]);
-            Build.Set(config, "m_boosterVault", Vault<BoosterVault>("BoosterVault"));
-            Build.Set(config, "m_goalsVault", Vault<GoalsVault>("GoalsVault"));
+            BoosterVault boosters = ScriptableObject.CreateInstance<BoosterVault>();
+            boosters.m_boosts = new BoosterBase[0];
+            Build.Set(config, "m_boosterVault", boosters);
+            GoalsVault goals = ScriptableObject.CreateInstance<GoalsVault>();
+            goals.m_goals = new GoalBase[0];
+            Build.Set(config, "m_goalsVault", goals);
             Build.Set(config, "m_approvalLevels", ApprovalLevels());
             config.m_doExpirationTest = true;
             config.m_expirationYear = ExpirationYear;
@@ -63,21 +67,6 @@ namespace Host
             store.m_storeOffers = new StoreConfig.StoreOffer[0];
             store.m_heightCreditsMultiplier = new[] { 1 };
             return store;
-        }
-
-        static T Vault<T>(string name) where T : ScriptableObject
-        {
-            T vault = ScriptableObject.CreateInstance<T>();
-            vault.name = name;
-            if (vault is BoosterVault boosters)
-            {
-                boosters.m_boosts = new BoosterBase[0];
-            }
-            if (vault is GoalsVault goals)
-            {
-                goals.m_goals = new GoalBase[0];
-            }
-            return vault;
         }
 
         static ApprovalRatingManager.ApprovalLevel[] ApprovalLevels()

@@ -21,18 +21,12 @@ namespace UnityEngine
         static readonly List<KeyValuePair<Object, float>> s_pendingDestroys = new List<KeyValuePair<Object, float>>();
         static readonly Dictionary<(Type, string), MethodInfo> s_messages = new Dictionary<(Type, string), MethodInfo>();
         static float s_fixedAccumulator;
-        static bool s_inFixedStep;
 
         // Every exception a message or a coroutine threw since the last Reset.
         public static readonly List<Exception> LoggedExceptions = new List<Exception>();
 
         // Called after every frame, for the stand-ins that follow time (animations, tweens, audio).
         internal static event Action<float> Ticked;
-
-        public static bool InFixedStep
-        {
-            get { return s_inFixedStep; }
-        }
 
         // Runs one frame of deltaTime seconds (unscaled).
         public static void Frame(float deltaTime)
@@ -47,9 +41,7 @@ namespace UnityEngine
             {
                 s_fixedAccumulator -= step;
                 Time.BeginFixedStep();
-                s_inFixedStep = true;
                 CallAll("FixedUpdate");
-                s_inFixedStep = false;
                 Time.EndFixedStep();
                 RunPendingStarts();
             }
@@ -180,9 +172,11 @@ namespace UnityEngine
 
         internal static IEnumerable<Object> LiveObjects(Type type, bool includePrefabs)
         {
+            // Destroyed objects are dropped here, so the list does not grow with every load.
+            s_live.RemoveAll(o => o.m_destroyed);
             foreach (Object o in s_live.ToArray())
             {
-                if (o.m_destroyed || !type.IsInstanceOfType(o))
+                if (!type.IsInstanceOfType(o))
                 {
                     continue;
                 }

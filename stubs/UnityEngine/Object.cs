@@ -184,12 +184,9 @@ namespace UnityEngine
             var map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
             GameObject root = CloneHierarchy(sourceGo, map);
             root.name = sourceGo.name + "(Clone)";
-            foreach (var pair in map.ToList())
+            foreach (Component c in map.Values.OfType<Component>())
             {
-                if (pair.Value is Component c)
-                {
-                    RemapFields(c, map);
-                }
+                RemapFields(c, map);
             }
 
             Transform t = root.transform;
@@ -238,7 +235,7 @@ namespace UnityEngine
 
         static readonly Dictionary<Type, FieldInfo[]> s_fieldCache = new Dictionary<Type, FieldInfo[]>();
 
-        internal static FieldInfo[] UserFields(Type type)
+        static FieldInfo[] UserFields(Type type)
         {
             lock (s_fieldCache)
             {
@@ -249,7 +246,7 @@ namespace UnityEngine
                 var list = new List<FieldInfo>();
                 for (Type t = type; t != null && t != typeof(Object); t = t.BaseType)
                 {
-                    if (t.Assembly == typeof(Object).Assembly && t.Namespace == "UnityEngine" && (t == typeof(Component) || t == typeof(Behaviour) || t == typeof(MonoBehaviour)))
+                    if (t == typeof(Component) || t == typeof(Behaviour) || t == typeof(MonoBehaviour))
                     {
                         continue;
                     }
