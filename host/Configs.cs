@@ -24,10 +24,10 @@ namespace Host
             BoosterVault boosters = ScriptableObject.CreateInstance<BoosterVault>();
             boosters.m_boosts = new BoosterBase[0];
             Build.Set(config, "m_boosterVault", boosters);
-            GoalsVault goals = ScriptableObject.CreateInstance<GoalsVault>();
-            goals.m_goals = new GoalBase[0];
-            Build.Set(config, "m_goalsVault", goals);
+            Build.Set(config, "m_goalsVault", Goals());
             Build.Set(config, "m_approvalLevels", ApprovalLevels());
+            config.m_tapActorsMask = new LayerMask { value = 1 << Scenes.TapActorsLayer };
+            config.m_expiredScreen = ExpiredScreen();
             config.m_doExpirationTest = true;
             config.m_expirationYear = ExpirationYear;
             config.m_expirationMonth = ExpirationMonth;
@@ -56,6 +56,11 @@ namespace Host
             ui.m_buttonMenuSound = new[] { Build.Sound("ButtonMenu") };
             ui.m_buttonRetrySound = new[] { Build.Sound("ButtonRetry") };
             ui.m_buttonOptionSound = new[] { Build.Sound("ButtonOption") };
+            ui.m_alertNoPower = Blocks.Marker("AlertNoPower");
+            ui.m_alertNoWork = Blocks.Marker("AlertNoWork");
+            ui.m_alertNoElevator = Blocks.Marker("AlertNoElevator");
+            ui.m_fireworksPrefab = Blocks.Marker("Fireworks");
+            ui.m_dooberCoin = DooberCoin();
             return ui;
         }
 
@@ -65,8 +70,73 @@ namespace Host
             store.m_startFreeCredits = 500;
             store.m_powerups = new StoreConfig.StorePowerup[0];
             store.m_storeOffers = new StoreConfig.StoreOffer[0];
+            store.m_heightCreditsToWin = 5;
             store.m_heightCreditsMultiplier = new[] { 1 };
             return store;
+        }
+
+        // The free build's goals: build houses, build an office, then reach a height, each
+        // paying its coins when its banner closes.
+        static GoalsVault Goals()
+        {
+            GoalsVault vault = ScriptableObject.CreateInstance<GoalsVault>();
+            vault.m_maxGoals = 3;
+            GoalBuildBlock houses = BuildGoal("build_houses", BlockType.Residential, 2, 20);
+            GoalBuildBlock office = BuildGoal("build_office", BlockType.Office, 1, 10);
+            GoalReachHeight height = ScriptableObject.CreateInstance<GoalReachHeight>();
+            Goal(height, "reach_height_30", 30);
+            height.m_minTargetHeight = height.m_maxTargetHeight = 30f;
+            height.m_requiredGoals = new GoalBase[] { houses };
+            vault.m_goals = new GoalBase[] { houses, office, height };
+            return vault;
+        }
+
+        static GoalBuildBlock BuildGoal(string id, BlockType type, int count, int coins)
+        {
+            GoalBuildBlock goal = ScriptableObject.CreateInstance<GoalBuildBlock>();
+            Goal(goal, id, coins);
+            goal.m_blockType = type;
+            goal.m_countMin = goal.m_countMax = count;
+            return goal;
+        }
+
+        static void Goal(GoalBase goal, string id, int coins)
+        {
+            goal.name = id;
+            goal.m_goalId = id;
+            goal.m_goalType = GoalBase.EGoalType.GlobalFreebuild;
+            goal.m_rewardCoins = coins;
+        }
+
+        // The coin that flies from the city to the coin counter and pays when it arrives.
+        static GameObject DooberCoin()
+        {
+            GameObject prefab = Build.Prefab("DooberCoin");
+            prefab.AddComponent<RectTransform>();
+            Doober doober = prefab.AddComponent<Doober>();
+            doober.m_growDuration = 0.3f;
+            doober.m_showDuration = 0.3f;
+            doober.m_duration = 0.5f;
+            doober.m_inScaleAnimation = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
+            doober.m_textRef = Build.Label("Amount", prefab.transform, null);
+            doober.m_animationController = prefab.AddComponent<Animation>();
+            doober.m_OnPickupAnimation = Build.Clip("DooberPickup", 0.3f);
+            doober.m_OnPickupAnimation.events = new[] { new AnimationEvent { functionName = "TerminateDoober", time = 0.3f } };
+            doober.m_animationController.AddClip(doober.m_OnPickupAnimation, doober.m_OnPickupAnimation.name);
+            return prefab;
+        }
+
+        // The expired build's screen: a full-screen panel with its text, drawn above everything.
+        static GameObject ExpiredScreen()
+        {
+            GameObject prefab = Build.Prefab("ExpiredScreen");
+            RectTransform rect = prefab.AddComponent<RectTransform>();
+            rect.position = new Vector3(540f, 960f, 0f);
+            rect.sizeDelta = new Vector2(1080f, 1920f);
+            prefab.AddComponent<Canvas>().sortingOrder = 1000;
+            prefab.AddComponent<UnityEngine.UI.Image>();
+            Build.Label("ExpiredText", prefab.transform, "expired/message");
+            return prefab;
         }
 
         static ApprovalRatingManager.ApprovalLevel[] ApprovalLevels()
@@ -84,6 +154,7 @@ namespace Host
             var level = new ApprovalRatingManager.ApprovalLevel();
             level.m_ratingThreshold = threshold;
             level.m_riotsFrequencyFactor = riots;
+            level.m_icon = Sprite.Create(null, new Rect(0f, 0f, 1f, 1f), Vector2.zero);
             return level;
         }
     }

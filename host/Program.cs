@@ -1,7 +1,8 @@
 // The start: a console program that plays the engine for the game's scripts. It builds the first
 // scene, runs the frame loop in real time, builds each scene the game loads, and reads typed
 // commands from standard input, one a line:
-//   click NAME | tap X Y | press X Y | release | key NAME | wait SECONDS | show | quit
+//   click NAME | tap X Y | press X Y [X2 Y2] | move X Y [X2 Y2] | release | key NAME |
+//   wait SECONDS | show | quit
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -123,19 +124,12 @@ namespace Host
                     break;
                 case "tap":
                 case "press":
-                    Vector2 position = new Vector2(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture));
-                    s_touchQueue.Enqueue(new UnityEngine.Touch { phase = TouchPhase.Began, position = position });
-                    s_held = words[0] == "press";
-                    if (!s_held)
-                    {
-                        s_touchQueue.Enqueue(new UnityEngine.Touch { phase = TouchPhase.Ended, position = position });
-                    }
-                    s_lastTouch = position;
+                case "move":
+                    Touch(words[0], Points(words));
                     wait = 3 * Program.FrameTime;
                     break;
                 case "release":
-                    s_held = false;
-                    s_touchQueue.Enqueue(new UnityEngine.Touch { phase = TouchPhase.Ended, position = s_lastTouch });
+                    Release();
                     wait = 2 * Program.FrameTime;
                     break;
                 case "key":
@@ -151,20 +145,91 @@ namespace Host
             return true;
         }
 
-        static readonly Queue<UnityEngine.Touch> s_touchQueue = new Queue<UnityEngine.Touch>();
-        static Vector2 s_lastTouch;
+        // The touch frames still to give, one a frame, and the fingers held after them.
+        static readonly Queue<UnityEngine.Touch[]> s_touchFrames = new Queue<UnityEngine.Touch[]>();
+        static Vector2[] s_fingers = new Vector2[0];
         static bool s_held;
+        // The UI object the first finger pressed, and the one it is over now.
+        static GameObject s_pressedUI;
+        static GameObject s_overUI;
 
-        // Before each frame: a touch begins for one frame, then is held (press) or ends (tap).
+        static Vector2[] Points(string[] words)
+        {
+            var points = new Vector2[(words.Length - 1) / 2];
+            for (int i = 0; i < points.Length; i++)
+            {
+                points[i] = new Vector2(float.Parse(words[1 + 2 * i], CultureInfo.InvariantCulture), float.Parse(words[2 + 2 * i], CultureInfo.InvariantCulture));
+            }
+            if (points.Length == 0)
+            {
+                throw new FormatException();
+            }
+            return points;
+        }
+
+        // A touch of one or two fingers: tap (press and release), press, or move of the held
+        // fingers. The UI object under the first finger gets its pointer events; while a
+        // full-screen panel shows on top, the world gets no touch.
+        static void Touch(string kind, Vector2[] points)
+        {
+            if (kind == "move" && !s_held)
+            {
+                throw new ArgumentException("no held touch");
+            }
+            GameObject over = Pointer.Hit(points[0]);
+            if (kind != "move")
+            {
+                s_pressedUI = over;
+                Pointer.Enter(over);
+                Pointer.Down(over);
+            }
+            else if (over != s_overUI)
+            {
+                Pointer.Exit(s_overUI);
+                Pointer.Enter(over);
+            }
+            s_overUI = over;
+            s_fingers = points;
+            s_held = kind != "tap";
+            if (Pointer.Blocker() == null)
+            {
+                s_touchFrames.Enqueue(Fingers(kind == "move" ? TouchPhase.Moved : TouchPhase.Began));
+            }
+            if (kind == "tap")
+            {
+                Release();
+            }
+        }
+
+        static void Release()
+        {
+            s_held = false;
+            if (Pointer.Blocker() == null)
+            {
+                s_touchFrames.Enqueue(Fingers(TouchPhase.Ended));
+            }
+            Pointer.Up(s_pressedUI, s_overUI);
+            Pointer.Exit(s_overUI);
+            s_pressedUI = s_overUI = null;
+        }
+
+        static UnityEngine.Touch[] Fingers(TouchPhase phase)
+        {
+            return s_fingers.Select((p, i) => new UnityEngine.Touch { phase = phase, position = p, fingerId = i }).ToArray();
+        }
+
+        // Before each frame: the next touch frame, else the held fingers staying put. A touch that
+        // began over the UI is over the UI for the game, as the engine's event system tells it.
         public static void AdvanceTouches()
         {
-            if (s_touchQueue.Count > 0)
+            EventSystem.StandInPointerOverUI = s_pressedUI != null;
+            if (s_touchFrames.Count > 0)
             {
-                Input.SetTouches(s_touchQueue.Dequeue());
+                Input.SetTouches(s_touchFrames.Dequeue());
             }
-            else if (s_held)
+            else if (s_held && Pointer.Blocker() == null)
             {
-                Input.SetTouches(new UnityEngine.Touch { phase = TouchPhase.Stationary, position = s_lastTouch });
+                Input.SetTouches(Fingers(TouchPhase.Stationary));
             }
             else
             {
@@ -173,11 +238,11 @@ namespace Host
         }
 
         // Presses the Button on the active object named name; of several, the one drawn on top
-        // (highest canvas sorting order) gets the press.
+        // (highest canvas sorting order) gets the press. A full-screen panel on top takes it.
         public static bool Click(string name)
         {
             Button button = UnityEngine.Object.FindObjectsOfType<Button>()
-                .Where(b => b.gameObject.name == name && b.isActiveAndEnabled && b.interactable)
+                .Where(b => b.gameObject.name == name && b.isActiveAndEnabled && b.interactable && !Pointer.Blocks(b.gameObject))
                 .OrderByDescending(b => b.GetComponentInParent<Canvas>() == null ? 0 : b.GetComponentInParent<Canvas>().sortingOrder)
                 .FirstOrDefault();
             if (button == null)

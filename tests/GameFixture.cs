@@ -69,6 +69,15 @@ namespace Game.Tests
             StartTheGame();
         }
 
+        // A new player's first play: the licence accepted, Play on the splash loads the free build.
+        protected static void PlayFreeBuild()
+        {
+            StartTheGame();
+            Click("Accept");
+            Click("Play");
+            Frames(2f);
+        }
+
         protected static GameObject Active(string name)
         {
             GameObject go = GameObject.Find(name);
@@ -81,9 +90,24 @@ namespace Game.Tests
             Frames(1f);
         }
 
+        // Runs frames as the host does: the typed touches are given before each frame.
         protected static void Frames(float seconds)
         {
-            EngineLoop.Run(seconds);
+            int frames = Mathf.Max(1, Mathf.RoundToInt(seconds / Host.Program.FrameTime));
+            for (int i = 0; i < frames; i++)
+            {
+                Host.Commands.AdvanceTouches();
+                EngineLoop.Frame(Host.Program.FrameTime);
+            }
+        }
+
+        // Runs a typed command as the host does, then the frames it waits for.
+        protected static string Command(string line)
+        {
+            var output = new StringWriter();
+            Host.Commands.Run(line, output, out float wait);
+            Frames(wait);
+            return output.ToString();
         }
 
         public virtual void Dispose()

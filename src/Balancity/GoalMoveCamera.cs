@@ -16,6 +16,7 @@ namespace Balancity
         /// Completes when LevelScript.WaitCameraStep.Ready becomes true; the camera step itself
         /// sets that flag.
         /// </summary>
+        [System.Serializable]
         public class GoalTrackerMoveCamera : GoalTracker
         {
             public GoalTrackerMoveCamera(string goalBaseId, EGoalProgress lastProgressState) : base(goalBaseId, lastProgressState)

@@ -66,6 +66,7 @@ namespace Balancity
                 // An all-blocks target of zero, meaning an empty city, completes at once.
                 if (currentlyPoweredCount >= m_targetCount)
                 {
+                    m_lastCount = currentlyPoweredCount;
                     return EGoalProgress.JustCompleted;
                 }
 

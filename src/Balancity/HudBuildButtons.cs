@@ -998,7 +998,7 @@ namespace Balancity
                         Vector3 blockCenter = block.transform.position;
                         // Blocks tilted beyond ±1 are left out. Their axis-aligned bounds do not
                         // match their edges.
-                        if (blockAngle < -1.0f || blockAngle > 1.0f)
+                        if (Mathf.Abs(Mathf.DeltaAngle(0f, blockAngle)) > 1.0f)
                             continue;
 
                         Bounds candidateBounds = block.GetBounds();
@@ -1326,7 +1326,7 @@ namespace Balancity
                         float blockAngle = block.GetAngle();
 
                         Vector3 blockCenter = block.transform.position;
-                        if (blockAngle < -1.0f || blockAngle > 1.0f)
+                        if (Mathf.Abs(Mathf.DeltaAngle(0f, blockAngle)) > 1.0f)
                             continue;
 
                         Bounds candidateBounds = block.GetBounds();

@@ -161,8 +161,7 @@ namespace Balancity
 				{
 					if(m_moveAnimationFilter != EFilter.None)
 					{
-						// Both filters evaluate m_filterIn; m_filterOut is not consulted here.
-						escalar = m_filterIn.Evaluate(escalar);
+						escalar = (m_moveAnimationFilter == EFilter.SlasticOut ? m_filterOut : m_filterIn).Evaluate(escalar);
 					}
 					m_moveActualPosition = m_moveStartPosition + escalar * (m_moveDesiredPosition - m_moveStartPosition);
 				}

@@ -40,7 +40,7 @@ namespace Balancity
         [Header("Goal Title Aniamtions")]
         public AnimationCurve m_curveBounceOpen;
 
-        HudGoalDescription[] m_hudGoalDescriptions = null;
+        public HudGoalDescription[] m_hudGoalDescriptions = null;
         GoalBase.GoalTracker[] m_goalTrackers = null;
 
         public LinkedList<HudGoalDescription> m_activeGoalDescriptions = new LinkedList<HudGoalDescription>();

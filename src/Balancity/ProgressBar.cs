@@ -26,7 +26,7 @@ namespace Balancity
             RectTransform rect = GetComponent<RectTransform>();
             fillRect.anchoredPosition = rect.anchoredPosition;
             fillRect.anchorMin = rect.anchorMin;
-            fillRect.anchorMin = rect.anchorMin;
+            fillRect.anchorMax = rect.anchorMax;
             fillRect.sizeDelta = rect.sizeDelta;
             fillRect.position = rect.position;
             fillRect.localScale = Vector3.one;

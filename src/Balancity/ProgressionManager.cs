@@ -152,6 +152,15 @@ namespace Balancity
             return m_data.m_wonGoals.TryGetValue(goalId, out time) ? time : -1f;
         }
 
+        /// <summary>
+        /// Keeps the time of the latest win, in seconds since 1970 (UTC).
+        /// </summary>
+        public void AddFinishedGoal(string goalId)
+        {
+            m_data.m_wonGoals[goalId] = (float)DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            Save();
+        }
+
         public void ResetGoals()
         {
             m_data.m_wonGoals.Clear();
@@ -346,6 +355,15 @@ namespace Balancity
                 return null;
             }
             return Array.FindAll(BoosterVault.Instance.m_boosts, b => b != null && m_data.m_unlockedBoosters.Contains(b.m_boosterId));
+        }
+
+        public void UnlockBooster(BoosterBase booster)
+        {
+            if (!m_data.m_unlockedBoosters.Contains(booster.m_boosterId))
+            {
+                m_data.m_unlockedBoosters.Add(booster.m_boosterId);
+                Save();
+            }
         }
 
         // Challenges and scenarios

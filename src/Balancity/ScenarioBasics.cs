@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 
 namespace Balancity
@@ -8,13 +9,29 @@ namespace Balancity
     /// </summary>
     public class ScenarioBasics : MonoSingleton<ScenarioBasics>
     {
+        /// <summary>
+        /// An achievement unlocked once the city's max height reaches m_height.
+        /// </summary>
+        [Serializable]
+        public class HeightAchievement
+        {
+            public int m_height;                        // Game height units, as shown in the HUD.
+            public Achievement m_achievement;
+        }
+
         [SerializeField]
         private GameObject m_heightLimit = null;
 
         [SerializeField]
-        private GameObject m_blockExplosionFX = null;
+        private GameObject m_blockExplosionFX = null;   // Prefab with a ParticleSystemRenderer.
+
+        [SerializeField]
+        private HeightAchievement[] m_heightAchievements = new HeightAchievement[0];
 
         [Header("Max height record")]
+        [SerializeField]
+        private SpriteRenderer m_heightMaxBar = null;   // The record bar.
+
         public float m_maxHeightReachStepDuration;
         public AnimationCurve m_maxHeightAnimScale;
         public float m_maxHeightSpeed;              // Game height units per second.
@@ -22,12 +39,12 @@ namespace Balancity
 
         public GameObject GetHeightLimit()
         {
-            throw new System.NotImplementedException();
+            return m_heightLimit;
         }
 
         public GameObject GetBlockExplosionFX()
         {
-            throw new System.NotImplementedException();
+            return m_blockExplosionFX;
         }
 
         /// <summary>
@@ -35,12 +52,24 @@ namespace Balancity
         /// </summary>
         public void UpdateHeightMaxBar(Vector3 worldPos, Vector3 scale, Color color)
         {
-            throw new System.NotImplementedException();
+            Transform bar = m_heightMaxBar.transform;
+            bar.position = worldPos;
+            bar.localScale = scale;
+            m_heightMaxBar.color = color;
         }
 
+        /// <summary>
+        /// Called about once a second; unlocking an unlocked achievement does nothing.
+        /// </summary>
         public void CheckHeightAchievements(int height)
         {
-            throw new System.NotImplementedException();
+            foreach (HeightAchievement a in m_heightAchievements)
+            {
+                if (height >= a.m_height)
+                {
+                    MonoSingleton<ProgressionManager>.Instance.UnlockAchievement(a.m_achievement);
+                }
+            }
         }
 
         public void SharePicture()

@@ -35,7 +35,7 @@ namespace Welsarex
 		public static string FormatValue(ValueType v, DynamicTextFormat formatType)
 		{
 			if (formatType == DynamicTextFormat.CommaSeparated)
-				return String.Format(CultureInfo.InvariantCulture, "{0:#,#}", v);
+				return String.Format(CultureInfo.InvariantCulture, "{0:#,0}", v);
 			else
 				return v.ToString();
 		}

@@ -9,6 +9,8 @@ namespace UnityEngine
 {
     public class Collider2D : Behaviour
     {
+        public bool isTrigger { get; set; }
+
         public Vector2 offset { get; set; }
 
         public Rigidbody2D attachedRigidbody

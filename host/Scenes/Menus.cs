@@ -10,7 +10,7 @@ using UnityEngine.UI;
 
 namespace Host
 {
-    public static class Scenes
+    public static partial class Scenes
     {
         public static void Build(string name)
         {
@@ -23,6 +23,9 @@ namespace Host
                     break;
                 case MainMenuManager.SceneName:
                     BuildMainMenu();
+                    break;
+                case FreeBuildUid:
+                    BuildFreeBuild();
                     break;
                 default:
                     Console.WriteLine("[scene] " + name + ": not built by the start yet");

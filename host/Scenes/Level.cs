@@ -1,0 +1,174 @@
+// The level scenes: the main loop with its level settings, the camera and background, the
+// platforms, the kill zone below them, the scene-placed managers and the HUD (Hud.cs), each with
+// only what the level's scripts look up.
+using Balancity;
+using UnityEngine;
+
+namespace Host
+{
+    public static partial class Scenes
+    {
+        // Layers of the level's objects, as the project's layer table names them.
+        public const int BlocksLayer = 8;
+        public const int PlatformLayer = 9;
+        public const int TapActorsLayer = 10;
+
+        public const string FreeBuildUid = "FreeBuild";
+
+        static void BuildFreeBuild()
+        {
+            LevelConfig config = FreeBuildConfig();
+            BuildLevel(config);
+        }
+
+        // The free build's settings: its blocks, milestones and goals.
+        static LevelConfig FreeBuildConfig()
+        {
+            GameObject root = Host.Build.Inactive("LevelConfig");
+            LevelConfig config = root.AddComponent<LevelConfig>();
+            config.m_levelUID = FreeBuildUid;
+            config.m_music = Host.Build.Sound("FreeBuildMusic");
+            config.m_usesGlobalFreebuildGlobal = true;
+            config.m_useConcurrentGoalsLimit = false;
+            config.m_cameraStartPos = new Vector2(0f, 4f);
+            config.m_cameraStartZoom = 7f;
+            config.m_blocksSetup = Blocks.Setup(root.transform);
+            config.m_milestoneSetup = Milestones(root.transform, 60, 150, 300);
+            // No disaster yet: their prefabs and controls are not built.
+            config.m_firesEnabled = config.m_riotsEnabled = config.m_robberiesEnabled = config.m_earthquakesEnabled = false;
+            return config;
+        }
+
+        static MilestoneSetup Milestones(Transform parent, params int[] heights)
+        {
+            MilestoneSetup setup = Host.Build.Child("MilestoneSetup", parent).AddComponent<MilestoneSetup>();
+            setup.m_milestones = new MilestoneSetup.MilestoneConfig[heights.Length];
+            for (int i = 0; i < heights.Length; i++)
+            {
+                setup.m_milestones[i] = new MilestoneSetup.MilestoneConfig();
+                setup.m_milestones[i].m_maxHeight = heights[i];
+                setup.m_milestones[i].m_maxPopulation = 100 * (i + 1);
+            }
+            return setup;
+        }
+
+        // A level: its settings (already built, inactive), then everything its scripts look up.
+        static void BuildLevel(LevelConfig config)
+        {
+            GameObject mainLoop = Host.Build.Inactive("MainLoop");
+            mainLoop.AddComponent<MainLoop>();
+            mainLoop.AddComponent<GameInput>();
+
+            GameObject managers = Host.Build.Inactive("Managers");
+            managers.AddComponent<ApprovalRatingManager>();
+            managers.AddComponent<FireMgr>();
+            managers.AddComponent<RiotManager>();
+            managers.AddComponent<RobberyManager>();
+            managers.AddComponent<FallenCitizenManager>();
+            managers.AddComponent<EarthquakeManager>();
+            managers.AddComponent<MeteoriteManager>();
+            managers.AddComponent<ChopperManager>();
+            // The power-up bar stays empty until its power-ups come.
+            Component powerups = managers.AddComponent(typeof(MainLoop).Assembly.GetType("Balancity.PowerupMgr"));
+            Host.Build.Set(powerups, "m_powerupPrefabs", new GameObject[0]);
+            Host.Build.Set(managers.AddComponent<SmogManager>(), "m_clouds", new System.Collections.Generic.List<SpriteRenderer>());
+
+            GameObject scenario = Host.Build.Inactive("ScenarioBasics");
+            ScenarioBasics basics = scenario.AddComponent<ScenarioBasics>();
+            GameObject heightLimit = Host.Build.Child("HeightLimit", scenario.transform);
+            heightLimit.AddComponent<SpriteRenderer>();
+            SpriteRenderer recordBar = Host.Build.Child("RecordBar", scenario.transform).AddComponent<SpriteRenderer>();
+            Host.Build.Set(basics, "m_heightLimit", heightLimit);
+            Host.Build.Set(basics, "m_heightMaxBar", recordBar);
+            Host.Build.Set(basics, "m_blockExplosionFX", ExplosionPrefab());
+            basics.m_maxHeightReachStepDuration = 0.5f;
+            basics.m_maxHeightAnimScale = new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(0.5f, 1.5f), new Keyframe(1f, 1f));
+            basics.m_maxHeightSpeed = 20f;
+            basics.m_heightPerCredit = 10;
+
+            GameObject camera = LevelCamera();
+
+            GameObject world = Host.Build.Inactive("World");
+            Background(world.transform);
+            Platform(world.transform, "PlatformLeft", new Vector2(-3f, -0.5f), new Vector2(5f, 1f));
+            Platform(world.transform, "PlatformRight", new Vector2(3f, -0.5f), new Vector2(5f, 1f));
+            GameObject killZone = Host.Build.Child("GameOverTrigger", world.transform);
+            killZone.transform.position = new Vector3(0f, -20f, 0f);
+            BoxCollider2D killCollider = killZone.AddComponent<BoxCollider2D>();
+            killCollider.size = new Vector2(200f, 4f);
+            killCollider.isTrigger = true;
+            Host.Build.Set(killZone.AddComponent<GameOverTrigger>(), "m_gameOverSequencePrefab", Host.Build.Prefab("GameOverSequence"));
+
+            GameObject hud = Hud(config);
+
+            foreach (GameObject go in new[] { config.gameObject, scenario, camera, managers, world, hud, mainLoop })
+            {
+                go.SetActive(true);
+            }
+        }
+
+        static GameObject ExplosionPrefab()
+        {
+            GameObject explosion = Host.Build.Prefab("BlockExplosion");
+            explosion.AddComponent<ParticleSystem>();
+            explosion.AddComponent<ParticleSystemRenderer>();
+            explosion.AddComponent<ParticleSystemEffect>();
+            return explosion;
+        }
+
+        // The main camera with its controller, and the background that moves with it: clouds,
+        // fog and a parallax layer.
+        static GameObject LevelCamera()
+        {
+            GameObject cameraObject = Host.Build.Inactive("MainCamera");
+            cameraObject.tag = "MainCamera";
+            Camera camera = cameraObject.AddComponent<Camera>();
+            camera.orthographic = true;
+            CameraController controller = cameraObject.AddComponent<CameraController>();
+            controller.m_horizontalLimits = new Vector2(-20f, 20f);
+            controller.m_verticalLimits = new Vector2(-3f, 10f);
+            controller.m_zoomLimits = new Vector2(4f, 20f);
+            foreach (string jitter in new[] { "m_gameOverJitterParams", "m_collisionJitterParams", "m_drillBlockJitterParams", "m_destroyBlockJitterParams", "m_shockwaveJitterParams", "m_earthquakeJitterParams" })
+            {
+                Host.Build.Set(controller, jitter, new JitterParams());
+            }
+            Host.Build.Set(controller, "m_kineticForFullAmplitude", 100f);
+
+            return cameraObject;
+        }
+
+        static void Background(Transform parent)
+        {
+            GameObject background = Host.Build.Child("Background", parent);
+            Clouds clouds = Host.Build.Child("Clouds", background.transform).AddComponent<Clouds>();
+            clouds.m_count = 4;
+            clouds.m_maxHeight = 30f;
+            clouds.m_leftRightLimits = new Vector2(-30f, 30f);
+            clouds.m_speedRange = new Vector2(0.2f, 0.6f);
+            clouds.m_sizeRange = new Vector2(0.8f, 1.5f);
+            clouds.m_cloudPrefab = Host.Build.Prefab("Cloud");
+            clouds.m_cloudPrefab.AddComponent<SpriteRenderer>();
+            FogController fog = Host.Build.Child("Fog", background.transform).AddComponent<FogController>();
+            Host.Build.Set(fog, "m_fogPrefab", Host.Build.Prefab("Fog"));
+            Host.Build.Set(fog, "m_speedRange", new Vector2(0.1f, 0.3f));
+            Host.Build.Set(fog, "m_borderLimits", new Vector2(-30f, 30f));
+            Host.Build.Set(fog, "m_fogsToSpawn", 2);
+            Host.Build.Set(fog, "m_initialFog", System.Array.CreateInstance(typeof(FogController).GetNestedType("FogEntity", System.Reflection.BindingFlags.NonPublic), 0));
+            GameObject hills = Host.Build.Child("Hills", background.transform);
+            hills.AddComponent<SpriteRenderer>();
+            hills.AddComponent<ParallaxEffect>().m_parallaxFactorX = 0.5f;
+        }
+
+        static Platform Platform(Transform parent, string name, Vector2 position, Vector2 size)
+        {
+            GameObject go = Host.Build.Child(name, parent);
+            go.tag = "Platform";
+            go.layer = PlatformLayer;
+            go.transform.position = position;
+            go.AddComponent<SpriteRenderer>();
+            go.AddComponent<BoxCollider2D>().size = size;
+            go.AddComponent<Rigidbody2D>();
+            return go.AddComponent<Platform>();
+        }
+    }
+}
