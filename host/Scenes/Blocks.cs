@@ -92,7 +92,7 @@ namespace Host
         {
             GameObject prefab = Host.Build.Prefab(name);
             prefab.layer = Scenes.BlocksLayer;
-            prefab.AddComponent<SpriteRenderer>();
+            prefab.AddComponent<SpriteRenderer>().sprite = Host.Build.Sprite(width, 1f);
             prefab.AddComponent<BoxCollider2D>().size = new Vector2(width, 1f);
             prefab.AddComponent<Rigidbody2D>();
             T block = prefab.AddComponent<T>();
