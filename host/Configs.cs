@@ -18,7 +18,7 @@ namespace Host
             Build.Set(config, "m_missionsConfig", Missions());
             Build.Set(config, "m_uiReferences", UIReferences());
             Build.Set(config, "m_storeConfig", Store());
-            Build.Set(config, "m_achievements", new Achievement[0]);
+            Build.Set(config, "m_achievements", Achievements());
             Build.Set(config, "m_cameraConfig", new GlobalConfig.CameraConfig());
             Build.Set(config, "m_polutionPrefabs", new GameObject[0]);
             BoosterVault boosters = ScriptableObject.CreateInstance<BoosterVault>();
@@ -73,6 +73,36 @@ namespace Host
             store.m_heightCreditsToWin = 5;
             store.m_heightCreditsMultiplier = new[] { 1 };
             return store;
+        }
+
+        // The achievements the game unlocks, by their Play Games ids: heights, fires, riots,
+        // citizens saved and the free build's milestones.
+        public const string HeightAchievement = "achievement_height_", MilestoneAchievement = "achievement_milestone_";
+        public const string FireFighter = "achievement_fire_fighter", Nero = "achievement_nero", Repressor = "achievement_repressor", CitizenSavior = "achievement_citizen_savior";
+        public static readonly int[] AchievementHeights = { 100, 300 };
+
+        static Achievement[] Achievements()
+        {
+            return new[]
+            {
+                Achievement(HeightAchievement + AchievementHeights[0], 0),
+                Achievement(HeightAchievement + AchievementHeights[1], 0),
+                Achievement(FireFighter, 10),
+                Achievement(Nero, 0),
+                Achievement(Repressor, 10),
+                Achievement(CitizenSavior, 10),
+                Achievement(MilestoneAchievement + 1, 0),
+                Achievement(MilestoneAchievement + 2, 0),
+            };
+        }
+
+        static Achievement Achievement(string id, int steps)
+        {
+            Achievement achievement = ScriptableObject.CreateInstance<Achievement>();
+            achievement.name = id;
+            Build.Set(achievement, "m_googlePlayId", id);
+            achievement.m_stepsToGet = steps;
+            return achievement;
         }
 
         // The free build's goals: build houses, build an office, then reach a height, each

@@ -278,9 +278,9 @@ namespace Host
                 parts.Append(" \"" + label.text.Replace("\n", " ") + "\"");
             }
             Button button = t.GetComponent<Button>();
-            if (button != null && button.enabled)
+            if (button != null)
             {
-                parts.Append(button.interactable ? " [button]" : " [button, off]");
+                parts.Append(button.enabled && button.interactable ? " [button]" : " [button, off]");
             }
             var children = new StringBuilder();
             foreach (Transform child in t)

@@ -133,7 +133,8 @@ namespace Host
             events.m_up = tool.PointerUpButton;
             events.m_enter = tool.PointerEnterButton;
             events.m_exit = tool.PointerExitButton;
-            Host.Build.Label("Label", go.transform, mode == HudBuildButtons.ToolMode.DestroyBlock ? "hud/demolish" : null);
+            Host.Build.Label("Label", go.transform, mode == HudBuildButtons.ToolMode.DestroyBlock ? "hud/demolish"
+                : type == BlockType.SpecialBuilding ? "block_SpecialBuilding_Name" : "block_" + type + "_0");
         }
 
         static HudToolButtonTooltip Tooltip(Transform parent)

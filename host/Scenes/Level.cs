@@ -1,8 +1,10 @@
 // The level scenes: the main loop with its level settings, the camera and background, the
 // platforms, the kill zone below them, the scene-placed managers and the HUD (Hud.cs), each with
 // only what the level's scripts look up.
+using System.Linq;
 using Balancity;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace Host
 {
@@ -41,6 +43,7 @@ namespace Host
 
         static MilestoneSetup Milestones(Transform parent, params int[] heights)
         {
+            GlobalConfig global = ProgressionManager.Instance.GetGlobalConfig();
             MilestoneSetup setup = Host.Build.Child("MilestoneSetup", parent).AddComponent<MilestoneSetup>();
             setup.m_milestones = new MilestoneSetup.MilestoneConfig[heights.Length];
             for (int i = 0; i < heights.Length; i++)
@@ -48,6 +51,7 @@ namespace Host
                 setup.m_milestones[i] = new MilestoneSetup.MilestoneConfig();
                 setup.m_milestones[i].m_maxHeight = heights[i];
                 setup.m_milestones[i].m_maxPopulation = 100 * (i + 1);
+                setup.m_milestones[i].m_achievement = global.GetAchievement(Configs.MilestoneAchievement + i);
             }
             return setup;
         }
@@ -60,11 +64,14 @@ namespace Host
             mainLoop.AddComponent<GameInput>();
 
             GameObject managers = Host.Build.Inactive("Managers");
+            GlobalConfig global = ProgressionManager.Instance.GetGlobalConfig();
             managers.AddComponent<ApprovalRatingManager>();
-            managers.AddComponent<FireMgr>();
-            managers.AddComponent<RiotManager>();
+            FireMgr fires = managers.AddComponent<FireMgr>();
+            fires.m_fireFighterAchievement = global.GetAchievement(Configs.FireFighter);
+            fires.m_neroAchievement = global.GetAchievement(Configs.Nero);
+            managers.AddComponent<RiotManager>().m_repressorAchievement = global.GetAchievement(Configs.Repressor);
             managers.AddComponent<RobberyManager>();
-            managers.AddComponent<FallenCitizenManager>();
+            managers.AddComponent<FallenCitizenManager>().m_citizenSaviorAchievement = global.GetAchievement(Configs.CitizenSavior);
             managers.AddComponent<EarthquakeManager>();
             managers.AddComponent<MeteoriteManager>();
             managers.AddComponent<ChopperManager>();
@@ -85,6 +92,11 @@ namespace Host
             basics.m_maxHeightAnimScale = new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(0.5f, 1.5f), new Keyframe(1f, 1f));
             basics.m_maxHeightSpeed = 20f;
             basics.m_heightPerCredit = 10;
+            Host.Build.Set(basics, "m_heightAchievements", Configs.AchievementHeights.Select(height => new ScenarioBasics.HeightAchievement
+            {
+                m_height = height,
+                m_achievement = global.GetAchievement(Configs.HeightAchievement + height),
+            }).ToArray());
 
             GameObject camera = LevelCamera();
 
@@ -100,11 +112,26 @@ namespace Host
             Host.Build.Set(killZone.AddComponent<GameOverTrigger>(), "m_gameOverSequencePrefab", Host.Build.Prefab("GameOverSequence"));
 
             GameObject hud = Hud(config);
+            FriendHeights(hud);
 
             foreach (GameObject go in new[] { config.gameObject, scenario, camera, managers, world, hud, mainLoop })
             {
                 go.SetActive(true);
             }
+        }
+
+        // The friends' best heights beside the tower: a marker per friend, on the HUD's canvas.
+        static void FriendHeights(GameObject hud)
+        {
+            FriendHeightManager manager = Host.Build.Child("FriendHeights", hud.transform).AddComponent<FriendHeightManager>();
+            manager.m_canvas = hud.GetComponent<Canvas>();
+            GameObject marker = Host.Build.Prefab("FriendMarker");
+            marker.AddComponent<RectTransform>();
+            FriendHeightMarker friend = marker.AddComponent<FriendHeightMarker>();
+            Button button = Host.Build.Button("Friend", marker.transform, null, friend.OnButtonClick);
+            Host.Build.Set(friend, "m_picture", button.GetComponent<Image>());
+            Host.Build.Set(friend, "m_nameText", Host.Build.Label("FriendName", marker.transform, null));
+            manager.m_friendMarkerTemplate = marker;
         }
 
         static GameObject ExplosionPrefab()

@@ -151,6 +151,11 @@ namespace Host
                     Tuple.Create<string, UnityEngine.Events.UnityAction>("gdpr/accept", () => settings.CnnsentOrDeclineAds(true)),
                     Tuple.Create<string, UnityEngine.Events.UnityAction>("gdpr/decline", () => settings.CnnsentOrDeclineAds(false))));
 
+            // Play Games: sign in through the connecting panel, sign out, the achievements list.
+            MenuButton("PlayGames", settings.transform, "settings/play_games", () => manager.OpenPanelPrefab(GameServicesConnectingPrefab()));
+            MenuButton("SignOut", settings.transform, "settings/sign_out", GameCall("Balancity.Services.GameServices", "SignOut"));
+            MenuButton("Achievements", settings.transform, "settings/achievements", Balancity.Services.Achievements.ShowSystemUI);
+
             update.m_continue_button = MenuButton("Continue", update.transform, "update/continue", update.PressContinue).gameObject;
             MenuButton("Update", update.transform, "update/update", update.OpenUpdate);
             Host.Build.Label("UpdateText", update.transform, "update/message");
@@ -207,6 +212,23 @@ namespace Host
             Host.Build.Set(box, "m_buttons", definition);
             Host.Build.Set(box, "m_panelPrefab", MessageBoxPrefab(name + "Panel", buttons.Select(b => b.Item1).ToArray()));
             return box;
+        }
+
+        // A static method of the game's own (not public) services, as a button's handler.
+        static UnityEngine.Events.UnityAction GameCall(string type, string method)
+        {
+            return (UnityEngine.Events.UnityAction)Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction), typeof(Boot).Assembly.GetType(type).GetMethod(method));
+        }
+
+        static GameObject GameServicesConnectingPrefab()
+        {
+            GameServicesConnectingPanel panel = Host.Build.Panel<GameServicesConnectingPanel>("GameServicesConnectingPanel", null);
+            Host.Build.Label("ConnectingText", panel.transform, "settings/connecting");
+            MessageBox error = null;
+            error = MessageBox("ErrorBox", panel.transform, "settings/sign_in_error", 0,
+                Tuple.Create<string, UnityEngine.Events.UnityAction>("menu/ok", () => error.CloseMessageBox()));
+            Host.Build.Set(panel, "m_messageBoxError", error);
+            return panel.gameObject;
         }
 
         static GameObject FacebookConnectingPrefab()

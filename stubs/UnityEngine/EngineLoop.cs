@@ -1,8 +1,9 @@
 // Stand-in-only part of the Unity engine stand-in: the frame loop that the engine runs.
 // The host and the tests are its only callers. Frame(dt): scene loads due, pending Starts,
-// FixedUpdate for each fixed step due, Update, coroutines, LateUpdate, end-of-frame
-// coroutines, pending destroys. An exception thrown by a message or a coroutine is caught,
-// printed and kept in LoggedExceptions, as the engine logs and goes on.
+// for each fixed step due FixedUpdate then the 2D physics step (Physics2DStep), Update,
+// coroutines, LateUpdate, end-of-frame coroutines, pending destroys. An exception thrown by a
+// message or a coroutine is caught, printed and kept in LoggedExceptions, as the engine logs and
+// goes on.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -42,6 +43,7 @@ namespace UnityEngine
                 s_fixedAccumulator -= step;
                 Time.BeginFixedStep();
                 CallAll("FixedUpdate");
+                Physics2DStep.Simulate();
                 Time.EndFixedStep();
                 RunPendingStarts();
             }
@@ -93,6 +95,7 @@ namespace UnityEngine
             s_pendingDestroys.Clear();
             LoggedExceptions.Clear();
             s_fixedAccumulator = 0f;
+            Physics2DStep.Reset();
             Time.Reset();
             SceneManagement.SceneManager.Reset();
             Input.Reset();

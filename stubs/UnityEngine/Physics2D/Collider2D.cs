@@ -1,8 +1,8 @@
 // Stand-in for the Unity engine's 2D colliders: Collider2D, BoxCollider2D.
 // They hold their shape; bounds is the world axis-aligned box of the shape placed by the object's
 // transform (position, rotation, lossyScale) and offset; empty when the collider is disabled or its
-// object inactive, as the engine's. Contacts and triggers are not simulated: whoever plays the
-// engine sends OnCollisionEnter2D / OnTriggerEnter2D with SendMessage.
+// object inactive, as the engine's. Contacts between them (OnTrigger*2D, OnCollisionEnter2D) are
+// found from these bounds each fixed step by Physics2DStep.
 using System;
 
 namespace UnityEngine

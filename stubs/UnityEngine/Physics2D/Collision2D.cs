@@ -1,6 +1,6 @@
-// Stand-in for the Unity engine's Collision2D: the argument of OnCollisionEnter2D/Stay2D/Exit2D.
-// Contacts are not simulated; whoever plays the engine (host or test) builds one and sends it
-// with SendMessage. collider/rigidbody are the incoming object's, as the engine's.
+// Stand-in for the Unity engine's Collision2D: the argument of OnCollisionEnter2D, built by the
+// fixed step's contacts (Physics2DStep). collider/rigidbody are the incoming object's, as the
+// engine's; relativeVelocity is the incoming body's velocity less the receiver's.
 namespace UnityEngine
 {
     public class Collision2D

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine's Physics2D: its settings (gravity, iterations, the layer
-// collision matrix: every layer collides with every layer) and its queries. Nothing is simulated.
+// collision matrix: every layer collides with every layer) and its queries. The fixed step's
+// moves and contacts are in Physics2DStep.
 // The queries answer from the world bounds (Collider2D.bounds) of the enabled colliders on live,
 // active objects, honouring the layer mask ((1 << layer) & mask) and the depth range (transform
 // z); as with the engine's default settings, a cast that starts inside a collider hits it at

@@ -1,8 +1,9 @@
 // Stand-in for the Unity engine's Rigidbody2D and its enums (RigidbodyType2D, ForceMode2D,
-// RigidbodySleepMode2D). No physics is simulated: the body holds its values and nothing moves by
-// itself. position/rotation read and write the transform. AddTorque/AddForceAtPosition only do
-// value bookkeeping on velocity/angularVelocity (an impulse at once, a force as one fixed step's
-// worth), on dynamic bodies.
+// RigidbodySleepMode2D). No forces or gravity are simulated: the body holds its values and a
+// dynamic body does not move by itself; a kinematic body moves by its velocity and angularVelocity
+// each fixed step (Physics2DStep). position/rotation read and write the transform.
+// AddTorque/AddForceAtPosition only do value bookkeeping on velocity/angularVelocity (an impulse
+// at once, a force as one fixed step's worth), on dynamic bodies.
 using System;
 
 namespace UnityEngine
@@ -18,6 +19,7 @@ namespace UnityEngine
         float m_mass = 1f;
         float m_inertia = -1f;
         bool m_sleeping;
+        internal int m_movedStep; // the last fixed step (Physics2DStep) this kinematic body moved in
 
         public RigidbodyType2D bodyType { get; set; } = RigidbodyType2D.Dynamic;
 
