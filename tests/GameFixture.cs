@@ -45,6 +45,10 @@ namespace Game.Tests
             ResetStatic(typeof(SplashProxyPanel), "m_shownSplash", false);
             ResetStatic(typeof(SplashProxyPanel), "s_requestSplashMsg", null);
             ResetStatic(typeof(SplashPanel), "s_displayedUpdateMenu", false);
+            ResetStatic(typeof(Boot).Assembly.GetType("Balancity.Services.GameServices"), "sInitialized", false);
+            // Nobody is signed in when a run starts: Play Games nor Facebook.
+            GooglePlayGames.PlayGamesPlatform.Instance.SignOut();
+            typeof(Facebook.Unity.AccessToken).GetProperty("CurrentAccessToken").SetValue(null, null);
         }
 
         // Sets a static field of a game type back to its start value, as a new run has it.

@@ -23,7 +23,7 @@ namespace Game.Tests
             return 200f + 120f * Array.IndexOf(order, type);
         }
 
-        static void SelectTool(string name)
+        internal static void SelectTool(string name)
         {
             if (Active("Toolbar") == null)
             {
@@ -35,7 +35,7 @@ namespace Game.Tests
             }
         }
 
-        static T BuildAt<T>(string screen) where T : BaseBlock
+        internal static T BuildAt<T>(string screen) where T : BaseBlock
         {
             SelectTool(typeof(T) == typeof(ParkTree) ? "Tree" : typeof(T).Name);
             Command("press " + screen);
@@ -49,7 +49,7 @@ namespace Game.Tests
             return BuildAt<Residential>(screen);
         }
 
-        static string ScreenOf(Vector3 world)
+        internal static string ScreenOf(Vector3 world)
         {
             Vector3 screen = Camera.main.WorldToScreenPoint(world);
             return ((int)screen.x) + " " + ((int)screen.y);

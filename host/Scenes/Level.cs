@@ -130,7 +130,9 @@ namespace Host
             FriendHeightMarker friend = marker.AddComponent<FriendHeightMarker>();
             Button button = Host.Build.Button("Friend", marker.transform, null, friend.OnButtonClick);
             Host.Build.Set(friend, "m_picture", button.GetComponent<Image>());
-            Host.Build.Set(friend, "m_nameText", Host.Build.Label("FriendName", marker.transform, null));
+            Text name = Host.Build.Label("FriendName", marker.transform, null);
+            name.gameObject.SetActive(false);
+            Host.Build.Set(friend, "m_nameText", name);
             manager.m_friendMarkerTemplate = marker;
         }
 

@@ -223,6 +223,8 @@ namespace Host
         static GameObject GameServicesConnectingPrefab()
         {
             GameServicesConnectingPanel panel = Host.Build.Panel<GameServicesConnectingPanel>("GameServicesConnectingPanel", null);
+            Host.Build.Set(panel, "m_enterTransition", Host.Build.Clip("PanelIn", 0.25f));
+            panel.gameObject.AddComponent<UnscaledAnimation>();
             Host.Build.Label("ConnectingText", panel.transform, "settings/connecting");
             MessageBox error = null;
             error = MessageBox("ErrorBox", panel.transform, "settings/sign_in_error", 0,

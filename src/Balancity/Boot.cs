@@ -15,6 +15,7 @@ namespace Balancity
         void Start()
         {
             GameServices.Init();
+            OnlineServices.Init();
             if (PlayerProfile.AutoSignInGameServices)
             {
                 GameServices.SignIn(null);

@@ -22,8 +22,16 @@ namespace Balancity
                 FB.Init(() => Login(done));
                 return;
             }
-            FB.LogInWithReadPermissions(new[] { "public_profile", "user_friends" },
-                result => done(string.IsNullOrEmpty(result.Error) && !result.Cancelled && FB.IsLoggedIn));
+            FB.LogInWithReadPermissions(new[] { "public_profile", "user_friends" }, result =>
+            {
+                bool success = string.IsNullOrEmpty(result.Error) && !result.Cancelled && FB.IsLoggedIn;
+                if (success)
+                {
+                    // The online back end links the player to the account, for friends' heights.
+                    Services.OnlineServices.LinkFacebook(AccessToken.CurrentAccessToken.UserId);
+                }
+                done(success);
+            });
         }
 
         /// <summary>

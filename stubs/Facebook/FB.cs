@@ -1,7 +1,12 @@
 // Stand-in for the Facebook SDK for Unity (Facebook.Unity): a sign-in stand-in that logs in a
-// local player at once; the Graph API knows only that player's name: no friends, no pictures.
+// local player at once. The player's friends are those listed in facebook_friends.json under
+// Application.persistentDataPath (no file: no friends), read on each call; the Graph API answers,
+// while logged in, the player's friends and the name and a blank picture of the player and of
+// each friend.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Text.Json;
 using UnityEngine;
 
 namespace Facebook.Unity
@@ -49,6 +54,19 @@ namespace Facebook.Unity
         public const string LocalUserId = "local";
         public const string LocalUserName = "Player";
 
+        const string FriendsFileName = "facebook_friends.json";
+
+        // The blank picture's size, that of the Graph's square picture.
+        const int PictureSize = 50;
+
+        class Friend
+        {
+            public string Id { get; set; }
+            public string Name { get; set; }
+        }
+
+        static readonly JsonSerializerOptions s_options = new JsonSerializerOptions { PropertyNameCaseInsensitive = true };
+
         public static bool IsInitialized { get; private set; }
 
         public static bool IsLoggedIn
@@ -93,9 +111,10 @@ namespace Facebook.Unity
         }
 
         /// <summary>
-        /// Answers at once. "/{id}/picture..." → no texture, Error "no picture";
-        /// "/{id}?fields=name" → {"id", "name"} for the logged-in local player ("me" or "local"),
-        /// else Error "not found".
+        /// Answers at once, while logged in: "/{id}/friends" of the player ("me" or "local") →
+        /// {"data": [{"id", "name"}, …]}; "/{id}/picture..." of the player or a friend → a blank
+        /// texture; "/{id}?fields=name" of the player or a friend → {"id", "name"}; else Error
+        /// "not found".
         /// </summary>
         public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null)
         {
@@ -117,23 +136,40 @@ namespace Facebook.Unity
                 queryString = query.Substring(questionMark + 1);
             }
             string[] segments = path.Trim('/').Split('/');
-
-            if (segments.Length >= 2 && segments[1] == "picture")
+            if (!IsLoggedIn)
             {
-                return new GraphResult("no picture", null);
+                return new GraphResult("not found", null);
             }
-            if (segments.Length == 1 && HasNameField(queryString))
+
+            string id = segments[0] == "me" ? AccessToken.CurrentAccessToken.UserId : segments[0];
+            List<Friend> friends = ReadFriends();
+            Friend known = friends.Find(f => f.Id == id);
+            string name = id == AccessToken.CurrentAccessToken.UserId ? LocalUserName : known != null ? known.Name : null;
+
+            if (segments.Length == 2 && segments[1] == "friends" && id == AccessToken.CurrentAccessToken.UserId)
             {
-                string id = segments[0];
-                if (IsLoggedIn && (id == "me" || id == AccessToken.CurrentAccessToken.UserId))
+                List<object> data = new List<object>();
+                foreach (Friend friend in friends)
                 {
-                    Dictionary<string, object> dictionary = new Dictionary<string, object>();
-                    dictionary["id"] = AccessToken.CurrentAccessToken.UserId;
-                    dictionary["name"] = LocalUserName;
-                    return new GraphResult(null, dictionary);
+                    data.Add(new Dictionary<string, object> { { "id", friend.Id }, { "name", friend.Name } });
                 }
+                return new GraphResult(null, new Dictionary<string, object> { { "data", data } });
+            }
+            if (segments.Length == 2 && segments[1] == "picture" && name != null)
+            {
+                return new GraphResult(null, null, new Texture2D(PictureSize, PictureSize));
+            }
+            if (segments.Length == 1 && HasNameField(queryString) && name != null)
+            {
+                return new GraphResult(null, new Dictionary<string, object> { { "id", id }, { "name", name } });
             }
             return new GraphResult("not found", null);
+        }
+
+        private static List<Friend> ReadFriends()
+        {
+            string path = Path.Combine(Application.persistentDataPath, FriendsFileName);
+            return File.Exists(path) ? JsonSerializer.Deserialize<List<Friend>>(File.ReadAllText(path), s_options) : new List<Friend>();
         }
 
         private static bool HasNameField(string queryString)
@@ -170,15 +206,16 @@ namespace Facebook.Unity
 
     internal class GraphResult : IGraphResult
     {
-        public GraphResult(string error, IDictionary<string, object> resultDictionary)
+        public GraphResult(string error, IDictionary<string, object> resultDictionary, Texture2D texture = null)
         {
             Error = error;
             ResultDictionary = resultDictionary ?? new Dictionary<string, object>();
+            Texture = texture;
         }
 
         public string Error { get; private set; }
         public bool Cancelled { get { return false; } }
         public IDictionary<string, object> ResultDictionary { get; private set; }
-        public Texture2D Texture { get { return null; } }
+        public Texture2D Texture { get; private set; }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using DeltaDNA;
+using OnlineBackend;
 using UnityEngine;
 
 namespace Balancity.Services
@@ -11,6 +12,9 @@ namespace Balancity.Services
     /// </summary>
     public static class OnlineServices
     {
+        // The back end's id of this device's player; null until Init has logged in.
+        private static string m_userId;
+
         /// <summary>
         /// One image message request: ask for an engagement at a decision point, fetch its
         /// images, show it. Subclasses follow it through the hooks.
@@ -122,7 +126,7 @@ namespace Balancity.Services
 
         public static bool Connected
         {
-            get { throw new System.NotImplementedException(); }
+            get { return m_userId != null; }
         }
 
         /// <summary>
@@ -130,15 +134,35 @@ namespace Balancity.Services
         /// </summary>
         public static string UserId
         {
-            get { throw new System.NotImplementedException(); }
+            get { return m_userId; }
         }
 
         /// <summary>
-        /// Posts the player's height and population.
+        /// Called once at boot: the back end gives this device its player id.
+        /// </summary>
+        public static void Init()
+        {
+            GameServer.LoginWithDevice(SystemInfo.deviceUniqueIdentifier, playerId => m_userId = playerId);
+        }
+
+        /// <summary>
+        /// Links the player to the Facebook account just logged in, so friends find each other.
+        /// </summary>
+        public static void LinkFacebook(string facebookId)
+        {
+            GameServer.LinkFacebook(m_userId, facebookId);
+        }
+
+        /// <summary>
+        /// Posts the player's height and population; only levels with a height leaderboard
+        /// (the free build) count.
         /// </summary>
         public static void PostStats()
         {
-            throw new System.NotImplementedException();
+            if (MonoSingleton<LevelConfig>.Instance.HasMaxHeightLeaderboard)
+            {
+                GameServer.PostStats(m_userId, MonoSingleton<MainLoop>.Instance.MaxHeight, MonoSingleton<ResidentialManager>.Instance.TotalPopulationReal);
+            }
         }
 
         /// <summary>
@@ -150,16 +174,36 @@ namespace Balancity.Services
         }
 
         /// <summary>
-        /// Debug only.
+        /// Debug only: prints every live-tunable value of the configuration (the global config,
+        /// its store and camera settings) as the dictionary the live data would overwrite.
         /// </summary>
         public static void CreateFullDictionary()
         {
-            throw new System.NotImplementedException();
+            GlobalConfig config = MonoSingleton<ProgressionManager>.Instance.GetGlobalConfig();
+            Dictionary<string, string> dictionary = new Dictionary<string, string>();
+            Welsarex.JALVIRIATools.Object2Dictionary(config, "GlobalConfig", dictionary, true);
+            Welsarex.JALVIRIATools.Object2Dictionary(config.GetStoreConfig(), "StoreConfig", dictionary, true);
+            Welsarex.JALVIRIATools.Object2Dictionary(config.GetCameraConfig(), "CameraConfig", dictionary, true);
+            foreach (KeyValuePair<string, string> entry in dictionary)
+            {
+                Debug.Log(entry.Key + " = " + entry.Value);
+            }
         }
 
+        /// <summary>
+        /// The player's own score and those of the Facebook friends who play.
+        /// </summary>
         public static void UpdateFriendHeights(Action<List<FriendScoreInfo>> done)
         {
-            throw new System.NotImplementedException();
+            GameServer.GetFriendScores(m_userId, players =>
+            {
+                List<FriendScoreInfo> scores = new List<FriendScoreInfo>();
+                foreach (Player player in players)
+                {
+                    scores.Add(new FriendScoreInfo { m_playerId = player.PlayerId, m_playerScore = player.BestHeight });
+                }
+                done(scores);
+            });
         }
 
         /// <summary>
@@ -167,7 +211,7 @@ namespace Balancity.Services
         /// </summary>
         public static void GetFacebookIdFromUserId(string playerId, Action<string> done)
         {
-            throw new System.NotImplementedException();
+            GameServer.GetFacebookId(playerId, done);
         }
     }
 }
