@@ -60,11 +60,14 @@ namespace Game.Tests
             Frames(1f);
             Assert.True(Social.localUser.authenticated);
             Assert.True(PlayerProfile.AutoSignInGameServices);
+            Restart();
+            Assert.True(Social.localUser.authenticated);
 
             GlobalConfig config = ProgressionManager.Instance.GetGlobalConfig();
             ProgressionManager.Instance.IncreaseAchievement(config.GetAchievement(Host.Configs.FireFighter), 5);
             Assert.Equal(50d, Achieved(Host.Configs.FireFighter));
 
+            Click("Settings");
             Click("SignOut");
             Assert.False(Social.localUser.authenticated);
             ProgressionManager.Instance.UnlockAchievement(config.GetAchievement(Host.Configs.Nero));
