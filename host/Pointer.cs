@@ -38,16 +38,15 @@ namespace Host
         // image over the whole screen.
         public static GameObject Blocker()
         {
-            Canvas top = Object.FindObjectsOfType<Canvas>()
-                .Where(c => c.isActiveAndEnabled && c.GetComponent<Image>() != null && Contains(c.gameObject, Vector2.zero)
-                    && Contains(c.gameObject, new Vector2(Screen.width - 1, Screen.height - 1)))
-                .OrderByDescending(c => c.sortingOrder)
-                .FirstOrDefault();
-            if (top == null || Object.FindObjectsOfType<Canvas>().Any(c => c.isActiveAndEnabled && c.sortingOrder > top.sortingOrder))
+            Canvas[] canvases = Object.FindObjectsOfType<Canvas>().Where(c => c.isActiveAndEnabled).ToArray();
+            if (canvases.Length == 0)
             {
                 return null;
             }
-            return top.gameObject;
+            int top = canvases.Max(c => c.sortingOrder);
+            Canvas blocker = canvases.FirstOrDefault(c => c.sortingOrder == top && c.GetComponent<Image>() != null
+                && Contains(c.gameObject, Vector2.zero) && Contains(c.gameObject, new Vector2(Screen.width - 1, Screen.height - 1)));
+            return blocker == null ? null : blocker.gameObject;
         }
 
         public static bool Blocks(GameObject target)

@@ -85,7 +85,6 @@ namespace Game.Tests
         [Fact]
         public void SignInIsRefusedBeforeTheServicesStart()
         {
-            GameObject panel = Host.Build.Panel<GameServicesConnectingPanel>("Connecting", null).gameObject;
             bool? signedIn = null;
             typeof(Boot).Assembly.GetType("Balancity.Services.GameServices").GetMethod("SignIn")
                 .Invoke(null, new object[] { new System.Action<bool>(ok => signedIn = ok) });
