@@ -20,7 +20,7 @@ namespace Host
             Build.Set(config, "m_storeConfig", Store());
             Build.Set(config, "m_achievements", Achievements());
             Build.Set(config, "m_cameraConfig", new GlobalConfig.CameraConfig());
-            Build.Set(config, "m_polutionPrefabs", new GameObject[0]);
+            Build.Set(config, "m_polutionPrefabs", new[] { Blocks.Marker("PolutionCloud") });
             BoosterVault boosters = ScriptableObject.CreateInstance<BoosterVault>();
             boosters.m_boosts = new BoosterBase[0];
             Build.Set(config, "m_boosterVault", boosters);
@@ -60,6 +60,7 @@ namespace Host
             ui.m_alertNoWork = Blocks.Marker("AlertNoWork");
             ui.m_alertNoElevator = Blocks.Marker("AlertNoElevator");
             ui.m_fireworksPrefab = Blocks.Marker("Fireworks");
+            ui.m_solarPlantHeatingFx = Blocks.Marker("SolarHeatingSmoke");
             ui.m_dooberCoin = DooberCoin();
             return ui;
         }
@@ -79,6 +80,7 @@ namespace Host
         // citizens saved and the free build's milestones.
         public const string HeightAchievement = "achievement_height_", MilestoneAchievement = "achievement_milestone_";
         public const string FireFighter = "achievement_fire_fighter", Nero = "achievement_nero", Repressor = "achievement_repressor", CitizenSavior = "achievement_citizen_savior";
+        public const string RocketAchievement = "achievement_rocket";
         public static readonly int[] AchievementHeights = { 100, 300 };
 
         static Achievement[] Achievements()
@@ -93,6 +95,7 @@ namespace Host
                 Achievement(CitizenSavior, 10),
                 Achievement(MilestoneAchievement + 1, 0),
                 Achievement(MilestoneAchievement + 2, 0),
+                Achievement(RocketAchievement, 0),
             };
         }
 

@@ -145,8 +145,9 @@ namespace Host
             return true;
         }
 
-        // The touch frames still to give, one a frame, and the fingers held after them.
-        static readonly Queue<UnityEngine.Touch[]> s_touchFrames = new Queue<UnityEngine.Touch[]>();
+        // The touch frames still to give, one a frame, each with whether it is over the UI, and
+        // the fingers held after them.
+        static readonly Queue<(UnityEngine.Touch[] touches, bool overUI)> s_touchFrames = new Queue<(UnityEngine.Touch[], bool)>();
         static Vector2[] s_fingers = new Vector2[0];
         static bool s_held;
         // The UI object the first finger pressed, and the one it is over now.
@@ -168,8 +169,9 @@ namespace Host
         }
 
         // A touch of one or two fingers: tap (press and release), press, or move of the held
-        // fingers. The UI object under the first finger gets its pointer events; while a
-        // full-screen panel shows on top, the world gets no touch.
+        // fingers. The UI object under the first finger gets its pointer events, and the game
+        // sees the touch as over the UI; while a full-screen panel shows on top, every touch is
+        // over it.
         static void Touch(string kind, Vector2[] points)
         {
             if (kind == "move" && !s_held)
@@ -191,10 +193,7 @@ namespace Host
             s_overUI = over;
             s_fingers = points;
             s_held = kind != "tap";
-            if (Pointer.Blocker() == null)
-            {
-                s_touchFrames.Enqueue(Fingers(kind == "move" ? TouchPhase.Moved : TouchPhase.Began));
-            }
+            s_touchFrames.Enqueue((Fingers(kind == "move" ? TouchPhase.Moved : TouchPhase.Began), s_pressedUI != null));
             if (kind == "tap")
             {
                 Release();
@@ -204,10 +203,7 @@ namespace Host
         static void Release()
         {
             s_held = false;
-            if (Pointer.Blocker() == null)
-            {
-                s_touchFrames.Enqueue(Fingers(TouchPhase.Ended));
-            }
+            s_touchFrames.Enqueue((Fingers(TouchPhase.Ended), s_pressedUI != null));
             Pointer.Up(s_pressedUI, s_overUI);
             Pointer.Exit(s_overUI);
             s_pressedUI = s_overUI = null;
@@ -225,9 +221,11 @@ namespace Host
             EventSystem.StandInPointerOverUI = s_pressedUI != null;
             if (s_touchFrames.Count > 0)
             {
-                Input.SetTouches(s_touchFrames.Dequeue());
+                (UnityEngine.Touch[] touches, bool overUI) frame = s_touchFrames.Dequeue();
+                EventSystem.StandInPointerOverUI = frame.overUI;
+                Input.SetTouches(frame.touches);
             }
-            else if (s_held && Pointer.Blocker() == null)
+            else if (s_held)
             {
                 Input.SetTouches(Fingers(TouchPhase.Stationary));
             }
@@ -264,7 +262,8 @@ namespace Host
             return text.ToString();
         }
 
-        // Writes the object if it or an object under it shows a text or a button.
+        // Writes the object if it or an object under it shows a text, a button or a picture in the
+        // world (with its world position, and its opacity when see-through).
         static void Describe(Transform t, int depth, StringBuilder text)
         {
             if (!t.gameObject.activeInHierarchy)
@@ -281,6 +280,12 @@ namespace Host
             if (button != null)
             {
                 parts.Append(button.enabled && button.interactable ? " [button]" : " [button, off]");
+            }
+            SpriteRenderer sprite = t.GetComponent<SpriteRenderer>();
+            if (sprite != null)
+            {
+                parts.Append(string.Format(CultureInfo.InvariantCulture, " at ({0:0.#}, {1:0.#})", t.position.x, t.position.y));
+                parts.Append(sprite.color.a < 1f ? string.Format(CultureInfo.InvariantCulture, " opacity {0:0.##}", sprite.color.a) : "");
             }
             var children = new StringBuilder();
             foreach (Transform child in t)

@@ -13,14 +13,14 @@ namespace Game.Tests
     public class LevelTests : GameTest
     {
         // Screen points of the free build at its start: the world's x = 0 is at 540, y = 0 at 411,
-        // one unit is 137 pixels; the toolbar's buttons sit at y = 250.
+        // one unit is 137 pixels.
         const string OverPlatform = "540 480";
-        const float ToolbarY = 250f;
 
-        static float ToolX(BlockType type)
+        // The screen point of an active UI object.
+        internal static string ScreenPointOf(string name)
         {
-            BlockType[] order = { BlockType.Basic, BlockType.Residential, BlockType.Office, BlockType.PowerPlant, BlockType.Tree, BlockType.SpecialBuilding };
-            return 200f + 120f * Array.IndexOf(order, type);
+            Vector3 position = Active(name).transform.position;
+            return ((int)position.x) + " " + ((int)position.y);
         }
 
         internal static void SelectTool(string name)
@@ -127,7 +127,7 @@ namespace Game.Tests
             Click("Build");
             Assert.NotNull(Active("Toolbar"));
             Assert.False(HudBuildButtons.Instance.GetToolButton(HudBuildButtons.ToolMode.BuildBlock, BlockType.SpecialBuilding).Enabled);
-            Command("press " + ToolX(BlockType.SpecialBuilding) + " " + ToolbarY);
+            Command("press " + ScreenPointOf("SpecialBuilding"));
             Frames(1f);
             Assert.NotNull(Active("Tooltip"));
             Assert.Contains("Reach the next milestone height to build it.", Host.Commands.Show());

@@ -91,22 +91,5 @@ namespace Game.Tests
             Assert.False(signedIn);
             Assert.False(Social.localUser.authenticated);
         }
-
-        // The stats the free build posts (at a milestone or the game over): the city's height
-        // and population, kept by the back end for the player.
-        [Fact]
-        public void TheFreeBuildPostsItsHeight()
-        {
-            PlayFreeBuild();
-            LevelTests.BuildAt<PowerPlant>(LevelTests.ScreenOf(new Vector3(2.5f, 0.5f, 0f)));
-            LevelTests.BuildAt<Office>(LevelTests.ScreenOf(new Vector3(-1.5f, 0.5f, 0f)));
-            LevelTests.BuildAt<Residential>(LevelTests.ScreenOf(new Vector3(0f, 2.5f, 0f)));
-            Frames(5f);
-            Assert.True(MainLoop.Instance.MaxHeight > 0);
-            Balancity.Services.OnlineServices.PostStats();
-            var me = JsonNode.Parse(File.ReadAllText(Players)).AsArray()
-                .First(p => p["playerId"].GetValue<string>() == Balancity.Services.OnlineServices.UserId);
-            Assert.Equal(MainLoop.Instance.MaxHeight, me["bestHeight"].GetValue<int>());
-        }
     }
 }

@@ -1,6 +1,7 @@
 // The level's HUD, as the level's scripts look it up: the menu manager with its counters, the
 // build toggle and toolbar with one tool button per block type of the level, the tooltip, the
-// main buttons, the goals container with its banners, the advisor and the alert buttons. UI
+// main buttons, the goals container with its banners, the advisor, the alert buttons and the
+// milestone celebration panel. UI
 // objects sit at screen pixels (the canvas covers the screen), so the host's touches find them.
 using System;
 using Balancity;
@@ -35,6 +36,7 @@ namespace Host
             BuildButtons(root.transform, config);
             MainButtons(root.transform);
             manager.m_hudGoalsContainer = GoalsContainer(root.transform);
+            manager.m_milestoneCelebrationPrefab = MilestoneCelebration();
             Advisor(root.transform);
             return root;
         }
@@ -78,19 +80,19 @@ namespace Host
             HudBuildButtons buttons = go.AddComponent<HudBuildButtons>();
 
             GameObject toolbar = Host.Build.Child("Toolbar", go.transform);
-            GameObject panel = UIObject("ToolbarPanel", toolbar.transform, new Vector2(540f, 250f), 1080f, 120f);
+            GameObject panel = UIObject("ToolbarPanel", toolbar.transform, new Vector2(540f, 310f), 1080f, 240f);
             GameObject highlight = Host.Build.Prefab("NewBadge");
             highlight.AddComponent<RectTransform>();
             Host.Build.Label("Label", highlight.transform, "hud/new");
             Host.Build.Set(buttons, "m_buttonNewHighlight", highlight);
 
-            float x = 80f;
-            ToolButton(panel.transform, "Demolish", HudBuildButtons.ToolMode.DestroyBlock, BlockType.Basic, ref x);
+            int index = 0;
+            ToolButton(panel.transform, "Demolish", HudBuildButtons.ToolMode.DestroyBlock, BlockType.Basic, ref index);
             foreach (BlockType type in Enum.GetValues(typeof(BlockType)))
             {
                 if (type >= BlockType.Basic && type < BlockType.Max && (type == BlockType.SpecialBuilding || config.m_blocksSetup.GetBlockTypeSetup(type) != null))
                 {
-                    ToolButton(panel.transform, type.ToString(), HudBuildButtons.ToolMode.BuildBlock, type, ref x);
+                    ToolButton(panel.transform, type.ToString(), HudBuildButtons.ToolMode.BuildBlock, type, ref index);
                 }
             }
 
@@ -105,6 +107,8 @@ namespace Host
             Host.Build.Set(buttons, "m_buildDeniedPrefab", Blocks.Marker("BuildDenied"));
             Host.Build.Set(buttons, "m_buildAreaPrefab", Blocks.Marker("BuildArea"));
             Host.Build.Set(buttons, "m_blocksLayerMask", new LayerMask { value = 1 << BlocksLayer });
+            Host.Build.Set(buttons, "m_chopperTargetLayerMask", new LayerMask { value = 1 << TapActorsLayer });
+            Host.Build.Set(buttons, "m_airplaneTargetLayerMask", new LayerMask { value = 1 << TapActorsLayer });
             Host.Build.Set(buttons, "m_tooltipAppearTime", 0.5f);
             Host.Build.Set(buttons, "m_tooltip", Tooltip(go.transform));
 
@@ -115,12 +119,12 @@ namespace Host
             Host.Build.Set(buttons, "m_disasterButtons", disasterButton);
         }
 
-        // A tool button: a click selects its tool; pressing, releasing and sliding off reach it as
-        // the inspector's pointer events do.
-        static void ToolButton(Transform panel, string name, HudBuildButtons.ToolMode mode, BlockType type, ref float x)
+        // A tool button, nine to a row from the toolbar's bottom row up: a click selects its tool;
+        // pressing, releasing and sliding off reach it as the inspector's pointer events do.
+        static void ToolButton(Transform panel, string name, HudBuildButtons.ToolMode mode, BlockType type, ref int index)
         {
-            GameObject go = UIObject(name, panel, new Vector2(x, 250f), 110f, 110f);
-            x += 120f;
+            GameObject go = UIObject(name, panel, new Vector2(80f + 120f * (index % 9), 250f + 120f * (index / 9)), 110f, 110f);
+            index++;
             go.AddComponent<Image>();
             Button button = go.AddComponent<Button>();
             HudToolButton tool = go.AddComponent<HudToolButton>();
@@ -139,12 +143,12 @@ namespace Host
 
         static HudToolButtonTooltip Tooltip(Transform parent)
         {
-            GameObject go = UIObject("Tooltip", parent, new Vector2(540f, 450f), 600f, 200f);
+            GameObject go = UIObject("Tooltip", parent, new Vector2(540f, 550f), 600f, 200f);
             go.SetActive(false);
             HudToolButtonTooltip tooltip = go.AddComponent<HudToolButtonTooltip>();
-            GameObject container = UIObject("Container", go.transform, new Vector2(540f, 450f), 600f, 200f);
+            GameObject container = UIObject("Container", go.transform, new Vector2(540f, 550f), 600f, 200f);
             Host.Build.Set(tooltip, "m_container", container.GetComponent<RectTransform>());
-            Host.Build.Set(tooltip, "m_arrowTransform", UIObject("Arrow", container.transform, new Vector2(540f, 350f), 20f, 20f).GetComponent<RectTransform>());
+            Host.Build.Set(tooltip, "m_arrowTransform", UIObject("Arrow", container.transform, new Vector2(540f, 450f), 20f, 20f).GetComponent<RectTransform>());
             Host.Build.Set(tooltip, "m_blockName", Host.Build.Label("Name", container.transform, null));
             Host.Build.Set(tooltip, "m_blockDescription", Host.Build.Label("Description", container.transform, null));
             Host.Build.Set(tooltip, "m_tooltipAnimationScale", new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.2f, 1f)));
@@ -235,6 +239,66 @@ namespace Host
             advisor.m_advisorAnimation.AddClip(advisor.m_advisorAnimation.clip, "AdvisorOpen");
             Button tap = Host.Build.Button("AdvisorTap", panel.transform, null, advisor.OnAdvisorTap);
             tap.GetComponent<RectTransform>().sizeDelta = new Vector2(1000f, 300f);
+        }
+    
+        // The full-screen milestone celebration: the milestone icons, the new height limit and
+        // population target rolling up, and Continue. Its animator opens (swapping in the reached
+        // milestone's icon, then rolling the numbers), skips to the end on a tap and closes.
+        static GameObject MilestoneCelebration()
+        {
+            MilestoneCelebration panel = Host.Build.Panel<MilestoneCelebration>("MilestoneCelebration", null);
+            GameObject go = panel.gameObject;
+            RectTransform rect = go.GetComponent<RectTransform>();
+            rect.position = new Vector3(540f, 960f, 0f);
+            rect.sizeDelta = new Vector2(1080f, 1920f);
+            go.GetComponent<Canvas>().sortingOrder = 10;
+            go.AddComponent<Image>();
+            go.AddComponent<CanvasGroup>();
+            Host.Build.Label("Title", go.transform, "milestone/title");
+            Host.Build.Label("HeightLimitTitle", go.transform, "milestone/height_limit");
+            Host.Build.Set(panel, "m_textNewHeightLimit", Host.Build.Label("HeightLimit", go.transform, null));
+            Host.Build.Label("NextTargetTitle", go.transform, "milestone/next_target");
+            Host.Build.Set(panel, "m_textNextTarget", Host.Build.Label("NextTarget", go.transform, null));
+            GameObject icons = Host.Build.Child("Milestones", go.transform);
+            Host.Build.Set(panel, "m_imageNewMilestone", Host.Build.Child("NewMilestone", icons.transform).AddComponent<Image>());
+            Host.Build.Set(panel, "m_imageLockedMilestone", Host.Build.Child("LockedMilestone", icons.transform).AddComponent<Image>());
+            panel.m_currentMilestoneIcon = Host.Build.Child("CurrentMilestone", go.transform).AddComponent<Image>();
+            Button next = Host.Build.Button("Continue", go.transform, "milestone/continue", panel.Finish);
+            next.transform.position = new Vector3(540f, 300f, 0f);
+
+            // The game pauses under a panel: the animator runs in unscaled time.
+            Animator animator = go.AddComponent<Animator>();
+            animator.updateMode = AnimatorUpdateMode.UnscaledTime;
+            panel.m_myAnimator = animator;
+            AnimationClip open = Host.Build.Clip("MilestoneOpen", 1f);
+            open.events = new[]
+            {
+                new AnimationEvent { functionName = "UpdateNewMilestoneImage", time = 0.5f },
+                new AnimationEvent { functionName = "StartNewHeightTargetChange", time = 1f },
+            };
+            AnimationClip skipped = Host.Build.Clip("MilestoneSkipped", 0f);
+            skipped.events = new[] { new AnimationEvent { functionName = "UpdateNewMilestoneImage" } };
+            panel.m_openAnimation = open;
+            panel.m_idleAnimation = Host.Build.Clip("MilestoneIdle", 1f);
+            panel.m_closeAnimation = CloseClip("MilestoneClose");
+            panel.m_closeAnimationLastMS = CloseClip("MilestoneCloseLast");
+            animator.StandInAddState(open.name, open);
+            animator.StandInAddState(skipped.name, skipped);
+            animator.StandInAddState(panel.m_idleAnimation.name, panel.m_idleAnimation, ScriptableObject.CreateInstance<CheckForLastMilestone>());
+            animator.StandInAddState(panel.m_closeAnimation.name, panel.m_closeAnimation);
+            animator.StandInAddState(panel.m_closeAnimationLastMS.name, panel.m_closeAnimationLastMS);
+            animator.StandInAddTransition(open.name, panel.m_idleAnimation.name);
+            animator.StandInAddTransition(skipped.name, panel.m_idleAnimation.name);
+            animator.StandInAddTrigger("Skip", skipped.name);
+            animator.StandInDefaultState = open.name;
+            return go;
+        }
+
+        static AnimationClip CloseClip(string name)
+        {
+            AnimationClip clip = Host.Build.Clip(name, 0.5f);
+            clip.events = new[] { new AnimationEvent { functionName = "OnEndFinishCloseAnimation", time = 0.5f } };
+            return clip;
         }
     }
 }

@@ -35,13 +35,16 @@ namespace Host
             config.m_cameraStartPos = new Vector2(0f, 4f);
             config.m_cameraStartZoom = 7f;
             config.m_blocksSetup = Blocks.Setup(root.transform);
-            config.m_milestoneSetup = Milestones(root.transform, 60, 150, 300);
+            config.m_milestoneSetup = Milestones(root.transform, new[] { 60, 150, 300 }, new[] { 20, 60, 150 });
+            config.m_smogEnabled = true;
+            config.m_smogPowerPlantFactor = 4;
             // No disaster yet: their prefabs and controls are not built.
             config.m_firesEnabled = config.m_riotsEnabled = config.m_robberiesEnabled = config.m_earthquakesEnabled = false;
             return config;
         }
 
-        static MilestoneSetup Milestones(Transform parent, params int[] heights)
+        // Each milestone's height limit and the population that lets its building be built.
+        static MilestoneSetup Milestones(Transform parent, int[] heights, int[] populations)
         {
             GlobalConfig global = ProgressionManager.Instance.GetGlobalConfig();
             MilestoneSetup setup = Host.Build.Child("MilestoneSetup", parent).AddComponent<MilestoneSetup>();
@@ -50,8 +53,8 @@ namespace Host
             {
                 setup.m_milestones[i] = new MilestoneSetup.MilestoneConfig();
                 setup.m_milestones[i].m_maxHeight = heights[i];
-                setup.m_milestones[i].m_maxPopulation = 100 * (i + 1);
-                setup.m_milestones[i].m_achievement = global.GetAchievement(Configs.MilestoneAchievement + i);
+                setup.m_milestones[i].m_maxPopulation = populations[i];
+                setup.m_milestones[i].m_achievement = global.GetAchievement(Configs.MilestoneAchievement + (i + 1));
             }
             return setup;
         }
@@ -69,6 +72,10 @@ namespace Host
             FireMgr fires = managers.AddComponent<FireMgr>();
             fires.m_fireFighterAchievement = global.GetAchievement(Configs.FireFighter);
             fires.m_neroAchievement = global.GetAchievement(Configs.Nero);
+            fires.m_fireVFX = FirePrefab();
+            fires.m_fireLoopSound = Host.Build.Sound("FireLoop");
+            fires.m_fireTimerRange = new Vector2(60f, 120f);
+            fires.m_fireSpreadingTimerRange = new Vector2(15f, 30f);
             managers.AddComponent<RiotManager>().m_repressorAchievement = global.GetAchievement(Configs.Repressor);
             managers.AddComponent<RobberyManager>();
             managers.AddComponent<FallenCitizenManager>().m_citizenSaviorAchievement = global.GetAchievement(Configs.CitizenSavior);
@@ -78,7 +85,7 @@ namespace Host
             // The power-up bar stays empty until its power-ups come.
             Component powerups = managers.AddComponent(typeof(MainLoop).Assembly.GetType("Balancity.PowerupMgr"));
             Host.Build.Set(powerups, "m_powerupPrefabs", new GameObject[0]);
-            Host.Build.Set(managers.AddComponent<SmogManager>(), "m_clouds", new System.Collections.Generic.List<SpriteRenderer>());
+            Smog(managers);
 
             GameObject scenario = Host.Build.Inactive("ScenarioBasics");
             ScenarioBasics basics = scenario.AddComponent<ScenarioBasics>();
@@ -134,6 +141,31 @@ namespace Host
             name.gameObject.SetActive(false);
             Host.Build.Set(friend, "m_nameText", name);
             manager.m_friendMarkerTemplate = marker;
+        }
+
+        // The smog layer: clouds across the sky that the smog manager fades in with the power
+        // plants.
+        static void Smog(GameObject managers)
+        {
+            var clouds = new System.Collections.Generic.List<SpriteRenderer>();
+            for (int i = 0; i < 2; i++)
+            {
+                GameObject cloud = Host.Build.Child("Smog" + i, managers.transform);
+                cloud.transform.position = new Vector3(-10f + 20f * i, 8f, 0f);
+                clouds.Add(cloud.AddComponent<SpriteRenderer>());
+            }
+            Host.Build.Set(managers.AddComponent<SmogManager>(), "m_clouds", clouds);
+        }
+
+        // A fire on a block: a flame that a tap finds on the tap actors' layer.
+        static GameObject FirePrefab()
+        {
+            GameObject fire = Host.Build.Prefab("Fire");
+            fire.layer = TapActorsLayer;
+            fire.AddComponent<SpriteRenderer>();
+            fire.AddComponent<BoxCollider2D>().isTrigger = true;
+            fire.AddComponent<Fire>();
+            return fire;
         }
 
         static GameObject ExplosionPrefab()

@@ -536,10 +536,8 @@ namespace Balancity
                 }
             }
 
-            // All-zero quaternion resets rotation; alpha is set to zero so every handed-out cloud
-            // fades in.
-            Quaternion q = new Quaternion(0, 0, 0, 0);
-            cloud.transform.rotation = q;
+            // The rotation is reset; alpha is set to zero so every handed-out cloud fades in.
+            cloud.transform.rotation = Quaternion.identity;
             cloud.transform.position = pos;
             cloud.SetActive(true);
 

@@ -2,7 +2,8 @@
 // UnityEngine). There is no controller asset: the host registers each state with its clip (and
 // behaviours) through the stand-in-only StandInAddState, and may add trigger and exit-time
 // transitions and a default state. A played state lasts its clip's length (0 when it has no clip
-// or no length is set: done at the next frame), in scaled time; normalizedTime grows from 0 to 1
+// or no length is set: done at the next frame), in scaled time (unscaled with the update mode
+// UnscaledTime, for panels shown while the game is paused); normalizedTime grows from 0 to 1
 // over it (and on, as in the engine). When the clip has played through, its AnimationEvents are
 // sent to the object with SendMessage. A state's behaviours get OnStateEnter when it is played.
 // Bool parameters are accepted; no transition reads them. Disabling the Animator forgets its state
@@ -13,6 +14,8 @@ using System.Linq;
 
 namespace UnityEngine
 {
+    public enum AnimatorUpdateMode { Normal = 0, AnimatePhysics = 1, UnscaledTime = 2 }
+
     public struct AnimatorStateInfo
     {
         public float normalizedTime { get; internal set; }
@@ -86,6 +89,8 @@ namespace UnityEngine
         }
 
         // ---- engine API ----
+
+        public AnimatorUpdateMode updateMode { get; set; }
 
         public void Play(string stateName)
         {
@@ -221,7 +226,7 @@ namespace UnityEngine
             }
             State s = m_current;
             float length = s.Length;
-            m_time += Time.deltaTime;
+            m_time += updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime;
             if (m_ended || m_time < length)
             {
                 return;
