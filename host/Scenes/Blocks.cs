@@ -1,8 +1,9 @@
 // The block prefabs of the levels and the blocks setup that lists them: each block is a one-unit
 // high box of blank art, a box collider and a body on the blocks' layer, tagged "Block", with the
-// block class of its type and what that class reads: suppliers' output, the windmill's wheel, the
-// solar plant's trigger over its roof, the tree's overlap trigger, the vehicles with their
-// waypoints, the tunnel's plane and one special building per milestone (the last one a rocket).
+// block class of its type and what that class reads: suppliers' output, the state pictures of
+// houses and offices, the windmill's wheel, the solar plant's trigger over its roof, the tree's
+// overlap trigger, the vehicles with their waypoints, the tunnel's plane and one special building
+// per milestone (the last one a rocket).
 // Residential and office blocks merge into a level-2 block twice as wide.
 using System.Collections.Generic;
 using Balancity;
@@ -37,6 +38,10 @@ namespace Host
             {
                 house.m_powerConsumption = 1;
                 house.m_workConsumption = 1;
+                foreach (string state in new[] { "m_spriteNormal", "m_spritePolluted", "m_spriteHappy", "m_spriteAbandoned", "m_spriteNoEnergy" })
+                {
+                    Host.Build.Set(house, state, Host.Build.Sprite(house.m_ghostBlockAreaSize, 1f));
+                }
             }
             // The apartments hold more people and need an elevator close by.
             Residential apartments = types[1].m_levels[1].m_prefab.GetComponent<Residential>();
@@ -47,6 +52,8 @@ namespace Host
             {
                 office.m_powerConsumption = 2;
                 office.m_workOutput = 10;
+                office.m_spriteNormal = Host.Build.Sprite(office.m_ghostBlockAreaSize, 1f);
+                office.m_spriteNoEnergy = Host.Build.Sprite(office.m_ghostBlockAreaSize, 1f);
             }
             foreach (PowerPlant plant in Prefabs<PowerPlant>(types))
             {
