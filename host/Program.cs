@@ -263,7 +263,7 @@ namespace Host
         }
 
         // Writes the object if it or an object under it shows a text, a button or a picture in the
-        // world (with its world position, and its opacity when see-through).
+        // world (with its world and screen positions, and its opacity when see-through).
         static void Describe(Transform t, int depth, StringBuilder text)
         {
             if (!t.gameObject.activeInHierarchy)
@@ -285,6 +285,11 @@ namespace Host
             if (sprite != null)
             {
                 parts.Append(string.Format(CultureInfo.InvariantCulture, " at ({0:0.#}, {1:0.#})", t.position.x, t.position.y));
+                if (Camera.main != null)
+                {
+                    Vector3 screen = Camera.main.WorldToScreenPoint(t.position);
+                    parts.Append(string.Format(CultureInfo.InvariantCulture, ", screen {0:0} {1:0}", screen.x, screen.y));
+                }
                 parts.Append(sprite.color.a < 1f ? string.Format(CultureInfo.InvariantCulture, " opacity {0:0.##}", sprite.color.a) : "");
             }
             var children = new StringBuilder();

@@ -2,8 +2,8 @@
 // high box of blank art, a box collider and a body on the blocks' layer, tagged "Block", with the
 // block class of its type and what that class reads: suppliers' output, the state pictures of
 // houses and offices, the windmill's wheel, the solar plant's trigger over its roof, the tree's
-// overlap trigger, the vehicles with their waypoints, the tunnel's plane and one special building
-// per milestone (the last one a rocket).
+// overlap trigger, the vehicles with their waypoints, the tunnel's plane, the stations' choppers
+// and one special building per milestone (the last one a rocket).
 // Residential and office blocks merge into a level-2 block twice as wide.
 using System.Collections.Generic;
 using Balancity;
@@ -31,6 +31,9 @@ namespace Host
                 Type(BlockType.TrainStation, Level(TrainStation())),
                 Type(BlockType.PlaneTunnel, Level(PlaneTunnel())),
                 Type(BlockType.ControlTower, Level(Block<ControlTower>("ControlTower", 1f))),
+                Type(BlockType.FireStation, Level(Station<FireStation>("FireStation"))),
+                Type(BlockType.PoliceStation, Level(Station<PoliceStation>("PoliceStation"))),
+                Type(BlockType.Hospital, Level(Station<Hospital>("Hospital"))),
                 Type(BlockType.SpecialBuilding, Level(Block<SpecialBuilding>("Monument", 1f)), Level(RocketBuilding())),
             };
             Host.Build.Set(setup, "m_blockSetup", types.ToArray());
@@ -238,6 +241,17 @@ namespace Host
             rocket.m_audio = Host.Build.Child("EngineSound", go.transform);
             rocket.m_audio.SetActive(false);
             rocket.m_rocketAchievement = ProgressionManager.Instance.GetGlobalConfig().GetAchievement(Configs.RocketAchievement);
+            return prefab;
+        }
+
+        // A station with the chopper it keeps above it.
+        static GameObject Station<T>(string name) where T : BasicStation
+        {
+            GameObject prefab = Block<T>(name, 1f);
+            GameObject chopper = Host.Build.Prefab(name + "Chopper");
+            chopper.AddComponent<SpriteRenderer>().sprite = Host.Build.Sprite(0.8f, 0.4f);
+            chopper.AddComponent<Chopper>();
+            prefab.GetComponent<T>().m_chopperPrefab = chopper;
             return prefab;
         }
 

@@ -23,10 +23,10 @@ namespace Host
             manager.m_powerupButtons = Host.Build.Child("PowerupButtons", root.transform);
             manager.m_dooberCanvas = Host.Build.Child("DooberCanvas", root.transform);
             manager.m_scrollHelper = Host.Build.Child("ScrollHelper", root.transform);
-            manager.m_alertFire = Alert("AlertFire", root.transform, manager.OnClickAlertFire);
-            manager.m_alertCrime = Alert("AlertCrime", root.transform, manager.OnClickAlertCrime);
-            manager.m_alertHealth = Alert("AlertHealth", root.transform, manager.OnClickAlertHealth);
-            manager.m_alertRiot = Alert("AlertRiot", root.transform, manager.OnClickAlertRiot);
+            manager.m_alertFire = Alert("AlertFire", root.transform, 0, manager.OnClickAlertFire);
+            manager.m_alertCrime = Alert("AlertCrime", root.transform, 1, manager.OnClickAlertCrime);
+            manager.m_alertHealth = Alert("AlertHealth", root.transform, 2, manager.OnClickAlertHealth);
+            manager.m_alertRiot = Alert("AlertRiot", root.transform, 3, manager.OnClickAlertRiot);
 
             GameObject credits = UIObject("Credits", root.transform, new Vector2(900f, 1850f));
             manager.m_creditsInfo = credits;
@@ -51,9 +51,11 @@ namespace Host
             return go;
         }
 
-        static GameObject Alert(string name, Transform parent, UnityEngine.Events.UnityAction onClick)
+        // An incident's alert, in a column down the right edge.
+        static GameObject Alert(string name, Transform parent, int index, UnityEngine.Events.UnityAction onClick)
         {
             Button button = Host.Build.Button(name, parent, null, onClick);
+            button.transform.position = new Vector3(1000f, 1600f - 120f * index, 0f);
             button.gameObject.SetActive(false);
             return button.gameObject;
         }
@@ -112,15 +114,48 @@ namespace Host
             Host.Build.Set(buttons, "m_tooltipAppearTime", 0.5f);
             Host.Build.Set(buttons, "m_tooltip", Tooltip(go.transform));
 
-            GameObject disasters = Host.Build.Button("Disasters", go.transform, null, null).gameObject;
-            disasters.transform.position = new Vector3(100f, 100f, 0f);
-            HudDisasterControllerButton disasterButton = disasters.AddComponent<HudDisasterControllerButton>();
-            Host.Build.Set(disasterButton, "m_container", Host.Build.Child("DisasterBar", disasters.transform));
-            Host.Build.Set(buttons, "m_disasterButtons", disasterButton);
+            Host.Build.Set(buttons, "m_disasterButtons", DisasterBar(go.transform));
         }
 
-        // A tool button, nine to a row from the toolbar's bottom row up: a click selects its tool;
-        // pressing, releasing and sliding off reach it as the inspector's pointer events do.
+        // The disasters button at the bottom left, opening the bar of the disasters it provokes to
+        // its right; a long press on either tells what it does.
+        static HudDisasterControllerButton DisasterBar(Transform parent)
+        {
+            Button toggle = Host.Build.Button("Disasters", parent, null, null);
+            toggle.transform.position = new Vector3(100f, 100f, 0f);
+            HudDisasterControllerButton controller = toggle.gameObject.AddComponent<HudDisasterControllerButton>();
+            toggle.onClick.AddListener(controller.ToggleDisasterButtons);
+            LongPress(toggle.gameObject, controller);
+            GameObject bar = Host.Build.Child("DisasterBar", toggle.transform);
+            Host.Build.Set(controller, "m_container", bar);
+            System.Type disasterType = typeof(HudDisasterButton).GetNestedType("DisasterType", System.Reflection.BindingFlags.NonPublic);
+            string[] disasters = { "Fire", "Earthquake", "Robbery", "Riot", "Meteorite" };
+            for (int i = 0; i < disasters.Length; i++)
+            {
+                GameObject go = UIObject(disasters[i], bar.transform, new Vector2(220f + 120f * i, 100f), 110f, 110f);
+                go.AddComponent<Image>();
+                Button button = go.AddComponent<Button>();
+                HudDisasterButton disaster = go.AddComponent<HudDisasterButton>();
+                Host.Build.Set(disaster, "m_disasterType", Enum.Parse(disasterType, disasters[i]));
+                button.onClick.AddListener(disaster.OnDissasterButtonPressed);
+                LongPress(go, disaster);
+                Host.Build.Label("Label", go.transform, "disasters_" + disasters[i] + "_tooltip_title");
+            }
+            return controller;
+        }
+
+        // Pressing, releasing and sliding off reach a HUD button as the inspector's pointer
+        // events do.
+        static void LongPress(GameObject go, HudButton button)
+        {
+            PointerEvents events = go.AddComponent<PointerEvents>();
+            events.m_down = button.PointerDownButton;
+            events.m_up = button.PointerUpButton;
+            events.m_enter = button.PointerEnterButton;
+            events.m_exit = button.PointerExitButton;
+        }
+
+        // A tool button, nine to a row from the toolbar's bottom row up: a click selects its tool.
         static void ToolButton(Transform panel, string name, HudBuildButtons.ToolMode mode, BlockType type, ref int index)
         {
             GameObject go = UIObject(name, panel, new Vector2(80f + 120f * (index % 9), 250f + 120f * (index / 9)), 110f, 110f);
@@ -132,11 +167,7 @@ namespace Host
             Host.Build.Set(tool, "m_blockType", type);
             Host.Build.Set(tool, "m_canHightlight", mode == HudBuildButtons.ToolMode.BuildBlock);
             button.onClick.AddListener(tool.Select);
-            PointerEvents events = go.AddComponent<PointerEvents>();
-            events.m_down = tool.PointerDownButton;
-            events.m_up = tool.PointerUpButton;
-            events.m_enter = tool.PointerEnterButton;
-            events.m_exit = tool.PointerExitButton;
+            LongPress(go, tool);
             Host.Build.Label("Label", go.transform, mode == HudBuildButtons.ToolMode.DestroyBlock ? "hud/demolish"
                 : type == BlockType.SpecialBuilding ? "block_SpecialBuilding_Name" : "block_" + type + "_0");
         }

@@ -1,6 +1,6 @@
 // The level scenes: the main loop with its level settings, the camera and background, the
-// platforms, the kill zone below them, the scene-placed managers and the HUD (Hud.cs), each with
-// only what the level's scripts look up.
+// platforms, the kill zone below them, the scene-placed managers (the disasters' in Disasters.cs)
+// and the HUD (Hud.cs), each with only what the level's scripts look up.
 using System.Linq;
 using Balancity;
 using UnityEngine;
@@ -38,8 +38,7 @@ namespace Host
             config.m_milestoneSetup = Milestones(root.transform, new[] { 60, 150, 300 }, new[] { 20, 60, 150 });
             config.m_smogEnabled = true;
             config.m_smogPowerPlantFactor = 4;
-            // No disaster yet: their prefabs and controls are not built.
-            config.m_firesEnabled = config.m_riotsEnabled = config.m_robberiesEnabled = config.m_earthquakesEnabled = false;
+            config.m_meteoritesEnabled = true;
             return config;
         }
 
@@ -69,18 +68,7 @@ namespace Host
             GameObject managers = Host.Build.Inactive("Managers");
             GlobalConfig global = ProgressionManager.Instance.GetGlobalConfig();
             managers.AddComponent<ApprovalRatingManager>();
-            FireMgr fires = managers.AddComponent<FireMgr>();
-            fires.m_fireFighterAchievement = global.GetAchievement(Configs.FireFighter);
-            fires.m_neroAchievement = global.GetAchievement(Configs.Nero);
-            fires.m_fireVFX = FirePrefab();
-            fires.m_fireLoopSound = Host.Build.Sound("FireLoop");
-            fires.m_fireTimerRange = new Vector2(60f, 120f);
-            fires.m_fireSpreadingTimerRange = new Vector2(15f, 30f);
-            managers.AddComponent<RiotManager>().m_repressorAchievement = global.GetAchievement(Configs.Repressor);
-            managers.AddComponent<RobberyManager>();
-            managers.AddComponent<FallenCitizenManager>().m_citizenSaviorAchievement = global.GetAchievement(Configs.CitizenSavior);
-            managers.AddComponent<EarthquakeManager>();
-            managers.AddComponent<MeteoriteManager>();
+            Disasters(managers);
             managers.AddComponent<ChopperManager>();
             // The power-up bar stays empty until its power-ups come.
             Component powerups = managers.AddComponent(typeof(MainLoop).Assembly.GetType("Balancity.PowerupMgr"));
@@ -94,7 +82,7 @@ namespace Host
             SpriteRenderer recordBar = Host.Build.Child("RecordBar", scenario.transform).AddComponent<SpriteRenderer>();
             Host.Build.Set(basics, "m_heightLimit", heightLimit);
             Host.Build.Set(basics, "m_heightMaxBar", recordBar);
-            Host.Build.Set(basics, "m_blockExplosionFX", ExplosionPrefab());
+            Host.Build.Set(basics, "m_blockExplosionFX", Effect("BlockExplosion"));
             basics.m_maxHeightReachStepDuration = 0.5f;
             basics.m_maxHeightAnimScale = new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(0.5f, 1.5f), new Keyframe(1f, 1f));
             basics.m_maxHeightSpeed = 20f;
@@ -121,7 +109,7 @@ namespace Host
             GameObject hud = Hud(config);
             FriendHeights(hud);
 
-            foreach (GameObject go in new[] { config.gameObject, scenario, camera, managers, world, hud, mainLoop })
+            foreach (GameObject go in new[] { config.gameObject, scenario, camera, managers, world, mainLoop, hud })
             {
                 go.SetActive(true);
             }
@@ -157,26 +145,6 @@ namespace Host
             Host.Build.Set(managers.AddComponent<SmogManager>(), "m_clouds", clouds);
         }
 
-        // A fire on a block: a flame that a tap finds on the tap actors' layer.
-        static GameObject FirePrefab()
-        {
-            GameObject fire = Host.Build.Prefab("Fire");
-            fire.layer = TapActorsLayer;
-            fire.AddComponent<SpriteRenderer>();
-            fire.AddComponent<BoxCollider2D>().isTrigger = true;
-            fire.AddComponent<Fire>();
-            return fire;
-        }
-
-        static GameObject ExplosionPrefab()
-        {
-            GameObject explosion = Host.Build.Prefab("BlockExplosion");
-            explosion.AddComponent<ParticleSystem>();
-            explosion.AddComponent<ParticleSystemRenderer>();
-            explosion.AddComponent<ParticleSystemEffect>();
-            return explosion;
-        }
-
         // The main camera with its controller, and the background that moves with it: clouds,
         // fog and a parallax layer.
         static GameObject LevelCamera()
@@ -189,10 +157,11 @@ namespace Host
             controller.m_horizontalLimits = new Vector2(-20f, 20f);
             controller.m_verticalLimits = new Vector2(-3f, 10f);
             controller.m_zoomLimits = new Vector2(4f, 20f);
-            foreach (string jitter in new[] { "m_gameOverJitterParams", "m_collisionJitterParams", "m_drillBlockJitterParams", "m_destroyBlockJitterParams", "m_shockwaveJitterParams", "m_earthquakeJitterParams" })
+            foreach (string jitter in new[] { "m_gameOverJitterParams", "m_collisionJitterParams", "m_drillBlockJitterParams", "m_destroyBlockJitterParams", "m_shockwaveJitterParams" })
             {
                 Host.Build.Set(controller, jitter, new JitterParams());
             }
+            Host.Build.Set(controller, "m_earthquakeJitterParams", new JitterParams { m_time = 1f, m_amplitude = 0.2f, m_frequency = 20f });
             Host.Build.Set(controller, "m_kineticForFullAmplitude", 100f);
 
             return cameraObject;

@@ -29,9 +29,39 @@ namespace Balancity
             return true;
         }
 
+        /// <summary>
+        /// Sends the chopper of the first station of the target's kind; with none, the advisor
+        /// says which station is missing.
+        /// </summary>
         private void SendChopper(ChopperTarget target)
         {
-            throw new System.NotImplementedException();
+            Vector3 pos = target.transform.position;
+            BasicStation station = (BasicStation)MonoSingleton<MainLoop>.Instance.FindFirstBlockByType(StationFor(target.TargetType), pos.x, pos.y, float.MaxValue);
+            if (station == null)
+            {
+                if (MonoSingleton<Advisor>.HasInstance())
+                {
+                    MonoSingleton<Advisor>.Instance.ShowChopperMissingText(target.TargetType);
+                }
+                return;
+            }
+            station.CreateChopper().SendTo(target);
+        }
+
+        /// <summary>
+        /// Fire stations put out fires, hospitals rescue citizens, police stations end the rest.
+        /// </summary>
+        private static BlockType StationFor(ChopperTarget.Type type)
+        {
+            switch (type)
+            {
+                case ChopperTarget.Type.Fire:
+                    return BlockType.FireStation;
+                case ChopperTarget.Type.FallenCitizen:
+                    return BlockType.Hospital;
+                default:
+                    return BlockType.PoliceStation;
+            }
         }
 
         private Collider2D[] m_results = new Collider2D[5];

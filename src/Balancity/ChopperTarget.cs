@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 namespace Balancity
 {
@@ -31,8 +32,35 @@ namespace Balancity
 
         protected Type m_type;
 
+        public Type TargetType
+        {
+            get { return m_type; }
+        }
+
         // Locked: finalizers unregister from their own thread.
         private static readonly List<IChopperTargetDestroyedCallBack> s_callBacks = new List<IChopperTargetDestroyedCallBack>();
+
+        /// <summary>
+        /// A new level starts with no callback: the last level's goals count nothing more.
+        /// </summary>
+        static ChopperTarget()
+        {
+            SceneManager.sceneLoaded += (scene, mode) =>
+            {
+                lock (s_callBacks)
+                {
+                    s_callBacks.Clear();
+                }
+            };
+        }
+
+        /// <summary>
+        /// Called by the helicopter that reaches the target: it is ended.
+        /// </summary>
+        public void DestroyTarget()
+        {
+            OnTargetDestroyed();
+        }
 
         public static void RegisterTargetDestroyedCallBack(IChopperTargetDestroyedCallBack callBack)
         {

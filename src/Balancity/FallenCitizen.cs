@@ -8,6 +8,37 @@ namespace Balancity
     /// </summary>
     public class FallenCitizen : ChopperTarget
     {
+        /// <summary>
+        /// Thrown spinning, by a random torque of the manager's range.
+        /// </summary>
+        protected void Start()
+        {
+            m_type = Type.FallenCitizen;
+            Vector2 torque = MonoSingleton<FallenCitizenManager>.Instance.m_citizenTorqueRange;
+            GetComponentInParent<Rigidbody2D>().AddTorque(UnityEngine.Random.Range(torque.x, torque.y));
+        }
+
+        /// <summary>
+        /// Each citizen rescued adds one step to the citizen savior achievement.
+        /// </summary>
+        protected override void OnTargetDestroyed()
+        {
+            base.OnTargetDestroyed();
+
+            MonoSingleton<ProgressionManager>.Instance.IncreaseAchievement(MonoSingleton<FallenCitizenManager>.Instance.m_citizenSaviorAchievement, 1);
+        }
+
+        /// <summary>
+        /// Leaves the manager's list whether rescued or removed, which clears the health alert
+        /// with the last one.
+        /// </summary>
+        protected void OnDestroy()
+        {
+            if (MonoSingleton<FallenCitizenManager>.HasInstance())
+            {
+                MonoSingleton<FallenCitizenManager>.Instance.UnregisterFallenCitizen(this);
+            }
+        }
         [Serializable]
         public class SavingData
         {
@@ -23,12 +54,19 @@ namespace Balancity
         /// </summary>
         public void Save(SavingData data)
         {
-            throw new System.NotImplementedException();
+            data.m_posX = transform.position.x;
+            data.m_posY = transform.position.y;
+            data.m_rotZ = transform.eulerAngles.z;
+            Vector2 velocity = GetComponentInParent<Rigidbody2D>().velocity;
+            data.m_velX = velocity.x;
+            data.m_velY = velocity.y;
         }
 
+        /// <summary>
+        /// The manager's spawn has already placed the citizen as saved.
+        /// </summary>
         public void Load(SavingData data)
         {
-            throw new System.NotImplementedException();
         }
     }
 }

@@ -86,9 +86,9 @@ namespace Balancity
             }
 
             Airplane newPlane = newObject.GetComponent<Airplane>();
-            newPlane.StartArrival( planeTunnel );
-
+            // Listed first, so the EnterLevel event that StartArrival raises is delivered.
             m_planes.Add( newPlane );
+            newPlane.StartArrival( planeTunnel );
 
             m_state = State.WaitPlaneFlight;
         }
