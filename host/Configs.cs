@@ -70,7 +70,15 @@ namespace Host
             StoreConfig store = ScriptableObject.CreateInstance<StoreConfig>();
             store.m_startFreeCredits = 500;
             store.m_powerups = new StoreConfig.StorePowerup[0];
-            store.m_storeOffers = new StoreConfig.StoreOffer[0];
+            store.m_storeMenuPanelPrefab = Scenes.StorePanel();
+            GameObject card = Scenes.OfferCard();
+            store.m_storeOffers = new[]
+            {
+                Offer("coins_1000", card, false, Item(StoreConfig.EItemType.Coins, 1000)),
+                Offer("coins_5000", card, true, Item(StoreConfig.EItemType.Coins, 5000)),
+                Offer("powerups_pack", card, false, Item(StoreConfig.EItemType.Powerup, 3, Powerup.EPowerupType.SlowDown), Item(StoreConfig.EItemType.Powerup, 3, Powerup.EPowerupType.Heavy)),
+                Offer("mayor_tips", card, false, Item(StoreConfig.EItemType.MayorTip, 1)),
+            };
             store.m_heightCreditsToWin = 5;
             store.m_heightCreditsMultiplier = new[] { 1 };
             return store;
@@ -78,6 +86,30 @@ namespace Host
 
         // The achievements the game unlocks, by their Play Games ids: heights, fires, riots,
         // citizens saved and the free build's milestones.
+        // An offer of the coins store, sold under the same product id on both stores.
+        static StoreConfig.StoreOffer Offer(string productId, GameObject card, bool bestValue, params StoreConfig.StoreOfferItem[] items)
+        {
+            var offer = new StoreConfig.StoreOffer();
+            offer.m_category = StoreConfig.EOfferCategory.CoinsStore;
+            offer.m_sprite = Build.Sprite();
+            offer.m_cardPrefab = card;
+            offer.m_items = items;
+            offer.m_showBestValue = bestValue;
+            Build.Set(offer, "m_productIdGoogle", productId);
+            Build.Set(offer, "m_productIdApple", productId);
+            return offer;
+        }
+
+        static StoreConfig.StoreOfferItem Item(StoreConfig.EItemType type, int amount, Powerup.EPowerupType powerup = Powerup.EPowerupType.None)
+        {
+            var item = new StoreConfig.StoreOfferItem();
+            item.m_type = type;
+            item.m_amount = amount;
+            item.m_powerupType = powerup;
+            item.m_icon = Build.Sprite(0.5f, 0.5f);
+            return item;
+        }
+
         public const string HeightAchievement = "achievement_height_", MilestoneAchievement = "achievement_milestone_";
         public const string FireFighter = "achievement_fire_fighter", Nero = "achievement_nero", Repressor = "achievement_repressor", CitizenSavior = "achievement_citizen_savior";
         public const string RocketAchievement = "achievement_rocket";

@@ -46,6 +46,9 @@ namespace Game.Tests
             ResetStatic(typeof(SplashProxyPanel), "s_requestSplashMsg", null);
             ResetStatic(typeof(SplashPanel), "s_displayedUpdateMenu", false);
             ResetStatic(typeof(Boot).Assembly.GetType("Balancity.Services.GameServices"), "sInitialized", false);
+            ResetStatic(typeof(Boot).Assembly.GetType("Balancity.Services.GameServices"), "s_gameStore", new Balancity.Services.GameStore());
+            UnityEngine.Purchasing.StandInStore.PayNextPurchase = false;
+            UnityEngine.Purchasing.StandInStore.Unreachable = false;
             // Nobody is signed in when a run starts: Play Games nor Facebook.
             GooglePlayGames.PlayGamesPlatform.Instance.SignOut();
             typeof(Facebook.Unity.AccessToken).GetProperty("CurrentAccessToken").SetValue(null, null);

@@ -28,8 +28,14 @@ namespace Host
             manager.m_alertHealth = Alert("AlertHealth", root.transform, 2, manager.OnClickAlertHealth);
             manager.m_alertRiot = Alert("AlertRiot", root.transform, 3, manager.OnClickAlertRiot);
 
+            // The coins counter opens the store; the share button takes the city's picture.
             GameObject credits = UIObject("Credits", root.transform, new Vector2(900f, 1850f));
+            credits.AddComponent<Image>();
+            credits.AddComponent<Button>().onClick.AddListener(manager.OnAddCoins);
             manager.m_creditsInfo = credits;
+            GameObject share = UIObject("Share", root.transform, new Vector2(1000f, 1720f));
+            share.AddComponent<Image>();
+            share.AddComponent<Button>().onClick.AddListener(manager.SharePicture);
             manager.m_hudCreditsText = Host.Build.Label("CreditsText", credits.transform, "hud/credits");
 
             HudInfo(root.transform, manager.m_bipSound);
@@ -296,6 +302,7 @@ namespace Host
             panel.m_currentMilestoneIcon = Host.Build.Child("CurrentMilestone", go.transform).AddComponent<Image>();
             Button next = Host.Build.Button("Continue", go.transform, "milestone/continue", panel.Finish);
             next.transform.position = new Vector3(540f, 300f, 0f);
+            Host.Build.Button("Share", go.transform, "screenshot/share", panel.Share).transform.position = new Vector3(540f, 450f, 0f);
 
             // The game pauses under a panel: the animator runs in unscaled time.
             Animator animator = go.AddComponent<Animator>();

@@ -83,6 +83,7 @@ namespace Host
             Host.Build.Set(basics, "m_heightLimit", heightLimit);
             Host.Build.Set(basics, "m_heightMaxBar", recordBar);
             Host.Build.Set(basics, "m_blockExplosionFX", Effect("BlockExplosion"));
+            Host.Build.Set(basics, "m_sharePicturePanelPrefab", SharePicturePanel());
             basics.m_maxHeightReachStepDuration = 0.5f;
             basics.m_maxHeightAnimScale = new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(0.5f, 1.5f), new Keyframe(1f, 1f));
             basics.m_maxHeightSpeed = 20f;

@@ -139,6 +139,7 @@ namespace Host
             Host.Build.Set(splash, "m_settingsPanel", settings);
 
             MenuButton("FreeBuild", mainMenu.transform, "mainmenu/freebuild", () => manager.StartGame("FreeBuild"));
+            MenuButton("Coins", mainMenu.transform, "store/get_coins", () => manager.OpenPanelPrefab(ProgressionManager.Instance.GetGlobalConfig().GetStoreConfig().m_storeMenuPanelPrefab));
             MenuButton("Settings", mainMenu.transform, "mainmenu/settings", () => manager.OpenPanel(settings));
 
             Host.Build.Set(settings, "m_backButton", MenuButton("Back", settings.transform, "menu/back", settings.ClosePanel));
@@ -207,7 +208,10 @@ namespace Host
                 definition.m_buttons[i] = new MessageBox.Button();
                 definition.m_buttons[i].m_textTerm = buttons[i].Item1;
                 definition.m_buttons[i].m_onClick = new Button.ButtonClickedEvent();
-                definition.m_buttons[i].m_onClick.AddListener(buttons[i].Item2);
+                if (buttons[i].Item2 != null)
+                {
+                    definition.m_buttons[i].m_onClick.AddListener(buttons[i].Item2);
+                }
             }
             Host.Build.Set(box, "m_buttons", definition);
             Host.Build.Set(box, "m_panelPrefab", MessageBoxPrefab(name + "Panel", buttons.Select(b => b.Item1).ToArray()));

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using UnityEngine;
 
 namespace Balancity
@@ -27,6 +28,9 @@ namespace Balancity
 
         [SerializeField]
         private HeightAchievement[] m_heightAchievements = new HeightAchievement[0];
+
+        [SerializeField]
+        private GameObject m_sharePicturePanelPrefab = null;    // The SharePicturePanel.
 
         [Header("Max height record")]
         [SerializeField]
@@ -72,17 +76,20 @@ namespace Balancity
             }
         }
 
+        /// <summary>
+        /// Opens the share panel, which takes the picture.
+        /// </summary>
         public void SharePicture()
         {
-            throw new System.NotImplementedException();
+            MonoSingleton<BaseMenuManager>.Instance.OpenPanelPrefab(m_sharePicturePanelPrefab);
         }
 
         /// <summary>
-        /// Screen rect of the city.
+        /// Screen rect of the city: the camera frames it, so the whole screen.
         /// </summary>
         public Rect GetScreenshotRect()
         {
-            throw new System.NotImplementedException();
+            return new Rect(0, 0, Screen.width, Screen.height);
         }
 
         /// <summary>
@@ -90,7 +97,9 @@ namespace Balancity
         /// </summary>
         public void TakeScreenshot(Texture2D target, Rect rect, string path)
         {
-            throw new System.NotImplementedException();
+            target.ReadPixels(rect, 0, 0);
+            target.Apply();
+            File.WriteAllBytes(path, target.EncodeToJPG());
         }
     }
 }

@@ -44,14 +44,14 @@ namespace Balancity
             m_picture.texture = texture;
 
             var size = m_picture.rectTransform.sizeDelta;
-            // Compares the aspect ratio against the display width in UI units.
-            if (aspect > size.x)
+            // A picture wider than the display area fills its width, a taller one its height.
+            if (aspect > size.x / size.y)
             {
                 m_picture.rectTransform.sizeDelta = new Vector2(size.x, size.x / aspect);
             }
             else
             {
-                m_picture.rectTransform.sizeDelta = new Vector2(aspect, 1);
+                m_picture.rectTransform.sizeDelta = new Vector2(size.y * aspect, size.y);
             }
 
             Telemetry.TakePictureEvent();

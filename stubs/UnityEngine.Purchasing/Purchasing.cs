@@ -1,7 +1,8 @@
 // Stand-in for the Unity IAP package (UnityEngine.Purchasing): a billing stand-in that
-// initializes at once with the products the game adds; every purchase answers unpaid
-// (OnPurchaseFailed with PaymentDeclined) unless a test's own call has set
-// StandInStore.PayNextPurchase, in which case the purchase is paid with a receipt made here.
+// initializes at once with the products the game adds (or never, while a test's own call has set
+// StandInStore.Unreachable); a purchase is answered at the next frame, as a store answers later:
+// unpaid (OnPurchaseFailed with PaymentDeclined) unless a test's own call has set
+// StandInStore.PayNextPurchase, in which case it is paid with a receipt made here.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -221,6 +222,10 @@ namespace UnityEngine.Purchasing
             {
                 throw new ArgumentNullException("builder");
             }
+            if (StandInStore.Unreachable)
+            {
+                return;
+            }
             if (builder.Products.Count == 0)
             {
                 listener.OnInitializeFailed(InitializationFailureReason.NoProductsAvailable);
@@ -249,6 +254,11 @@ namespace UnityEngine.Purchasing
         private static readonly object s_lock = new object();
         private static readonly Dictionary<string, string> s_paidReceipts = new Dictionary<string, string>(StringComparer.Ordinal);
         private static bool s_payNextPurchase;
+
+        /// <summary>
+        /// When true, the store cannot be reached: an initialization gets no answer.
+        /// </summary>
+        public static bool Unreachable { get; set; }
 
         /// <summary>
         /// When true, the next purchase is paid (ProcessPurchase with a receipt made here) instead
@@ -342,14 +352,20 @@ namespace UnityEngine.Purchasing
                 m_listener.OnPurchaseFailed(product, PurchaseFailureReason.ProductUnavailable);
                 return;
             }
-            if (!StandInStore.TakePayNextPurchase())
+            bool pay = StandInStore.TakePayNextPurchase();
+            Action<float> answer = null;
+            answer = deltaTime =>
             {
-                m_listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
-                return;
-            }
-
-            product.receipt = StandInStore.MakeReceipt(product.definition.id);
-            m_listener.ProcessPurchase(new PurchaseEventArgs(product));
+                EngineLoop.Ticked -= answer;
+                if (!pay)
+                {
+                    m_listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
+                    return;
+                }
+                product.receipt = StandInStore.MakeReceipt(product.definition.id);
+                m_listener.ProcessPurchase(new PurchaseEventArgs(product));
+            };
+            EngineLoop.Ticked += answer;
         }
     }
 

@@ -1,6 +1,8 @@
 // Stand-in for the Unity engine's UnityEngine.Object: the base of every engine object.
 // A destroyed object equals null; Destroy takes effect at the end of the frame; Instantiate
-// clones a whole hierarchy, pointing the copies' references inside it at the copies.
+// clones a whole hierarchy, pointing the copies' references inside it at the copies, the
+// references and event listeners held in [Serializable] class fields included (those are copied,
+// as the engine's serialization copies them).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -267,7 +269,7 @@ namespace UnityEngine
                     continue;
                 }
                 object value = f.GetValue(c);
-                object mapped = RemapValue(value, map);
+                object mapped = RemapValue(value, map, 0);
                 if (!ReferenceEquals(mapped, value))
                 {
                     f.SetValue(c, mapped);
@@ -275,7 +277,10 @@ namespace UnityEngine
             }
         }
 
-        static object RemapValue(object value, Dictionary<Object, Object> map)
+        static readonly MethodInfo s_memberwiseClone = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
+
+        // depth: how deep inside [Serializable] classes, at most 10 as the engine serializes.
+        static object RemapValue(object value, Dictionary<Object, Object> map, int depth)
         {
             if (value is Object o)
             {
@@ -286,7 +291,7 @@ namespace UnityEngine
                 Array copy = (Array)arr.Clone();
                 for (int i = 0; i < copy.Length; i++)
                 {
-                    copy.SetValue(RemapValue(copy.GetValue(i), map), i);
+                    copy.SetValue(RemapValue(copy.GetValue(i), map, depth), i);
                 }
                 return copy;
             }
@@ -295,7 +300,27 @@ namespace UnityEngine
                 IList copy = (IList)Activator.CreateInstance(value.GetType());
                 foreach (object item in list)
                 {
-                    copy.Add(RemapValue(item, map));
+                    copy.Add(RemapValue(item, map, depth));
+                }
+                return copy;
+            }
+            if (value is Events.UnityEventBase unityEvent)
+            {
+                Events.UnityEventBase copy = unityEvent.CloneListeners();
+                copy.RetargetListeners((List<Object>)RemapValue(copy.ListenerTargets(), map, depth));
+                return copy;
+            }
+            Type type = value?.GetType();
+            if (type != null && type.IsClass && depth < 10 && type.IsDefined(typeof(SerializableAttribute), false)
+                && !(type.Namespace ?? "").StartsWith("System", StringComparison.Ordinal) && !typeof(Delegate).IsAssignableFrom(type))
+            {
+                object copy = s_memberwiseClone.Invoke(value, null);
+                for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
+                {
+                    foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    {
+                        f.SetValue(copy, RemapValue(f.GetValue(copy), map, depth + 1));
+                    }
                 }
                 return copy;
             }
