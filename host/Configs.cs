@@ -46,7 +46,7 @@ namespace Host
         static MissionsConfig Missions()
         {
             MissionsConfig missions = ScriptableObject.CreateInstance<MissionsConfig>();
-            missions.m_challenges = new MissionsConfig.ChallengeInfo[0];
+            missions.m_challenges = Scenes.Challenges();
             return missions;
         }
 
@@ -71,6 +71,8 @@ namespace Host
             store.m_startFreeCredits = 500;
             store.m_powerups = new StoreConfig.StorePowerup[0];
             store.m_storeMenuPanelPrefab = Scenes.StorePanel();
+            store.m_purchaseChallengePanelPrefab = Scenes.PurchasePanel<PurchaseChallengePanel>("PurchaseChallengePanel");
+            store.m_purchaseScenarioPanelPrefab = Scenes.PurchasePanel<PurchaseScenarioPanel>("PurchaseScenarioPanel");
             GameObject card = Scenes.OfferCard();
             store.m_storeOffers = new[]
             {

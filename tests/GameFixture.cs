@@ -76,12 +76,15 @@ namespace Game.Tests
             StartTheGame();
         }
 
-        // A new player's first play: the licence accepted, Play on the splash loads the free build.
+        // A player past the tutorial plays the free build: the licence accepted, Play on the
+        // splash opens the main menu, whose FreeBuild loads it.
         protected static void PlayFreeBuild()
         {
             StartTheGame();
             Click("Accept");
+            ProgressionManager.Instance.AddFinishedLevel("T01");
             Click("Play");
+            Click("FreeBuild");
             Frames(2f);
         }
 

@@ -44,6 +44,7 @@ namespace Game.Tests
             Click("Connect");
             Frames(2f);
             Click("Play");
+            Click("FreeBuild");
             Frames(2f);
             Assert.Equal("120m     Ann", Markers());
         }

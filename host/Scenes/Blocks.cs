@@ -51,6 +51,8 @@ namespace Host
             Host.Build.Set(apartments, "m_defaultPopulation", 25);
             Host.Build.Set(apartments, "m_happyPopulation", 30);
             apartments.m_needsElevatorDistance = 3f;
+            // The office towers come with the first challenge.
+            types[2].m_levels[0].m_nextStateRequiredUnlockables = ProgressionManager.Instance.GetGlobalConfig().MissionsConfiguration.m_challenges[0].m_unlockables;
             foreach (Office office in Prefabs<Office>(types))
             {
                 office.m_powerConsumption = 2;

@@ -43,6 +43,7 @@ namespace Host
             MainButtons(root.transform);
             manager.m_hudGoalsContainer = GoalsContainer(root.transform);
             manager.m_milestoneCelebrationPrefab = MilestoneCelebration();
+            manager.m_missionFinishPrefab = MissionFinishPanel();
             Advisor(root.transform);
             return root;
         }

@@ -19,17 +19,19 @@ namespace Host
 
         static void BuildFreeBuild()
         {
-            LevelConfig config = FreeBuildConfig();
+            LevelConfig config = LevelSettings(FreeBuildUid);
+            Tutorial(config.transform);
             BuildLevel(config);
         }
 
-        // The free build's settings: its blocks, milestones and goals.
-        static LevelConfig FreeBuildConfig()
+        // A level's settings, as the free build has them: its blocks, milestones, free-build goals
+        // and disasters.
+        static LevelConfig LevelSettings(string uid)
         {
             GameObject root = Host.Build.Inactive("LevelConfig");
             LevelConfig config = root.AddComponent<LevelConfig>();
-            config.m_levelUID = FreeBuildUid;
-            config.m_music = Host.Build.Sound("FreeBuildMusic");
+            config.m_levelUID = uid;
+            config.m_music = Host.Build.Sound(uid + "Music");
             config.m_usesGlobalFreebuildGlobal = true;
             config.m_useConcurrentGoalsLimit = false;
             config.m_cameraStartPos = new Vector2(0f, 4f);

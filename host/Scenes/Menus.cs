@@ -27,6 +27,14 @@ namespace Host
                 case FreeBuildUid:
                     BuildFreeBuild();
                     break;
+                case ChallengesFolder + Challenge1:
+                case ChallengesFolder + Challenge2:
+                    BuildChallenge(name.Substring(ChallengesFolder.Length));
+                    break;
+                case ScenariosFolder + Riverside:
+                case ScenariosFolder + Highlands:
+                    BuildLevel(LevelSettings(name.Substring(ScenariosFolder.Length)));
+                    break;
                 default:
                     Console.WriteLine("[scene] " + name + ": not built by the start yet");
                     break;
@@ -139,6 +147,10 @@ namespace Host
             Host.Build.Set(splash, "m_settingsPanel", settings);
 
             MenuButton("FreeBuild", mainMenu.transform, "mainmenu/freebuild", () => manager.StartGame("FreeBuild"));
+            MissionsMenuPanel missions = MissionsPanel(root.transform);
+            MenuButton("Missions", mainMenu.transform, "mainmenu/missions", () => manager.OpenPanel(missions));
+            ScenariosMenuPanel scenarios = ScenariosPanel(root.transform);
+            MenuButton("Scenarios", mainMenu.transform, "mainmenu/scenarios", () => manager.OpenPanel(scenarios));
             MenuButton("Coins", mainMenu.transform, "store/get_coins", () => manager.OpenPanelPrefab(ProgressionManager.Instance.GetGlobalConfig().GetStoreConfig().m_storeMenuPanelPrefab));
             MenuButton("Settings", mainMenu.transform, "mainmenu/settings", () => manager.OpenPanel(settings));
 

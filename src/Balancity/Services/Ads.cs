@@ -1,4 +1,7 @@
 using System;
+using System.Globalization;
+using UnityEngine;
+using UnityEngine.Advertisements;
 
 namespace Balancity.Services
 {
@@ -15,9 +18,14 @@ namespace Balancity.Services
             RewardedVideo
         }
 
+        private const string LastVideoAdTimeKey = "LastVideoAdTime";
+
+        /// <summary>
+        /// Each zone is a placement of the ads SDK.
+        /// </summary>
         public static bool IsReady(AdType type, string zone)
         {
-            throw new System.NotImplementedException();
+            return Advertisement.IsReady(zone);
         }
 
         /// <summary>
@@ -25,17 +33,38 @@ namespace Balancity.Services
         /// </summary>
         public static void Show(AdType type, string zone, Action<bool> onFinished = null)
         {
-            throw new System.NotImplementedException();
+            ShowOptions options = new ShowOptions();
+            options.resultCallback = result =>
+            {
+                if (onFinished != null)
+                {
+                    onFinished(result == ShowResult.Finished);
+                }
+            };
+            Advertisement.Show(zone, options);
         }
 
+        /// <summary>
+        /// The cooldown since the last rewarded video, in minutes: VideoAdInterval in a level,
+        /// ChallengeVideoAdInterval in the menus, where videos unlock challenges and scenarios.
+        /// </summary>
         public static bool CanUseVideoAdAgain()
         {
-            throw new System.NotImplementedException();
+            string saved = PlayerPrefs.GetString(LastVideoAdTimeKey, "");
+            if (saved.Length == 0)
+            {
+                return true;
+            }
+            GlobalConfig config = MonoSingleton<ProgressionManager>.Instance.GetGlobalConfig();
+            int minutes = MonoSingleton<LevelConfig>.HasInstance() ? config.VideoAdInterval : config.ChallengeVideoAdInterval;
+            DateTime last = new DateTime(long.Parse(saved, CultureInfo.InvariantCulture), DateTimeKind.Utc);
+            return DateTime.UtcNow >= last.AddMinutes(minutes);
         }
 
         public static void SaveUseVideoAdTime()
         {
-            throw new System.NotImplementedException();
+            PlayerPrefs.SetString(LastVideoAdTimeKey, DateTime.UtcNow.Ticks.ToString(CultureInfo.InvariantCulture));
+            PlayerPrefs.Save();
         }
     }
 }
