@@ -21,10 +21,9 @@ namespace Host
             Build.Set(config, "m_achievements", Achievements());
             Build.Set(config, "m_cameraConfig", new GlobalConfig.CameraConfig());
             Build.Set(config, "m_polutionPrefabs", new[] { Blocks.Marker("PolutionCloud") });
-            BoosterVault boosters = ScriptableObject.CreateInstance<BoosterVault>();
-            boosters.m_boosts = new BoosterBase[0];
+            BoosterVault boosters = Scenes.BoosterVault();
             Build.Set(config, "m_boosterVault", boosters);
-            Build.Set(config, "m_goalsVault", Goals());
+            Build.Set(config, "m_goalsVault", Goals(boosters));
             Build.Set(config, "m_approvalLevels", ApprovalLevels());
             config.m_tapActorsMask = new LayerMask { value = 1 << Scenes.TapActorsLayer };
             config.m_expiredScreen = ExpiredScreen();
@@ -143,13 +142,15 @@ namespace Host
         }
 
         // The free build's goals: build houses, build an office, then reach a height, each
-        // paying its coins when its banner closes.
-        static GoalsVault Goals()
+        // paying its coins when its banner closes; the office's also unlocks the clean air
+        // booster.
+        static GoalsVault Goals(BoosterVault boosters)
         {
             GoalsVault vault = ScriptableObject.CreateInstance<GoalsVault>();
             vault.m_maxGoals = 3;
             GoalBuildBlock houses = BuildGoal("build_houses", BlockType.Residential, 2, 20);
             GoalBuildBlock office = BuildGoal("build_office", BlockType.Office, 1, 10);
+            office.m_rewardBooster = boosters.m_boosts[0];
             GoalReachHeight height = ScriptableObject.CreateInstance<GoalReachHeight>();
             Goal(height, "reach_height_30", 30);
             height.m_minTargetHeight = height.m_maxTargetHeight = 30f;

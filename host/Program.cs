@@ -135,6 +135,10 @@ namespace Host
                 case "key":
                     Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true));
                     break;
+                case "drag":
+                    output.WriteLine(Drag(words[1], words[2]) ? "dragged " + words[1] + " to " + words[2] : "no active " + words[1] + " or " + words[2]);
+                    wait = 2 * Program.FrameTime;
+                    break;
                 case "show":
                     output.Write(Show());
                     break;
@@ -262,8 +266,51 @@ namespace Host
             return text.ToString();
         }
 
-        // Writes the object if it or an object under it shows a text, a button or a picture in the
-        // world (with its world and screen positions, and its opacity when see-through).
+        // Drags the UI object named from onto the one named to, through the engine's drag and drop
+        // handlers: begin and drag on the first, drop on the second, end on the first. A name may
+        // end in #N for the N-th active object of that name, in the order show lists them.
+        public static bool Drag(string from, string to)
+        {
+            GameObject source = Named(from), target = Named(to);
+            if (source == null || target == null)
+            {
+                return false;
+            }
+            var data = new PointerEventData(EventSystem.current) { pointerEnter = target };
+            source.GetComponent<IBeginDragHandler>()?.OnBeginDrag(data);
+            source.GetComponent<IDragHandler>()?.OnDrag(data);
+            target.GetComponent<IDropHandler>()?.OnDrop(data);
+            source.GetComponent<IEndDragHandler>()?.OnEndDrag(data);
+            return true;
+        }
+
+        static GameObject Named(string spec)
+        {
+            string[] parts = spec.Split('#');
+            int index = parts.Length > 1 ? int.Parse(parts[1], CultureInfo.InvariantCulture) : 1;
+            return UnityEngine.Object.FindObjectsOfType<GameObject>().Where(g => g.transform.parent == null)
+                .SelectMany(ActiveInOrder).Where(g => g.name == parts[0]).Skip(index - 1).FirstOrDefault();
+        }
+
+        static IEnumerable<GameObject> ActiveInOrder(GameObject go)
+        {
+            if (!go.activeInHierarchy)
+            {
+                yield break;
+            }
+            yield return go;
+            foreach (Transform child in go.transform)
+            {
+                foreach (GameObject descendant in ActiveInOrder(child.gameObject))
+                {
+                    yield return descendant;
+                }
+            }
+        }
+
+        // Writes the object if it or an object under it shows a text, a button, a named UI
+        // picture or a picture in the world (with its world and screen positions, and its
+        // opacity when see-through).
         static void Describe(Transform t, int depth, StringBuilder text)
         {
             if (!t.gameObject.activeInHierarchy)
@@ -280,6 +327,11 @@ namespace Host
             if (button != null)
             {
                 parts.Append(button.enabled && button.interactable ? " [button]" : " [button, off]");
+            }
+            Image picture = t.GetComponent<Image>();
+            if (picture != null && picture.sprite != null && !string.IsNullOrEmpty(picture.sprite.name))
+            {
+                parts.Append(" [picture " + picture.sprite.name + "]");
             }
             SpriteRenderer sprite = t.GetComponent<SpriteRenderer>();
             if (sprite != null)

@@ -47,6 +47,11 @@ namespace Game.Tests
             ResetStatic(typeof(SplashPanel), "s_displayedUpdateMenu", false);
             ResetStatic(typeof(Boot).Assembly.GetType("Balancity.Services.GameServices"), "sInitialized", false);
             ResetStatic(typeof(Boot).Assembly.GetType("Balancity.Services.GameServices"), "s_gameStore", new Balancity.Services.GameStore());
+            // The free-build goals' progress kept in memory is gone with the run.
+            foreach (string field in new[] { "m_globalGoalsBackup", "m_globalGoalsToRestore" })
+            {
+                typeof(GoalsManager).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(GoalsManager.Instance, null);
+            }
             UnityEngine.Purchasing.StandInStore.PayNextPurchase = false;
             UnityEngine.Purchasing.StandInStore.Unreachable = false;
             // Nobody is signed in when a run starts: Play Games nor Facebook.
@@ -77,7 +82,7 @@ namespace Game.Tests
         }
 
         // A player past the tutorial plays the free build: the licence accepted, Play on the
-        // splash opens the main menu, whose FreeBuild loads it.
+        // splash opens the main menu, whose FreeBuild loads it; Start on its start screen.
         protected static void PlayFreeBuild()
         {
             StartTheGame();
@@ -86,6 +91,7 @@ namespace Game.Tests
             Click("Play");
             Click("FreeBuild");
             Frames(2f);
+            Click("Start");
         }
 
         protected static GameObject Active(string name)

@@ -1,7 +1,7 @@
 // The level's HUD, as the level's scripts look it up: the menu manager with its counters, the
 // build toggle and toolbar with one tool button per block type of the level, the tooltip, the
-// main buttons, the goals container with its banners, the advisor, the alert buttons and the
-// milestone celebration panel. UI
+// main buttons, the goals container with its banners, the advisor, the alert buttons, the
+// milestone celebration, the mission finish and the start screen (Boosters.cs). UI
 // objects sit at screen pixels (the canvas covers the screen), so the host's touches find them.
 using System;
 using Balancity;
@@ -44,6 +44,7 @@ namespace Host
             manager.m_hudGoalsContainer = GoalsContainer(root.transform);
             manager.m_milestoneCelebrationPrefab = MilestoneCelebration();
             manager.m_missionFinishPrefab = MissionFinishPanel();
+            StartScreen(root.transform, manager);
             Advisor(root.transform);
             return root;
         }

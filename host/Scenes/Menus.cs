@@ -151,6 +151,8 @@ namespace Host
             MenuButton("Missions", mainMenu.transform, "mainmenu/missions", () => manager.OpenPanel(missions));
             ScenariosMenuPanel scenarios = ScenariosPanel(root.transform);
             MenuButton("Scenarios", mainMenu.transform, "mainmenu/scenarios", () => manager.OpenPanel(scenarios));
+            BoosterMenuPanel boosters = BoosterMenu(root.transform);
+            MenuButton("Boosters", mainMenu.transform, "mainmenu/boosters", () => manager.OpenPanel(boosters));
             MenuButton("Coins", mainMenu.transform, "store/get_coins", () => manager.OpenPanelPrefab(ProgressionManager.Instance.GetGlobalConfig().GetStoreConfig().m_storeMenuPanelPrefab));
             MenuButton("Settings", mainMenu.transform, "mainmenu/settings", () => manager.OpenPanel(settings));
 

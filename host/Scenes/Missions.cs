@@ -48,8 +48,9 @@ namespace Host
             return challenge;
         }
 
-        // A challenge: the free build's level without the free build's goals, and its script: the
-        // advisor's brief, the challenge's goal, the mission finish.
+        // A challenge: the free build's level without the free build's goals, rewinding only to
+        // its checkpoint, and its script: the advisor's brief, the checkpoint, the challenge's
+        // goal, the mission finish.
         static void BuildChallenge(string uid)
         {
             LevelConfig config = LevelSettings(uid);
@@ -70,7 +71,9 @@ namespace Host
             }
             goal.name = goal.m_goalId = uid + "_goal";
             goal.m_goalType = GoalBase.EGoalType.ManualByLevelScript;
+            config.m_manualRewindCheckpoints = true;
             Step<AdvisorStep>(config.transform, "Brief", "m_advisorTexts", new[] { "Challenges/" + uid });
+            Host.Build.Child("Checkpoint", config.transform).AddComponent<CheckpointStep>();
             Step<WaitGoalFinished>(config.transform, "Goal", "m_goalBase", goal);
             Host.Build.Child("Finish", config.transform).AddComponent<FinishMissionStep>();
             BuildLevel(config);

@@ -1646,6 +1646,21 @@ namespace Balancity
             return null;
         }
 
+        /// <summary>
+        /// Each booster of the player's loadout applies its effect to this level.
+        /// </summary>
+        public void ApplySelectedBoosters()
+        {
+            List<BoosterBase> boosters = PlayerProfile.GetSelectedBoostersList();
+            if (boosters != null)
+            {
+                foreach (BoosterBase booster in boosters)
+                {
+                    booster.onStartGame();
+                }
+            }
+        }
+
         public void SaveSlot(int slot)
         {
             GameState gs = GetNewGameState();
@@ -1710,6 +1725,18 @@ namespace Balancity
                         destPos.y = HeightLimit;
                         m_heightLimitTransform.position = destPos;
                         m_blockHeightRuler = false;
+
+                        // A fresh level opens the start screen, whose Start applies the chosen
+                        // boosters; a level loaded from a save (a rewind, a resume) applies them
+                        // at once.
+                        if (m_loadedFromGameState)
+                        {
+                            ApplySelectedBoosters();
+                        }
+                        else
+                        {
+                            HudMenuManagerInstance.OpenStartScreen();
+                        }
                         break;
                     case MainLoopState.GameOver:
                         MonoSingleton<PowerupMgr>.Instance.EndOfGameSession();

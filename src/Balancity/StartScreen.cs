@@ -52,6 +52,7 @@ namespace Balancity
 		private BoosterSlot[] m_selectBoosterSlots;
 
 		private BoosterSlot[] m_collectionBoosterSlots;
+		private BoosterIcon[] m_collectionBoosterIcons;
 
 		private StartScreenPanel m_ssp;
 
@@ -258,6 +259,7 @@ namespace Balancity
 
 			const int k_gridSize = 30;
 			m_collectionBoosterSlots = new BoosterSlot[ k_gridSize ];
+			m_collectionBoosterIcons = new BoosterIcon[ k_gridSize ];
 
 			var boosterSlots = BoosterVault.Instance.m_boosts;
 
@@ -278,9 +280,9 @@ namespace Balancity
 				{
 					go = Instantiate( m_boosterIconTemplate, m_boosterIconTemplate.gameObject.transform.parent );
 					go.SetActive( true );
-					m_selectBoostersIcons[i] = go.GetComponent<BoosterIcon>();
-					m_selectBoostersIcons[i].Setup( this, m_collectionBoosterSlots[i], bb );
-					m_selectBoostersIcons[i].gameObject.SetActive( !lockedBooster );
+					m_collectionBoosterIcons[i] = go.GetComponent<BoosterIcon>();
+					m_collectionBoosterIcons[i].Setup( this, m_collectionBoosterSlots[i], bb );
+					m_collectionBoosterIcons[i].gameObject.SetActive( !lockedBooster );
 				}
 			}
 		}
@@ -375,14 +377,17 @@ namespace Balancity
 				if( i.Icon != null )
 				{
 					PlayerProfile.AddSelectedBoosterId( i.Icon.BoosterBase.m_boosterId );
-					// Each icon starts 0.05 s after the previous one, so the third icon's
-					// animationDelay is 0.35.
-					i.Icon.MoveTo( MonoSingleton<HudBuildButtons>.Instance.GetBuildButton().transform.position, 0.5f, 0.25f, 0.25f + 0.05f * boostIconOffset, 0.25f );
+					// Each icon starts 0.05 s after the previous one, so the third icon's delay is
+					// 0.35.
+					i.Icon.MoveTo( MonoSingleton<HudBuildButtons>.Instance.GetBuildButton().transform.position, 0.5f, 1f, 0.25f + 0.05f * boostIconOffset, 0.25f );
 					boostIconOffset++;
 				}
 
 				MonoSingleton<HudBuildButtons>.Instance.ActivateCustomButtons();
 			}
+
+			// The chosen boosters take effect as the level starts.
+			MainLoop.Instance.ApplySelectedBoosters();
 		}
 
 		private void StartFinish()

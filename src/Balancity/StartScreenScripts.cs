@@ -336,6 +336,11 @@ public class BoosterSlot : MonoBehaviour, IDropHandler
 
     public void OnDrop(PointerEventData eventData)
     {
+        // Outside the collection no drag begins, so nothing is dropped.
+        if (BoosterIcon.BoosterBeingDragged == null)
+        {
+            return;
+        }
         if (m_type == EType.Collection)
         {
             // A drop on the collection slot for this booster takes the icon there; a drop on any
