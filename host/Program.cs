@@ -240,14 +240,15 @@ namespace Host
         }
 
         // Presses the Button on the active object named name; of several, the one drawn on top
-        // (highest canvas sorting order) gets the press. A full-screen panel on top takes it.
+        // (highest canvas sorting order) gets the press, or the N-th for a name ending in #N. A
+        // full-screen panel on top takes it.
         public static bool Click(string name)
         {
-            Button button = UnityEngine.Object.FindObjectsOfType<Button>()
-                .Where(b => b.gameObject.name == name && b.isActiveAndEnabled && b.interactable && !Pointer.Blocks(b.gameObject))
+            Button button = name.Contains('#') ? Named(name)?.GetComponent<Button>() : UnityEngine.Object.FindObjectsOfType<Button>()
+                .Where(b => b.gameObject.name == name)
                 .OrderByDescending(b => b.GetComponentInParent<Canvas>() == null ? 0 : b.GetComponentInParent<Canvas>().sortingOrder)
-                .FirstOrDefault();
-            if (button == null)
+                .FirstOrDefault(b => b.isActiveAndEnabled && b.interactable && !Pointer.Blocks(b.gameObject));
+            if (button == null || !button.isActiveAndEnabled || !button.interactable || Pointer.Blocks(button.gameObject))
             {
                 return false;
             }
