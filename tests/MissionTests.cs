@@ -168,8 +168,8 @@ namespace Game.Tests
             Assert.True(MainLoop.Instance.CanRewind());
         }
 
-        // J7: a locked challenge shows its unlock panel; a rewarded video unlocks only the next
-        // locked challenge, and not again before its cooldown.
+        // J7: a locked challenge shows its unlock panel with its screenshot; a rewarded video
+        // unlocks only the next locked challenge, and not again before its cooldown.
         [Fact]
         public void AVideoUnlocksTheNextChallengeOnlyAfterItsCooldown()
         {
@@ -179,6 +179,7 @@ namespace Game.Tests
             Click("Missions");
             Click("challenge_Challenges/Challenge02");
             Assert.Contains("Growing Town", Host.Commands.Show());
+            Assert.Same(ProgressionManager.Instance.GetGlobalConfig().MissionsConfiguration.m_challenges[1].m_screenshot, Active("Screenshot").GetComponent<Image>().sprite);
             Click("WatchVideo");
             Frames(3f);
             Assert.Equal(Host.Scenes.Challenge2, LevelConfig.Instance.m_levelUID);

@@ -72,7 +72,7 @@ public class PurchaseChallengePanel : BasePurchasePanel
     public void SetupChallengeInfo(MissionsConfig.ChallengeInfo challengeInfo, Action onBuyPressed, Action onBuyWithAdPressed, bool showBuyButton, bool showAdButton)
     {
         string challengeUID = "Challenges/" + challengeInfo.m_levelUID;
-        m_challengeScreenshot.sprite = challengeInfo.m_icon;
+        m_challengeScreenshot.sprite = challengeInfo.m_screenshot;
 
         int unlockChallengeCost = ProgressionManager.Instance.GetGlobalConfig().GetStoreConfig().GetUnlockChallengeCost(challengeInfo);
         // The ad button is always made visible here; showAdButton only controls whether it can be
