@@ -68,7 +68,14 @@ namespace Host
         {
             StoreConfig store = ScriptableObject.CreateInstance<StoreConfig>();
             store.m_startFreeCredits = 500;
-            store.m_powerups = new StoreConfig.StorePowerup[0];
+            store.m_powerups = new[]
+            {
+                StorePowerup(Powerup.EPowerupType.SlowDown, "SlowDown"),
+                StorePowerup(Powerup.EPowerupType.Heavy, "Heavy"),
+                StorePowerup(Powerup.EPowerupType.Move, "Move"),
+                StorePowerup(Powerup.EPowerupType.Rewind, "Rewind"),
+            };
+            store.m_rewindCost = 200;
             store.m_storeMenuPanelPrefab = Scenes.StorePanel();
             store.m_purchaseChallengePanelPrefab = Scenes.PurchasePanel<PurchaseChallengePanel>("PurchaseChallengePanel");
             store.m_purchaseScenarioPanelPrefab = Scenes.PurchasePanel<PurchaseScenarioPanel>("PurchaseScenarioPanel");
@@ -87,6 +94,19 @@ namespace Host
 
         // The achievements the game unlocks, by their Play Games ids: heights, fires, riots,
         // citizens saved and the free build's milestones.
+        // A pack of three charges of a power-up for 300 coins.
+        static StoreConfig.StorePowerup StorePowerup(Powerup.EPowerupType type, string name)
+        {
+            var pack = new StoreConfig.StorePowerup();
+            pack.m_type = type;
+            pack.m_coinsValue = 300;
+            pack.m_amount = 3;
+            pack.m_nameKey = "powerup/" + name;
+            pack.m_descriptionKey = "powerup/" + name + "_description";
+            pack.m_sprite = Build.Sprite(0.5f, 0.5f);
+            return pack;
+        }
+
         // An offer of the coins store, sold under the same product id on both stores.
         static StoreConfig.StoreOffer Offer(string productId, GameObject card, bool bestValue, params StoreConfig.StoreOfferItem[] items)
         {

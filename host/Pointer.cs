@@ -12,10 +12,10 @@ namespace Host
     // The pointer events an object's inspector wires to its handlers (press, release, enter, exit).
     public class PointerEvents : MonoBehaviour
     {
-        public UnityAction m_down;
-        public UnityAction m_up;
-        public UnityAction m_enter;
-        public UnityAction m_exit;
+        public UnityEvent m_down = new UnityEvent();
+        public UnityEvent m_up = new UnityEvent();
+        public UnityEvent m_enter = new UnityEvent();
+        public UnityEvent m_exit = new UnityEvent();
     }
 
     public static class Pointer

@@ -1,7 +1,8 @@
 // The level's HUD, as the level's scripts look it up: the menu manager with its counters, the
 // build toggle and toolbar with one tool button per block type of the level, the tooltip, the
 // main buttons, the goals container with its banners, the advisor, the alert buttons, the
-// milestone celebration, the mission finish and the start screen (Boosters.cs). UI
+// milestone celebration, the mission finish, the start screen (Boosters.cs), the power-up bar and
+// the pause menu (Powerups.cs). UI
 // objects sit at screen pixels (the canvas covers the screen), so the host's touches find them.
 using System;
 using Balancity;
@@ -21,6 +22,9 @@ namespace Host
             manager.m_bipSound = Host.Build.Sound("Bip");
 
             manager.m_powerupButtons = Host.Build.Child("PowerupButtons", root.transform);
+            manager.m_purchasePowerupPanelPrefab = PurchasePowerupPanel();
+            manager.m_pauseMenuPanelPrefab = PauseMenuPanel();
+            Host.Build.Button("Pause", root.transform, null, manager.ShowPauseMenu).transform.position = new Vector3(80f, 1850f, 0f);
             manager.m_dooberCanvas = Host.Build.Child("DooberCanvas", root.transform);
             manager.m_scrollHelper = Host.Build.Child("ScrollHelper", root.transform);
             manager.m_alertFire = Alert("AlertFire", root.transform, 0, manager.OnClickAlertFire);
@@ -157,10 +161,10 @@ namespace Host
         static void LongPress(GameObject go, HudButton button)
         {
             PointerEvents events = go.AddComponent<PointerEvents>();
-            events.m_down = button.PointerDownButton;
-            events.m_up = button.PointerUpButton;
-            events.m_enter = button.PointerEnterButton;
-            events.m_exit = button.PointerExitButton;
+            events.m_down.AddListener(button.PointerDownButton);
+            events.m_up.AddListener(button.PointerUpButton);
+            events.m_enter.AddListener(button.PointerEnterButton);
+            events.m_exit.AddListener(button.PointerExitButton);
         }
 
         // A tool button, nine to a row from the toolbar's bottom row up: a click selects its tool.

@@ -72,9 +72,8 @@ namespace Host
             managers.AddComponent<ApprovalRatingManager>();
             Disasters(managers);
             managers.AddComponent<ChopperManager>();
-            // The power-up bar stays empty until its power-ups come.
             Component powerups = managers.AddComponent(typeof(MainLoop).Assembly.GetType("Balancity.PowerupMgr"));
-            Host.Build.Set(powerups, "m_powerupPrefabs", new GameObject[0]);
+            Host.Build.Set(powerups, "m_powerupPrefabs", PowerupButtons());
             Smog(managers);
 
             GameObject scenario = Host.Build.Inactive("ScenarioBasics");
@@ -107,7 +106,7 @@ namespace Host
             BoxCollider2D killCollider = killZone.AddComponent<BoxCollider2D>();
             killCollider.size = new Vector2(200f, 4f);
             killCollider.isTrigger = true;
-            Host.Build.Set(killZone.AddComponent<GameOverTrigger>(), "m_gameOverSequencePrefab", Host.Build.Prefab("GameOverSequence"));
+            Host.Build.Set(killZone.AddComponent<GameOverTrigger>(), "m_gameOverSequencePrefab", GameOverSequence());
 
             GameObject hud = Hud(config);
             FriendHeights(hud);
@@ -156,6 +155,7 @@ namespace Host
             cameraObject.tag = "MainCamera";
             Camera camera = cameraObject.AddComponent<Camera>();
             camera.orthographic = true;
+            cameraObject.AddComponent<GameOverGrayscale>().enabled = false;
             CameraController controller = cameraObject.AddComponent<CameraController>();
             controller.m_horizontalLimits = new Vector2(-20f, 20f);
             controller.m_verticalLimits = new Vector2(-3f, 10f);

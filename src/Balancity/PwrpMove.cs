@@ -250,7 +250,7 @@ namespace Balancity
                                     {
                                         m_selectedTimer += dt;
                                         float timerValue = Math.Min(m_selectedTimer, m_selectionTime);
-                                        m_selectedBlock.SetColor(Color.Lerp(Color.white, m_selectingColor, timerValue));
+                                        m_selectedBlock.SetColor(Color.Lerp(Color.white, m_selectingColor, timerValue / m_selectionTime));
 
                                         m_cursorDesiredPos = realEventPos + m_adjustedCursorRelPos;
                                         if (m_selectedTimer >= m_selectionTime)
@@ -296,7 +296,7 @@ namespace Balancity
                         {
                             m_selectedTimer -= dt;
                             float timerValue = Math.Min(m_selectedTimer, m_selectionTime);
-                            m_selectedBlock.SetColor(Color.Lerp(Color.white, m_selectingColor, timerValue));
+                            m_selectedBlock.SetColor(Color.Lerp(Color.white, m_selectingColor, timerValue / m_selectionTime));
                             if (m_selectedTimer <= 0)
                             {
                                 m_selectedBlock = null;
@@ -324,7 +324,7 @@ namespace Balancity
                     float timerValueB = Math.Min(m_selectedTimer, m_selectionTime);
                     // The tint fades back over m_selectionTime, then the power-up ends and the
                     // block gets its physics back.
-                    m_selectedBlock.SetColor(Color.Lerp(m_selectingColor, Color.white, timerValueB));
+                    m_selectedBlock.SetColor(Color.Lerp(m_selectingColor, Color.white, timerValueB / m_selectionTime));
                     if (m_selectedTimer >= m_selectionTime)
                     {
                         m_soundMovingRef.Stop();
