@@ -37,7 +37,7 @@ namespace Game.Tests
 
         internal static T BuildAt<T>(string screen) where T : BaseBlock
         {
-            SelectTool(typeof(T) == typeof(ParkTree) ? "Tree" : typeof(T).Name);
+            SelectTool(typeof(T) == typeof(ParkTree) ? "Tree" : typeof(T) == typeof(BaseBlock) ? "Basic" : typeof(T).Name);
             Command("press " + screen);
             Command("release");
             Frames(1f);

@@ -42,6 +42,7 @@ namespace Host
             move.m_cursorArt = move.m_cursor.GetComponent<RectTransform>();
             move.m_cursorRelPos = new Vector3(0f, 120f, 0f);
             move.m_cursorStartViewportPos = new Vector3(0.5f, 0.7f, 0f);
+            move.m_chopperSpeed = 2000f;
             move.m_cursorClawRef = Host.Build.Child("ClawArt", move.m_cursor.transform);
             Animator claw = move.m_cursorClawRef.AddComponent<Animator>();
             claw.StandInAddState("Open", Host.Build.Clip("ClawOpen", 0.2f));

@@ -330,6 +330,7 @@ namespace Balancity
 
         public LoadResult Load(string filename)
         {
+            FileStream file = null;
             try
             {
                 string filePath = Application.persistentDataPath + "/" + filename;
@@ -340,7 +341,7 @@ namespace Balancity
 
                 SaveGameInfo sgi;
                 BinaryFormatter bf = new BinaryFormatter();
-                FileStream file = File.Open(filePath, FileMode.Open);
+                file = File.Open(filePath, FileMode.Open);
                 sgi = (SaveGameInfo)bf.Deserialize(file);
                 if (sgi.mayor < Version.MinSupported)
                 {
@@ -443,6 +444,11 @@ namespace Balancity
             }
             catch
             {
+                // The file is let go, or no later save could write it.
+                if (file != null)
+                {
+                    file.Close();
+                }
                 return LoadResult.OtherError;
             }
         }
