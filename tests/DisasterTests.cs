@@ -258,7 +258,8 @@ namespace Game.Tests
             Assert.True(block.IsInFire());
         }
 
-        // J29: meteorites come only once the population is over the minimum.
+        // J29: meteorites come only once the population is over the minimum, and only while the
+        // level is played.
         [Fact]
         public void MeteoritesComeOnlyOverThePopulationMinimum()
         {
@@ -281,6 +282,15 @@ namespace Game.Tests
                 fell = Object.FindObjectOfType<Meteorite>() != null;
             }
             Assert.True(fell);
+
+            // Once the city has fallen, no more come (the one on its way lands first).
+            Object.FindObjectsOfType<Platform>().First().transform.position = new Vector3(-3f, -20f, 0f);
+            Frames(8f);
+            for (int i = 0; i < 50; i++)
+            {
+                Frames(0.1f);
+                Assert.Null(Object.FindObjectOfType<Meteorite>());
+            }
         }
 
         // J31: in a challenge the disaster bar is off.
