@@ -222,9 +222,8 @@ namespace Game.Tests
             Assert.Contains("1/2", Host.Commands.Show());
         }
 
-        // J41: the autosave is written only where the level enables it and not while saving is
-        // locked (a power-up running); an unreadable one or one older than version 13 gives a
-        // clean start.
+        // J41: the autosave is not written while saving is locked (a power-up running); an
+        // unreadable one or one older than version 13 gives a clean start.
         [Fact]
         public void TheAutosaveIsWrittenOnlyWhenItMayAndReadOnlyWhenItCan()
         {
@@ -263,7 +262,7 @@ namespace Game.Tests
             Assert.NotNull(Active("StartScreen"));
         }
 
-        // J39's challenge: a challenge writes no autosave.
+        // J41: a challenge, whose level does not enable it, writes no autosave.
         [Fact]
         public void AChallengeWritesNoAutosave()
         {
