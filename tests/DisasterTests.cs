@@ -11,18 +11,6 @@ namespace Game.Tests
 {
     public class DisasterTests : GameTest
     {
-        static string At(float x, float y)
-        {
-            return LevelTests.ScreenOf(new Vector3(x, y, 0f));
-        }
-
-        static T Create<T>(BlockType type, float x, float y) where T : BaseBlock
-        {
-            var block = (T)BaseBlock.CreateBlock(type, new Vector3(x, y, 0f), Quaternion.identity, 0, MainLoop.Instance.GetNewBlockID(), false);
-            Frames(0.1f);
-            return block;
-        }
-
         // Opens the disaster bar and presses a disaster's button.
         static void Provoke(string disaster)
         {

@@ -94,6 +94,25 @@ namespace Game.Tests
             Click("Start");
         }
 
+        // The screen point of a world point in a level.
+        protected static string At(float x, float y)
+        {
+            return LevelTests.ScreenOf(new Vector3(x, y, 0f));
+        }
+
+        // A block placed as the game places the blocks it creates (merges, loads).
+        protected static T Create<T>(BlockType type, float x, float y, int level = 0) where T : BaseBlock
+        {
+            var block = (T)BaseBlock.CreateBlock(type, new Vector3(x, y, 0f), Quaternion.identity, level, MainLoop.Instance.GetNewBlockID(), false);
+            Frames(0.1f);
+            return block;
+        }
+
+        protected static int Credits
+        {
+            get { return ProgressionManager.Instance.GetCreditsCount(); }
+        }
+
         protected static GameObject Active(string name)
         {
             GameObject go = GameObject.Find(name);

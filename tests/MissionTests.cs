@@ -11,11 +11,6 @@ namespace Game.Tests
 {
     public class MissionTests : GameTest
     {
-        static int Credits
-        {
-            get { return ProgressionManager.Instance.GetCreditsCount(); }
-        }
-
         // Taps the advisor's texts away, as a player reading them does.
         static void ReadAdvisor()
         {

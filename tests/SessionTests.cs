@@ -13,11 +13,6 @@ namespace Game.Tests
 {
     public class SessionTests : GameTest
     {
-        static string At(float x, float y)
-        {
-            return LevelTests.ScreenOf(new Vector3(x, y, 0f));
-        }
-
         static int Charges(Powerup.EPowerupType type)
         {
             return ProgressionManager.Instance.GetPowerupCount(type);

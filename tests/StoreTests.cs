@@ -14,11 +14,6 @@ namespace Game.Tests
 {
     public class StoreTests : GameTest
     {
-        static int Credits
-        {
-            get { return ProgressionManager.Instance.GetCreditsCount(); }
-        }
-
         // The game's store, as the game's (not public) services hold it.
         static GameStore Store
         {

@@ -291,11 +291,7 @@ namespace Host
         {
             MilestoneCelebration panel = Host.Build.Panel<MilestoneCelebration>("MilestoneCelebration", null);
             GameObject go = panel.gameObject;
-            RectTransform rect = go.GetComponent<RectTransform>();
-            rect.position = new Vector3(540f, 960f, 0f);
-            rect.sizeDelta = new Vector2(1080f, 1920f);
-            go.GetComponent<Canvas>().sortingOrder = 10;
-            go.AddComponent<Image>();
+            FullScreen(go, 10);
             go.AddComponent<CanvasGroup>();
             Host.Build.Label("Title", go.transform, "milestone/title");
             Host.Build.Label("HeightLimitTitle", go.transform, "milestone/height_limit");

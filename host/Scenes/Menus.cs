@@ -244,10 +244,7 @@ namespace Host
             Host.Build.Set(panel, "m_enterTransition", Host.Build.Clip("PanelIn", 0.25f));
             panel.gameObject.AddComponent<UnscaledAnimation>();
             Host.Build.Label("ConnectingText", panel.transform, "settings/connecting");
-            MessageBox error = null;
-            error = MessageBox("ErrorBox", panel.transform, "settings/sign_in_error", 0,
-                Tuple.Create<string, UnityEngine.Events.UnityAction>("menu/ok", () => error.CloseMessageBox()));
-            Host.Build.Set(panel, "m_messageBoxError", error);
+            Host.Build.Set(panel, "m_messageBoxError", OkBox("ErrorBox", panel.transform, "settings/sign_in_error"));
             return panel.gameObject;
         }
 
@@ -257,10 +254,7 @@ namespace Host
             Host.Build.Set(panel, "m_enterTransition", Host.Build.Clip("PanelIn", 0.25f));
             panel.gameObject.AddComponent<UnscaledAnimation>();
             Host.Build.Label("ConnectingText", panel.transform, "facebook/connecting");
-            MessageBox error = null;
-            error = MessageBox("ErrorBox", panel.transform, "facebook/error", 0,
-                Tuple.Create<string, UnityEngine.Events.UnityAction>("menu/ok", () => error.CloseMessageBox()));
-            Host.Build.Set(panel, "m_messageBoxError", error);
+            Host.Build.Set(panel, "m_messageBoxError", OkBox("ErrorBox", panel.transform, "facebook/error"));
             return panel.gameObject;
         }
     }
