@@ -90,7 +90,11 @@ namespace Game.Tests
         {
             PlayFreeBuild();
             LevelTests.BuildAt<PoliceStation>(At(-3f, 0.5f));
-            Provoke("Robbery");
+            // A spot without room for the robbed citizen gives no robbery: the player presses again.
+            for (int i = 0; i < 10 && Object.FindObjectOfType<Robbery>() == null; i++)
+            {
+                Provoke("Robbery");
+            }
             Robbery robbery = Object.FindObjectOfType<Robbery>();
             Assert.True((robbery.transform.position - robbery.m_citizen.transform.position).magnitude <= 1.5f);
             Assert.NotNull(Active("AlertCrime"));
