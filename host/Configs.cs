@@ -88,7 +88,8 @@ namespace Host
                 Offer("mayor_tips", card, false, Item(StoreConfig.EItemType.MayorTip, 1)),
             };
             store.m_heightCreditsToWin = 5;
-            store.m_heightCreditsMultiplier = new[] { 1 };
+            // One multiplier per milestone of the free build.
+            store.m_heightCreditsMultiplier = new[] { 1, 2, 3 };
             return store;
         }
 

@@ -22,7 +22,7 @@ namespace Game.Tests
         }
 
         // Taps an incident where the screen shows it now, the toolbar closed.
-        static void TapOn(Component target)
+        internal static void TapOn(Component target)
         {
             if (Active("Toolbar") != null)
             {

@@ -165,7 +165,8 @@ namespace Game.Tests
             Assert.Equal(blocks, UnityEngine.Object.FindObjectsOfType<BaseBlock>().Length);
         }
 
-        // J17: the demolish tool held on a house blows it up; a block that is not erasable stays.
+        // J17, J13: the demolish tool held on a house shakes the camera while it drills and as
+        // it blows the house up; a block that is not erasable stays.
         [Fact]
         public void HoldingDemolishBlowsUpOnlyErasableBlocks()
         {
@@ -175,14 +176,24 @@ namespace Game.Tests
             kept.m_isErasable = false;
             Frames(4f);
             SelectTool("Demolish");
-            foreach (BaseBlock block in new BaseBlock[] { house, kept })
+            Vector3 rest = Camera.main.transform.position;
+            Command("press " + ScreenOf(house.transform.position));
+            bool drillShook = false;
+            for (int i = 0; i < 120 && house != null; i++)
             {
-                Command("press " + ScreenOf(block.transform.position));
-                Frames(1.5f);
-                Command("release");
+                Frames(0f);
+                drillShook |= Camera.main.transform.position != rest;
             }
-            Frames(1f);
+            Assert.True(drillShook);
             Assert.True(house == null);
+            Vector3 exploding = Camera.main.transform.position;
+            Frames(0f);
+            Assert.NotEqual(exploding, Camera.main.transform.position);
+            Command("release");
+            Command("press " + ScreenOf(kept.transform.position));
+            Frames(1.5f);
+            Command("release");
+            Frames(1f);
             Assert.True(kept != null);
         }
 

@@ -190,19 +190,21 @@ namespace Game.Tests
         }
 
         // J41: a free-build city left for the menu and entered again is where it was: its
-        // blocks, a station's chopper, a fire, a fallen citizen, the approval and the goals'
-        // progress.
+        // blocks, a station's chopper that goes on to the fire it was sent to and puts it out,
+        // another fire, a fallen citizen, the approval and the goals' progress.
         [Fact]
         public void AFreeBuildCityIsResumedAsItWasLeft()
         {
             PlayFreeBuild();
             LevelTests.BuildAt<FireStation>(At(-3f, 0.5f));
-            LevelTests.BuildAt<Residential>(At(1f, 0.5f));
+            BaseBlock house = LevelTests.BuildAt<Residential>(At(1f, 0.5f));
             BaseBlock block = LevelTests.BuildAt<BaseBlock>(At(3f, 0.5f));
+            FireMgr.Instance.StartFireAtBlock(house);
             FireMgr.Instance.StartFireAtBlock(block);
             FallenCitizenManager.Instance.SpawnCitizenAtPos(new Vector3(0f, 3f, 0f), Vector2.zero);
             Frames(1f);
             float approval = ApprovalRatingManager.Instance.GetRating();
+            DisasterTests.TapOn(block);
             Click("Pause");
             Click("MainMenu");
             Frames(4f);
@@ -211,7 +213,8 @@ namespace Game.Tests
             Assert.Null(Active("StartScreen"));
             Assert.Equal(3, MainLoop.Instance.BlocksCount);
             Assert.NotNull(UnityEngine.Object.FindObjectOfType<Chopper>());
-            Assert.True(UnityEngine.Object.FindObjectsOfType<BaseBlock>().Single(b => b.transform.position.x > 2f).IsInFire());
+            Assert.True(UnityEngine.Object.FindObjectsOfType<BaseBlock>().Single(b => b.transform.position.x > 0f && b.transform.position.x < 2f).IsInFire());
+            Assert.False(UnityEngine.Object.FindObjectsOfType<BaseBlock>().Single(b => b.transform.position.x > 2f).IsInFire());
             Assert.NotNull(UnityEngine.Object.FindObjectOfType<FallenCitizen>());
             Assert.InRange(ApprovalRatingManager.Instance.GetRating(), approval - 3f, approval + 3f);
             Assert.Contains("1/2", Host.Commands.Show());

@@ -160,10 +160,13 @@ namespace Host
             controller.m_horizontalLimits = new Vector2(-20f, 20f);
             controller.m_verticalLimits = new Vector2(-3f, 10f);
             controller.m_zoomLimits = new Vector2(4f, 20f);
-            foreach (string jitter in new[] { "m_gameOverJitterParams", "m_collisionJitterParams", "m_drillBlockJitterParams", "m_destroyBlockJitterParams", "m_shockwaveJitterParams" })
-            {
-                Host.Build.Set(controller, jitter, new JitterParams());
-            }
+            // The shakes, their frequency being a period in seconds. Ending the drill's shake aborts
+            // only its own priority, so every other shake ranks above it but the landings'.
+            Host.Build.Set(controller, "m_collisionJitterParams", new JitterParams { m_time = 0.3f, m_amplitude = 0.1f, m_frequency = 0.11f, m_priority = 0 });
+            Host.Build.Set(controller, "m_drillBlockJitterParams", new JitterParams { m_time = 1f, m_amplitude = 0.1f, m_frequency = 0.11f, m_priority = 1 });
+            Host.Build.Set(controller, "m_destroyBlockJitterParams", new JitterParams { m_time = 0.5f, m_amplitude = 0.2f, m_frequency = 0.11f, m_priority = 2 });
+            Host.Build.Set(controller, "m_shockwaveJitterParams", new JitterParams { m_time = 0.8f, m_amplitude = 0.3f, m_frequency = 0.11f, m_priority = 2 });
+            Host.Build.Set(controller, "m_gameOverJitterParams", new JitterParams { m_time = 1.5f, m_amplitude = 0.5f, m_frequency = 0.17f, m_priority = 3 });
             Host.Build.Set(controller, "m_earthquakeJitterParams", new JitterParams { m_time = 1f, m_amplitude = 0.2f, m_frequency = 20f });
             Host.Build.Set(controller, "m_kineticForFullAmplitude", 100f);
 

@@ -18,6 +18,8 @@ namespace Balancity
         private BasicStation m_owner;
         private ChopperTarget m_target;
         private State m_state;
+        // Where a chopper loaded on its way looks its target up, once the level has loaded it.
+        private Vector2? m_loadedTargetPos;
 
         private Vector3 BasePosition
         {
@@ -47,6 +49,11 @@ namespace Balancity
                     transform.position = BasePosition;
                     break;
                 case State.Flying:
+                    if (m_loadedTargetPos.HasValue)
+                    {
+                        FindLoadedTarget(m_loadedTargetPos.Value);
+                        m_loadedTargetPos = null;
+                    }
                     // A target gone meanwhile (burnt out, or ended by another chopper) sends it
                     // back.
                     if (m_target == null)
@@ -101,7 +108,8 @@ namespace Balancity
         }
 
         /// <summary>
-        /// A chopper saved on its way finds its target again where it was, or flies back.
+        /// A chopper saved on its way finds its target again where it was at its first update, the
+        /// level loading its targets after its choppers; without one it flies back.
         /// </summary>
         public void Load(ChopperSaveData data)
         {
@@ -110,17 +118,18 @@ namespace Balancity
             m_state = (State)data.state;
             if (m_state == State.Flying)
             {
-                foreach (Collider2D collider in Physics2D.OverlapPointAll(new Vector2(data.targetPosX, data.targetPosY)))
+                m_loadedTargetPos = new Vector2(data.targetPosX, data.targetPosY);
+            }
+        }
+
+        private void FindLoadedTarget(Vector2 position)
+        {
+            foreach (Collider2D collider in Physics2D.OverlapPointAll(position))
+            {
+                ChopperTarget target = collider.GetComponent<ChopperTarget>();
+                if (target != null)
                 {
-                    ChopperTarget target = collider.GetComponent<ChopperTarget>();
-                    if (target != null)
-                    {
-                        m_target = target;
-                    }
-                }
-                if (m_target == null)
-                {
-                    m_state = State.Returning;
+                    m_target = target;
                 }
             }
         }
