@@ -2,7 +2,7 @@
 // scene, runs the frame loop in real time, builds each scene the game loads, and reads typed
 // commands from standard input, one a line:
 //   click NAME | tap X Y | press X Y [X2 Y2] | move X Y [X2 Y2] | release | key NAME |
-//   wait SECONDS | show | quit
+//   drag NAME TO | place NAME X Y | wait SECONDS | show | quit
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -142,6 +142,9 @@ namespace Host
                 case "show":
                     output.Write(Show());
                     break;
+                case "place":
+                    output.WriteLine(Place(words[1], Points(words.Skip(1).ToArray())[0]) ? "placed " + words[1] : "no active " + words[1]);
+                    break;
                 default:
                     output.WriteLine("unknown command: " + words[0]);
                     break;
@@ -253,6 +256,19 @@ namespace Host
                 return false;
             }
             button.OnPointerClick(new PointerEventData(EventSystem.current));
+            return true;
+        }
+
+        // Plays the engine's physics for an object: puts the active object named name (or the
+        // N-th, for a name ending in #N) at a world point; contacts follow at the next fixed step.
+        static bool Place(string name, Vector2 world)
+        {
+            GameObject go = Named(name);
+            if (go == null)
+            {
+                return false;
+            }
+            go.transform.position = new Vector3(world.x, world.y, go.transform.position.z);
             return true;
         }
 

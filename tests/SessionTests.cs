@@ -108,11 +108,11 @@ namespace Game.Tests
             Assert.Equal(-2f, UnityEngine.Object.FindObjectsOfType<BaseBlock>().Single().transform.position.x, 1);
         }
 
-        // The city's fall: the left platform moved into the kill zone below.
+        // The city's fall, as a user of the start plays it: the left platform put into the kill
+        // zone below.
         static void DropAPlatform()
         {
-            Platform platform = UnityEngine.Object.FindObjectsOfType<Platform>().OrderBy(p => p.transform.position.x).First();
-            platform.transform.position = new Vector3(-3f, -20f, 0f);
+            Command("place PlatformLeft -3 -20");
             Frames(0.5f);
         }
 
