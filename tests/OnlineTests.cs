@@ -49,13 +49,17 @@ namespace Game.Tests
             Assert.Equal("120m     Ann", Markers());
         }
 
-        // J44: the settings panel signs in to Play Games; achievements are reported as
-        // percentages while signed in, skipped after signing out.
+        // J44: the splash's Connect logs in to Facebook and the settings panel signs in to Play
+        // Games, both kept after a restart; achievements are reported as percentages while
+        // signed in, skipped after signing out.
         [Fact]
-        public void PlayGamesSignInReportsAchievements()
+        public void SignInsAreKeptAfterARestartAndPlayGamesReportsAchievements()
         {
             StartTheGame();
             Click("Accept");
+            Click("Connect");
+            Frames(1f);
+            Assert.Null(Active("Connect"));
             Click("Settings");
             Click("PlayGames");
             Frames(1f);
@@ -63,6 +67,8 @@ namespace Game.Tests
             Assert.True(PlayerProfile.AutoSignInGameServices);
             Restart();
             Assert.True(Social.localUser.authenticated);
+            Assert.True(FacebookConnection.IsConnected());
+            Assert.Null(Active("Connect"));
 
             GlobalConfig config = ProgressionManager.Instance.GetGlobalConfig();
             ProgressionManager.Instance.IncreaseAchievement(config.GetAchievement(Host.Configs.FireFighter), 5);

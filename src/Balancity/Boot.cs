@@ -16,6 +16,7 @@ namespace Balancity
         {
             GameServices.Init();
             OnlineServices.Init();
+            Facebook.Unity.FB.Init();
             if (PlayerProfile.AutoSignInGameServices)
             {
                 GameServices.SignIn(null);

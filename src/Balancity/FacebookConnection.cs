@@ -6,7 +6,7 @@ namespace Balancity
 {
     /// <summary>
     /// The game's wrapper over the Facebook SDK: login, and a friend's picture and name. The SDK
-    /// is initialized by the first login.
+    /// is initialized at boot (Boot), which brings back a login kept on the device.
     /// </summary>
     public static class FacebookConnection
     {

@@ -1,5 +1,6 @@
 // Stand-in for the Facebook SDK for Unity (Facebook.Unity): a sign-in stand-in that logs in a
-// local player at once. The player's friends are those listed in facebook_friends.json under
+// local player at once. The login is kept, as on the device, in facebook_login.txt under
+// Application.persistentDataPath (the player's user id), and Init reads it back. The player's friends are those listed in facebook_friends.json under
 // Application.persistentDataPath (no file: no friends), read on each call; the Graph API answers,
 // while logged in, the player's friends and the name and a blank picture of the player and of
 // each friend.
@@ -55,6 +56,7 @@ namespace Facebook.Unity
         public const string LocalUserName = "Player";
 
         const string FriendsFileName = "facebook_friends.json";
+        const string LoginFileName = "facebook_login.txt";
 
         // The blank picture's size, that of the Graph's square picture.
         const int PictureSize = 50;
@@ -78,11 +80,17 @@ namespace Facebook.Unity
         }
 
         /// <summary>
-        /// Initializes at once and calls onInitComplete.
+        /// Initializes at once, with the login kept on the device if any, and calls
+        /// onInitComplete.
         /// </summary>
         public static void Init(Action onInitComplete = null)
         {
             IsInitialized = true;
+            string login = Path.Combine(Application.persistentDataPath, LoginFileName);
+            if (File.Exists(login))
+            {
+                AccessToken.CurrentAccessToken = new AccessToken(File.ReadAllText(login));
+            }
             if (onInitComplete != null)
             {
                 onInitComplete();
@@ -90,7 +98,8 @@ namespace Facebook.Unity
         }
 
         /// <summary>
-        /// Logs the local player in at once (user id "local"); answers an error before Init.
+        /// Logs the local player in at once (user id "local") and keeps the login; answers an
+        /// error before Init.
         /// </summary>
         public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
         {
@@ -102,6 +111,8 @@ namespace Facebook.Unity
             else
             {
                 AccessToken.CurrentAccessToken = new AccessToken(LocalUserId);
+                Directory.CreateDirectory(Application.persistentDataPath);
+                File.WriteAllText(Path.Combine(Application.persistentDataPath, LoginFileName), LocalUserId);
                 result = new LoginResult(null);
             }
             if (callback != null)
