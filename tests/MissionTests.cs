@@ -208,9 +208,9 @@ namespace Game.Tests
             Assert.Equal(Host.Scenes.Riverside, LevelConfig.Instance.m_levelUID);
         }
 
-        // The start screen of a fresh free build, the player owning the clean air booster, with
-        // the loadout given.
-        static StartScreen OpenStartScreen(params string[] loadout)
+        // The start screen of a fresh level, the free build or a challenge from the missions
+        // panel, the player owning the clean air booster, with the loadout given.
+        static StartScreen OpenStartScreen(string levelButton, params string[] loadout)
         {
             MainMenu();
             ProgressionManager.Instance.UnlockBooster(BoosterVault.Instance.m_boosts[0]);
@@ -218,19 +218,23 @@ namespace Game.Tests
             {
                 PlayerProfile.AddSelectedBoosterId(booster);
             }
-            Click("FreeBuild");
+            if (levelButton != "FreeBuild")
+            {
+                Click("Missions");
+            }
+            Click(levelButton);
             Frames(2f);
             return Object.FindObjectOfType<StartScreen>();
         }
 
-        // J12: the start screen shows the level's goals and the slots; a booster dragged from
-        // the collection into a slot is used at Start (the power plants pollute half as much)
-        // and kept for the next level.
+        // J12: the start screen shows the level's goals, a challenge's own goal too, and the
+        // slots; a booster dragged from the collection into a slot is used at Start (the power
+        // plants pollute half as much) and kept for the next level.
         [Fact]
         public void ABoosterDraggedIntoASlotIsUsedAtStart()
         {
-            OpenStartScreen();
-            Assert.Contains("Build 2 Houses", Host.Commands.Show());
+            OpenStartScreen("challenge_Challenges/Challenge01");
+            Assert.Contains("GoalText \"Build 2 Houses\"", Host.Commands.Show());
             Click("Collection");
             Assert.Contains("dragged", Command("drag BoosterIcon(Clone) BoosterSlot(Clone)#1"));
             Click("Start");
@@ -243,7 +247,7 @@ namespace Game.Tests
         [Fact]
         public void ABoosterIsDraggedOnlyInTheCollection()
         {
-            OpenStartScreen(Host.Scenes.CleanAirBooster);
+            OpenStartScreen("FreeBuild", Host.Scenes.CleanAirBooster);
             BoosterIcon icon = Object.FindObjectOfType<BoosterIcon>();
             BoosterSlot slot = icon.Slot;
             Host.Commands.Drag("BoosterIcon(Clone)", "BoosterSlot(Clone)#2");
@@ -253,11 +257,30 @@ namespace Game.Tests
             Assert.NotSame(slot, icon.Slot);
         }
 
+        // J12: the main menu's booster menu puts a booster of the collection into a slot, and
+        // its Remove empties the slot, which then shows no Remove.
+        [Fact]
+        public void TheBoosterMenuFillsASlotAndEmptiesIt()
+        {
+            MainMenu();
+            ProgressionManager.Instance.UnlockBooster(BoosterVault.Instance.m_boosts[0]);
+            Click("Boosters");
+            // The eight slots come first, then the collection.
+            Click("Booster#9");
+            Click("Change");
+            Click("Booster#1");
+            Assert.Equal(new[] { Host.Scenes.CleanAirBooster }, PlayerProfile.GetSelectedBoostersList().Select(b => b.m_boosterId));
+            Click("Booster#1");
+            Click("Change");
+            Assert.Empty(PlayerProfile.GetSelectedBoostersList());
+            Assert.False(Host.Commands.Click("Change"));
+        }
+
         // J10: the locked slot's + sells one more slot for coins, and the start screen shows it.
         [Fact]
         public void AFourthSlotIsBoughtForCoins()
         {
-            OpenStartScreen();
+            OpenStartScreen("FreeBuild");
             ProgressionManager.Instance.AddCredits(1000);
             Click("UnlockSlot");
             Assert.Contains("\"1000\"", Host.Commands.Show());

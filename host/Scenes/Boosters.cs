@@ -158,6 +158,11 @@ namespace Host
                 AnimationClip animationClip = Host.Build.Clip("Booster" + clip, 0.25f);
                 button.m_animation.AddClip(animationClip, animationClip.name);
                 Host.Build.Set(button, "m_" + char.ToLowerInvariant(clip[0]) + clip.Substring(1), animationClip);
+                // The pop-out hides what the selection showed: the highlight and the slot's buttons.
+                foreach (string path in clip == "PopOut" ? new[] { "Highlight", "Buttons/Info", "Buttons/Change" } : new string[0])
+                {
+                    animationClip.SetCurve(path, typeof(GameObject), "m_IsActive", new AnimationCurve(new Keyframe(0f, 0f)));
+                }
             }
             panel.m_selectionWidgetTemplate = panel.m_boostWidgetTemplate = widget;
             return panel;

@@ -49,8 +49,8 @@ namespace Host
         }
 
         // A challenge: the free build's level without the free build's goals, rewinding only to
-        // its checkpoint, and its script: the advisor's brief, the checkpoint, the challenge's
-        // goal, the mission finish.
+        // its checkpoint, and its script: the advisor's brief, which starts the challenge's goal,
+        // the checkpoint, the wait for the goal, the mission finish.
         static void BuildChallenge(string uid)
         {
             LevelConfig config = LevelSettings(uid);
@@ -72,7 +72,9 @@ namespace Host
             goal.name = goal.m_goalId = uid + "_goal";
             goal.m_goalType = GoalBase.EGoalType.ManualByLevelScript;
             config.m_manualRewindCheckpoints = true;
-            Step<AdvisorStep>(config.transform, "Brief", "m_advisorTexts", new[] { "Challenges/" + uid });
+            AdvisorStep brief = Step<AdvisorStep>(config.transform, "Brief", "m_advisorTexts", new[] { "Challenges/" + uid });
+            // The goal starts with the first step, so that the start screen lists it.
+            Host.Build.Set(brief.gameObject.AddComponent(typeof(LevelConfig).Assembly.GetType("Balancity.UnlockGoal")), "m_goalToUnlock", goal);
             Host.Build.Child("Checkpoint", config.transform).AddComponent<CheckpointStep>();
             Step<WaitGoalFinished>(config.transform, "Goal", "m_goalBase", goal);
             Host.Build.Child("Finish", config.transform).AddComponent<FinishMissionStep>();

@@ -421,6 +421,12 @@ namespace Balancity
 			//Refresh content of COLLECTION grid
 			RefreshCollection();
 
+			//SELECTION show the buttons of the slot buttons again, as CancelSelection does
+			foreach (BoosterButton button in m_selectionGrid.GetComponentsInChildren<BoosterButton>())
+			{
+				button.m_buttons.SetActive(true);
+			}
+
 			//Restore the state of the menu
 			m_state = EState.browsing;
 		}

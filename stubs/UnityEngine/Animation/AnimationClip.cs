@@ -1,8 +1,11 @@
 // Stand-in for the Unity engine's AnimationClip, AnimationEvent, WrapMode and PlayMode
-// (namespace UnityEngine). A clip animates nothing: it has a name, a settable length (seconds, 0
-// by default) and its events, which Animation and Animator send to their object with
-// SendMessage when the clip has played to its end. SampleAnimation does nothing visible.
+// (namespace UnityEngine). A clip animates only the active state of objects under its object
+// (SetCurve of GameObject "m_IsActive"), which it sets to the curve's last value when it has
+// played to its end: it has a name, a settable length (seconds, 0 by default) and its events,
+// which Animation and Animator send to their object with SendMessage at that end.
+// SampleAnimation does nothing visible.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine
@@ -50,6 +53,8 @@ namespace UnityEngine
     {
         float m_length;
         AnimationEvent[] m_events = new AnimationEvent[0];
+        // The active-state curves, by the path of their object under the animated one.
+        readonly Dictionary<string, AnimationCurve> m_activeCurves = new Dictionary<string, AnimationCurve>();
 
         public AnimationClip()
         {
@@ -74,9 +79,31 @@ namespace UnityEngine
         {
         }
 
-        // Sends each event to go's components, in time order (reverse order when played backwards).
+        // Only the active state of a GameObject ("m_IsActive") is kept; other curves animate nothing.
+        public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve)
+        {
+            if (type == typeof(GameObject) && propertyName == "m_IsActive")
+            {
+                m_activeCurves[relativePath] = curve;
+            }
+        }
+
+        // At the clip's end: sets the active states its curves end on, then sends each event to
+        // go's components, in time order (reverse order when played backwards).
         internal void SendEvents(GameObject go, bool backwards)
         {
+            foreach (KeyValuePair<string, AnimationCurve> curve in m_activeCurves)
+            {
+                Transform target = go.transform;
+                foreach (string name in curve.Key.Split('/'))
+                {
+                    target = target == null ? null : target.Cast<Transform>().FirstOrDefault(child => child.name == name);
+                }
+                if (target != null)
+                {
+                    target.gameObject.SetActive(curve.Value.Evaluate(backwards ? 0f : length) > 0.5f);
+                }
+            }
             AnimationEvent[] list = backwards ? m_events.Reverse().ToArray() : m_events;
             foreach (AnimationEvent e in list)
             {
