@@ -1,9 +1,9 @@
 // Stand-in for the Facebook SDK for Unity (Facebook.Unity): a sign-in stand-in that logs in a
 // local player at once. The login is kept, as on the device, in facebook_login.txt under
-// Application.persistentDataPath (the player's user id), and Init reads it back. The player's friends are those listed in facebook_friends.json under
-// Application.persistentDataPath (no file: no friends), read on each call; the Graph API answers,
-// while logged in, the player's friends and the name and a blank picture of the player and of
-// each friend.
+// Application.persistentDataPath (the player's user id), and Init reads it back. The player's
+// friends are those listed in facebook_friends.json under Application.persistentDataPath (no
+// file: no friends), read on each call; the Graph API answers, while logged in, the player's
+// friends and the name and a blank picture of the player and of each friend.
 using System;
 using System.Collections.Generic;
 using System.IO;
