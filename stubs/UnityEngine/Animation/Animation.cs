@@ -198,7 +198,7 @@ namespace UnityEngine
                     : (int)Math.Floor(s.time / length) - (int)Math.Floor(before / length);
                 for (int i = 0; i < laps && s.m_enabled; i++)
                 {
-                    s.clip?.SendEvents(gameObject, backwards);
+                    s.clip?.PlayedToEnd(gameObject, backwards);
                 }
                 return;
             }
@@ -212,12 +212,12 @@ namespace UnityEngine
                 s.time = backwards ? 0f : length;
                 if (firstTime)
                 {
-                    s.clip?.SendEvents(gameObject, backwards);
+                    s.clip?.PlayedToEnd(gameObject, backwards);
                 }
                 return;
             }
             StopState(s);
-            s.clip?.SendEvents(gameObject, backwards);
+            s.clip?.PlayedToEnd(gameObject, backwards);
         }
 
         internal override void ResetEngineState(GameObject owner)

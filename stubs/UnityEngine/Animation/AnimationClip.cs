@@ -90,7 +90,7 @@ namespace UnityEngine
 
         // At the clip's end: sets the active states its curves end on, then sends each event to
         // go's components, in time order (reverse order when played backwards).
-        internal void SendEvents(GameObject go, bool backwards)
+        internal void PlayedToEnd(GameObject go, bool backwards)
         {
             foreach (KeyValuePair<string, AnimationCurve> curve in m_activeCurves)
             {

@@ -232,7 +232,7 @@ namespace UnityEngine
                 return;
             }
             m_ended = true;
-            s.m_clip?.SendEvents(gameObject, false);
+            s.m_clip?.PlayedToEnd(gameObject, false);
             if (m_current == s && m_exitTransitions.TryGetValue(s.m_name ?? "", out string next))
             {
                 Play(next, 0, 0f);
