@@ -25,7 +25,7 @@ namespace Balancity
                     {
                         // Loads assets so FindObjectsOfTypeAll can see the vault; if none is
                         // found, Instance stays null and is retried on the next access.
-                        Resources.LoadAll("Assets/ScriptableData/Boosters");
+                        Resources.LoadAll("ScriptableData/Boosters");
                         BoosterVault[] ar = Resources.FindObjectsOfTypeAll<BoosterVault>();
                         if (ar.Length > 0) { s_instance = ar[0]; }
                         s_loaded = true;

@@ -17,7 +17,7 @@ namespace Balancity
 				{
 					if (!s_loaded)
 					{
-						Resources.LoadAll("Assets/ScriptableData/Goals");
+						Resources.LoadAll(GoalsPath);
 						GoalsVault[] resources = Resources.FindObjectsOfTypeAll<GoalsVault>();
 						if (resources.Length > 0)
 						{
