@@ -571,7 +571,7 @@ namespace Balancity
         {
             get
             {
-#if UNITY_ANDROID
+#if UNITY_ANDROID || UNITY_EDITOR
                 return m_porongolaAndroid;
 #elif UNITY_IOS
                 return m_porongolaIos;
