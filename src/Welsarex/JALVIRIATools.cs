@@ -57,10 +57,10 @@ namespace Welsarex
 			request.CachePolicy = new System.Net.Cache.RequestCachePolicy(System.Net.Cache.RequestCacheLevel.NoCacheNoStore);
 			request.Timeout = 3000;
 			
-			HttpWebResponse response = (HttpWebResponse)request.GetResponse();
+			using HttpWebResponse response = (HttpWebResponse)request.GetResponse();
 			if (response.StatusCode == HttpStatusCode.OK)
 			{
-				StreamReader stream = new StreamReader(response.GetResponseStream());
+				using StreamReader stream = new StreamReader(response.GetResponseStream());
 				string html = stream.ReadToEnd();//<timestamp time=\"1395772696469995\" delay=\"1395772696469995\"/>
 				string time = Regex.Match(html, @"(?<=\btime=\"")[^""]*").Value;
 				double milliseconds = Convert.ToInt64(time) / 1000.0;
@@ -197,6 +197,12 @@ namespace Welsarex
 					bool[] array = targetObject as bool[];
 					//fill dictionary
 					O2DReadArray<bool>(array, parentName + "." + targetFieldInfo.Name, d);
+				}
+				else if (readToDictionay && target_type == typeof(string[]))
+				{
+					string[] array = targetObject as string[];
+					//fill dictionary
+					O2DReadArray<string>(array, parentName + "." + targetFieldInfo.Name, d);
 				}
 				else
 				{
@@ -384,7 +390,7 @@ namespace Welsarex
 
 						int cxlength = (int)j_formatter.Deserialize(file);
 						byte[] cx = new byte[cxlength];
-						int readed = file.Read(cx, 0, cxlength);
+						file.ReadExactly(cx, 0, cxlength);
 
 						byte[] decoded = JALVIRIATools.UnPorongaTheMemory(cx);
 
