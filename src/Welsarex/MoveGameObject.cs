@@ -37,10 +37,10 @@ namespace Welsarex
 				{
 					factor = 1;
 					m_timeLenght = 0;
-					if (m_onFinish != null)
-						m_onFinish.Call();
 				}  
 				m_go.transform.position = m_from + (m_to-m_from)*factor;
+				if (m_timeLenght == 0 && m_onFinish != null)
+					m_onFinish.Call();
 				
 				
 			}
