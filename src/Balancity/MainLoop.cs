@@ -1837,7 +1837,7 @@ namespace Balancity
         /// </summary>
         public int GetSpecialBuildingLevelToBuild()
         {
-            for (int i = 0; i <= m_currentMilestone; i++)
+            for (int i = 0; i <= FixToMaxMilestone(m_currentMilestone); i++)
             {
                 if (m_currentSpecialBuildings[i] == null)
                 {
