@@ -4,6 +4,7 @@ using System.Linq;
 using Balancity;
 using UnityEngine;
 using UnityEngine.Advertisements;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -117,6 +118,33 @@ namespace Game.Tests
             Click("Next");
             Frames(3f);
             Assert.Equal(Host.Scenes.Challenge2, LevelConfig.Instance.m_levelUID);
+        }
+
+        // J34, J35: a brief whose first text has no translation skips that text; the script goes
+        // on to the next text and the challenge to its end.
+        [Fact]
+        public void AnUntranslatedAdvisorTextDoesNotStopTheScript()
+        {
+            MainMenu();
+            SceneManager.sceneLoaded += UntranslatedBrief;
+            try
+            {
+                PlayFirstChallenge();
+            }
+            finally
+            {
+                SceneManager.sceneLoaded -= UntranslatedBrief;
+            }
+            Assert.NotNull(Active("MissionFinishPanel(Clone)"));
+        }
+
+        static void UntranslatedBrief(Scene scene, LoadSceneMode mode)
+        {
+            GameObject brief = GameObject.Find("Brief");
+            if (brief != null)
+            {
+                Host.Build.Set(brief.GetComponent<Balancity.LevelScript.AdvisorStep>(), "m_advisorTexts", new[] { "Challenges/Untranslated", "Challenges/" + Host.Scenes.Challenge1 });
+            }
         }
 
         // J40: a challenge finished again pays nothing; after the last one, Next is off.

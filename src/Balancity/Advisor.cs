@@ -99,7 +99,9 @@ public class Advisor : MonoSingleton<Advisor> {
     {
         string termName = AdvisorTermPrefix + ftueTermName;
         string translatedText = I2.Loc.LocalizationManager.GetTermTranslation(termName);
-        ShowTextWithImage(translatedText, imageToShow, true, waitMode, customWaitTime, callback);
+        // A text without translation is not shown; its callback runs at once so the script goes on.
+        if (!ShowTextWithImage(translatedText, imageToShow, true, waitMode, customWaitTime, callback) && callback != null)
+            callback();
     }
 
     public bool ShowTutorialBlockText(BlockType blockType)

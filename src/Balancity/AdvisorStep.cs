@@ -34,10 +34,10 @@ namespace Balancity
 			{
 				foreach (string text in m_advisorTexts)
 				{
-					MonoSingleton<Advisor>.Instance.ShowLevelScriptText(text, m_image, m_waitMode, m_customWaitTime, OnAdvisorTextDismissed);
-					// Reset after the show call; a callback fired synchronously inside
-					// ShowLevelScriptText would be lost and the wait would never end.
+					// Reset before the show call, so a callback fired synchronously inside
+					// ShowLevelScriptText (a text without translation) ends the wait.
 					m_advisorTextDismissed = false;
+					MonoSingleton<Advisor>.Instance.ShowLevelScriptText(text, m_image, m_waitMode, m_customWaitTime, OnAdvisorTextDismissed);
 					while (!m_advisorTextDismissed)
 					{
 						yield return null;
