@@ -90,6 +90,25 @@ namespace Game.Tests
             Assert.Equal(0, Charges(Powerup.EPowerupType.Move));
         }
 
+        // J32: the move power-up stopped once its claw has taken a block, before the claw is
+        // touched, leaves the block to physics again.
+        [Fact]
+        public void AMoveStoppedBeforeTheClawIsTouchedLetsTheBlockGo()
+        {
+            PlayFreeBuild();
+            GiveCharges(Powerup.EPowerupType.Move, 1);
+            BaseBlock block = LevelTests.BuildAt<BaseBlock>(At(-2f, 0.5f));
+            Click("Build");
+            Click("Move(Clone)");
+            Frames(0.5f);
+            Command("press " + At(-2f, 0.5f));
+            Frames(1f);
+            Command("release");
+            Click("Move(Clone)");
+            Assert.False(Active("Move(Clone)").GetComponent<PwrpMove>().IsPowerupActive());
+            Assert.False(block.GetComponent<Rigidbody2D>().isKinematic);
+        }
+
         // J32, J42: the rewind is off until the city has a snapshot 5 seconds old; then it brings
         // the city back to it, a block built since gone, and uses its charge.
         [Fact]

@@ -162,7 +162,7 @@ namespace Balancity
 
             m_soundMovingRef.Stop();
 
-            if (m_state == EState.MovingPiece || m_state == EState.DroppingBlock)
+            if (m_state == EState.SelectingChopper || m_state == EState.MovingPiece || m_state == EState.DroppingBlock)
             {
                 if (m_selectedBlock)
                 {
