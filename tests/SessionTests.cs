@@ -1,9 +1,11 @@
 // Power-ups, pause, the city's fall and the tally screen, the autosave and the rewind, through
 // the free build as the start builds it and the frame loop.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using Balancity;
 using UnityEngine;
@@ -278,6 +280,59 @@ namespace Game.Tests
             Frames(4f);
             Assert.NotNull(Active("StartScreen"));
         }
+
+#pragma warning disable SYSLIB0011, SYSLIB0050
+        // J41: a city saved before the level's settings kept the gravity's direction (the
+        // upside-down flag off) resumes with the gravity pulling down.
+        [Fact]
+        public void ACitySavedWithoutTheGravityDirectionResumesFallingDown()
+        {
+            PlayFreeBuild();
+            LevelTests.BuildAt<BaseBlock>(At(2f, 0.5f));
+            Click("Pause");
+            Click("MainMenu");
+            Frames(4f);
+            string autosave = Path.Combine(m_saveFolder, "balance_autosave_FreeBuild");
+            var saved = new List<object>();
+            using (FileStream file = File.OpenRead(autosave))
+            {
+                while (file.Position < file.Length)
+                {
+                    saved.Add(new BinaryFormatter().Deserialize(file));
+                }
+            }
+            var older = new SurrogateSelector();
+            older.AddSurrogate(typeof(LevelConfig.SavingData), new StreamingContext(StreamingContextStates.All), new WithoutGravityDirection());
+            using (FileStream file = File.Create(autosave))
+            {
+                foreach (object part in saved)
+                {
+                    new BinaryFormatter { SurrogateSelector = older }.Serialize(file, part);
+                }
+            }
+            Click("FreeBuild");
+            Frames(4f);
+            Assert.Equal(1, MainLoop.Instance.BlocksCount);
+            Assert.True(Physics2D.gravity == new Vector2(0f, -10f));
+        }
+
+        // Writes a level's settings as a save from before the gravity's direction was kept.
+        sealed class WithoutGravityDirection : ISerializationSurrogate
+        {
+            public void GetObjectData(object obj, SerializationInfo info, StreamingContext context)
+            {
+                foreach (FieldInfo field in obj.GetType().GetFields().Where(f => !f.Name.StartsWith("m_gravityDirection")))
+                {
+                    info.AddValue(field.Name, field.GetValue(obj), field.FieldType);
+                }
+            }
+
+            public object SetObjectData(object obj, SerializationInfo info, StreamingContext context, ISurrogateSelector selector)
+            {
+                throw new NotSupportedException();
+            }
+        }
+#pragma warning restore SYSLIB0011, SYSLIB0050
 
         // J41: a challenge, whose level does not enable it, writes no autosave.
         [Fact]

@@ -347,9 +347,13 @@ namespace Balancity
 					// Keep supporting the old savings sort of
 					GravityDirection = Vector2.up;
 				}
+				else if (fsd.m_gravityDirectionX == 0f && fsd.m_gravityDirectionY == 0f)
+				{
+					// A save from before the direction fields reads zero for both: gravity pulls down.
+					GravityDirection = Vector2.down;
+				}
 				else
 				{
-					// A save holding zero for both components sets zero gravity.
 					GravityDirection = new Vector2(fsd.m_gravityDirectionX, fsd.m_gravityDirectionY);
 				}
 			}
