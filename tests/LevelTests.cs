@@ -118,6 +118,22 @@ namespace Game.Tests
             Assert.Equal(CameraController.Instance.m_zoomLimits.x, camera.orthographicSize);
         }
 
+        // J13, J16: fingers lifted count as just released for one frame; on the frames after,
+        // with no finger down, neither is pressed nor just released.
+        [Fact]
+        public void LiftedFingersAreJustReleasedOnlyOnce()
+        {
+            PlayFreeBuild();
+            Command("press 440 900 640 900");
+            Command("release");
+            Frames(0.5f);
+            for (int i = 0; i < 2; i++)
+            {
+                GameInput.TouchState finger = GameInput.Instance.GetTouchState(i);
+                Assert.False(finger.Pressed || finger.JustReleased);
+            }
+        }
+
         // J15: the toggle opens the toolbar; a long press on a locked tool shows why it is
         // locked, until the finger lifts.
         [Fact]

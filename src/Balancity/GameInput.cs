@@ -107,6 +107,9 @@ public class GameInput : MonoSingleton<GameInput>
             bool pressed = (touch.phase == TouchPhase.Began || touch.phase == TouchPhase.Moved || touch.phase == TouchPhase.Stationary);
             m_touchState[i].Update(pressed, touch.position, touch.fingerId);
         }
+        // Slots without a touch this frame count as released, where they were last.
+        for (int i = touchCount; i < MaxTouch; ++i)
+            m_touchState[i].Update(false, m_touchState[i].UIPos, m_touchState[i].TouchId);
     }
 
     public bool TestModeEnabled { get { return m_testInputMode; } }
