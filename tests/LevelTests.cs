@@ -182,7 +182,8 @@ namespace Game.Tests
         }
 
         // J17, J13: the demolish tool held on a house shakes the camera while it drills and as
-        // it blows the house up; a block that is not erasable stays.
+        // it blows the house up, and the camera is back where it was once the shake ends; a block
+        // that is not erasable stays.
         [Fact]
         public void HoldingDemolishBlowsUpOnlyErasableBlocks()
         {
@@ -211,6 +212,7 @@ namespace Game.Tests
             Command("release");
             Frames(1f);
             Assert.True(kept != null);
+            Assert.True(Camera.main.transform.position == rest);
         }
 
         // J33: a won goal pays its coins once, and the goal that required it is picked next.

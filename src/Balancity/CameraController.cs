@@ -75,11 +75,13 @@ namespace Balancity
                 m_transform.position = m_originalPos + new Vector3(jitterDt.x, jitterDt.y, 0);
                 posChanged = true;
             }
-            else if (m_lastPos != m_originalPos)
+            else if (m_lastPos != m_originalPos || m_transform.position != m_originalPos)
             {
                 // m_lastPos is only written here, so this branch fires once per change in the
-                // resting position and parallax is refreshed only then.
+                // resting position, or once when a shake has ended, and puts the camera back at
+                // the resting position; parallax is refreshed only then.
                 m_lastPos = m_originalPos;
+                m_transform.position = m_originalPos;
                 posChanged = true;
             }
 
