@@ -283,9 +283,13 @@ public class Advisor : MonoSingleton<Advisor> {
         else
         {
             m_advisorState = AdvisorState.WaitingForTime;
-            yield return new WaitForSeconds((waitMode == WaitMode.WaitForDefaultTime) ? m_defaultWaitTime : customWaitTime);
-            // Skips the auto-dismiss if a tap already dismissed the panel or a new message
-            // replaced it during the wait.
+            float dismissTime = Time.time + ((waitMode == WaitMode.WaitForDefaultTime) ? m_defaultWaitTime : customWaitTime);
+            // The wait ends early once a tap has dismissed the panel, so a new message shown
+            // before this one's time is up is never dismissed by this coroutine.
+            while (m_advisorState == AdvisorState.WaitingForTime && Time.time < dismissTime)
+            {
+                yield return null;
+            }
             if (m_advisorState == AdvisorState.WaitingForTime)
             {
                 DismissPanel();
