@@ -90,9 +90,9 @@ namespace Balancity
                 // Enable clouds if opacity is above 0, disable if 0.
                 ActivateClouds(m_currentOpacity > 0);
 
-                // Advances by the fixed step each frame rather than by frame time, so the fade
-                // length depends on frame rate.
-                m_fadeTimer += Time.fixedDeltaTime;
+                // Advances by the frame time, so the fade lasts m_transitionDuration at any frame
+                // rate.
+                m_fadeTimer += Time.deltaTime;
             }
         }
 
