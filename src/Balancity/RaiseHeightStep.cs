@@ -7,7 +7,7 @@ namespace Balancity
 namespace LevelScript
 {
 	/// <summary>
-	/// Advances the milestone and extends the camera's vertical limit to the first milestone's max
+	/// Advances the milestone and extends the camera's vertical limit to the new milestone's max
 	/// height plus 5.
 	/// </summary>
 	internal class RaiseHeightStep : BaseStep
@@ -16,7 +16,7 @@ namespace LevelScript
 		public override IEnumerator Run()
 		{
 			MonoSingleton<MainLoop>.Instance.m_currentMilestone++;
-			Camera.main.GetComponent<CameraController>().ExtendVerticalLimit(MonoSingleton<LevelConfig>.Instance.m_milestoneSetup.m_milestones[0].m_maxHeight + 5f);
+			Camera.main.GetComponent<CameraController>().ExtendVerticalLimit(MonoSingleton<LevelConfig>.Instance.m_milestoneSetup.m_milestones[MonoSingleton<MainLoop>.Instance.m_currentMilestone].m_maxHeight + 5f);
 			yield return null;
 		}
 	}
