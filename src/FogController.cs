@@ -67,10 +67,11 @@ public class FogController : MonoBehaviour
         for (int x = 0, y = m_fogsToSpawn; x < y; x++)
         {
             // Spawned fog is parented to this object but positioned in world x; y and z copy this
-            // object's position.
+            // object's position. It starts from half the left limit, or from the left limit when
+            // that is above zero, so it starts inside the borders.
             GameObject spawn = Instantiate(m_fogPrefab, transform, false);
 
-            spawn.transform.position = new Vector3(UnityEngine.Random.Range(m_borderLimits.x  /2, m_borderLimits.y),
+            spawn.transform.position = new Vector3(UnityEngine.Random.Range(Mathf.Max(m_borderLimits.x  /2, m_borderLimits.x), m_borderLimits.y),
                     transform.position.y, transform.position.z);
 
             m_activeFogs.Add(new FogEntity(spawn, UnityEngine.Random.Range(m_speedRange.x, m_speedRange.y)));
