@@ -161,8 +161,8 @@ public class MeteoriteManager : MonoSingleton<MeteoriteManager>
 
         savingData.m_showAdvisor = m_showAdvisor;
         // Stored relative to Time.time because Time.time restarts in a new session; Load adds it
-        // back.
-        savingData.m_nextMeteoriteTimeStamp = m_nextMeteoriteTimeStamp - Time.time;
+        // back. 0 (nothing scheduled) stays 0.
+        savingData.m_nextMeteoriteTimeStamp = m_nextMeteoriteTimeStamp != 0.0f ? m_nextMeteoriteTimeStamp - Time.time : 0.0f;
         savingData.m_activeMeteorites = new MeteoriteController.SavingData[m_activeMeteorites.Count];
 
         for(int i = 0, c = m_activeMeteorites.Count; i < c; ++i)
@@ -173,9 +173,9 @@ public class MeteoriteManager : MonoSingleton<MeteoriteManager>
 
     public void Load(SavingData save)
     {
-        // A saved value of 0 becomes Time.time, not 0, so if no spawn was scheduled, one can fire
-        // right away once the conditions hold.
-        m_nextMeteoriteTimeStamp = Time.time + save.m_nextMeteoriteTimeStamp;
+        // A saved value of 0 stays 0, so if no spawn was scheduled, one is scheduled once the
+        // conditions hold.
+        m_nextMeteoriteTimeStamp = save.m_nextMeteoriteTimeStamp != 0.0f ? Time.time + save.m_nextMeteoriteTimeStamp : 0.0f;
         m_showAdvisor = save.m_showAdvisor;
 
         for(int i = 0, c = save.m_activeMeteorites.Length; i < c; ++i)

@@ -262,7 +262,8 @@ namespace Balancity
             SavingData fsd = new SavingData();
             fsd.m_nextEarthquakeTimeStamp = m_nextEarthquakeTimeStamp - Time.time;
             fsd.m_activeEarthquake = m_activeEarthquake;
-            fsd.m_activeStartTime = m_activeStartTime - Time.time;
+            // 0 marks a quake past its warm-up, and stays 0.
+            fsd.m_activeStartTime = m_activeStartTime != 0.0f ? m_activeStartTime - Time.time : 0.0f;
             fsd.m_activeEndTime = m_activeEndTime - Time.time;
             fsd.m_activeIntensity = m_activeIntensity;
             fsd.m_activeFiresTime = m_activeFiresTime - Time.time;
@@ -283,7 +284,7 @@ namespace Balancity
                 m_nextEarthquakeTimeStamp = Time.time + fsd.m_nextEarthquakeTimeStamp;
 
             m_activeEarthquake = fsd.m_activeEarthquake;
-            m_activeStartTime = Time.time + fsd.m_activeStartTime;
+            m_activeStartTime = fsd.m_activeStartTime != 0.0f ? Time.time + fsd.m_activeStartTime : 0.0f;
             m_activeEndTime = Time.time + fsd.m_activeEndTime;
             m_activeIntensity = fsd.m_activeIntensity;
             m_activeFiresTime = Time.time + fsd.m_activeFiresTime;

@@ -236,9 +236,9 @@ namespace Balancity {
         public SavingData Save()
         {
             SavingData fsd = new SavingData();
-            // The next fire time is stored as an absolute time, unlike the per-fire times, which
-            // are stored as seconds remaining.
-            fsd.m_nextFireTimeStamp = m_nextFireTimeStamp;
+            // The next fire time is stored as seconds remaining, like the per-fire times, and added
+            // back to the clock in Load.
+            fsd.m_nextFireTimeStamp = m_nextFireTimeStamp - Time.time;
             fsd.m_firesArray = new Fire.SavingData[m_fires.Count];
 
             int i = 0;
@@ -255,7 +255,7 @@ namespace Balancity {
 
         public void Load(SavingData fsd)
         {
-            m_nextFireTimeStamp = fsd.m_nextFireTimeStamp;
+            m_nextFireTimeStamp = Time.time + fsd.m_nextFireTimeStamp;
 
             foreach (var fireData in fsd.m_firesArray)
             {

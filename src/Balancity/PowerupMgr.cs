@@ -240,11 +240,10 @@ namespace Balancity
             foreach(var powerup in m_powerups)
             {
                 data[i].m_type = powerup.GetPowerupType();
-                // This holds the full duration for a power-up that is not running, so a saved idle
-                // timed power-up may be resumed on load.
+                // This holds the full duration for a power-up that is not running.
                 data[i].m_reminingLife = powerup.RemainingLife;
-                // Saved as inactive; Load resumes any power-up whose remaining life is positive.
-                data[i].m_active = false;
+                // Load resumes only a power-up that was running.
+                data[i].m_active = powerup.IsPowerupActive();
                 i++;
             }
 
@@ -259,7 +258,7 @@ namespace Balancity
                 {
                     if(powerup.GetPowerupType() == data.m_type)
                     {
-                        if (data.m_reminingLife > 0.0f)
+                        if (data.m_active && data.m_reminingLife > 0.0f)
                         {
                             powerup.ContinuePowerup(data.m_reminingLife);
                         }

@@ -65,14 +65,14 @@ namespace Balancity {
         }
 
         /// <summary>
-        /// The fire time is stored as an absolute time, while Load adds it to the current clock.
+        /// The fire time is stored as seconds remaining, and Load adds it to the current clock.
         /// </summary>
         public void Save(SavingData riotData)
         {
             var r = transform.position;
             riotData.m_posX = r.x;
             riotData.m_posY = r.y;
-            riotData.m_timeToSetFire = m_timeToSetFire;
+            riotData.m_timeToSetFire = m_timeToSetFire - Time.time;
         }
 
         public void Load(SavingData riotData)

@@ -259,8 +259,9 @@ namespace Balancity {
         public SavingData Save()
         {
             var fsd = new SavingData();
-            // Stored as seconds remaining and added back to the clock in Load.
-            fsd.m_nextRiotTimeStamp = m_nextRiotTimeStamp - Time.time;
+            // Stored as seconds remaining and added back to the clock in Load; 0 (no riot
+            // scheduled) stays 0.
+            fsd.m_nextRiotTimeStamp = m_nextRiotTimeStamp != 0 ? m_nextRiotTimeStamp - Time.time : 0;
             fsd.m_protestersArray = new Riot.SavingData[m_riots.Count];
 
             int i = 0;
@@ -276,7 +277,7 @@ namespace Balancity {
 
         public void Load(SavingData fsd)
         {
-            m_nextRiotTimeStamp = Time.time + fsd.m_nextRiotTimeStamp;
+            m_nextRiotTimeStamp = fsd.m_nextRiotTimeStamp != 0 ? Time.time + fsd.m_nextRiotTimeStamp : 0;
             foreach (var riotData in fsd.m_protestersArray)
             {
                 Vector3 pos = new Vector3(riotData.m_posX, riotData.m_posY);
