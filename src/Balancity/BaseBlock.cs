@@ -435,8 +435,8 @@ namespace Balancity
 
         public void ValidateDependencies()
         {
-            // Check if things requiring power, have them.
-            if (m_powerConsumption > 0.0f)
+            // Check if things requiring power or work, have them.
+            if (m_powerConsumption > 0.0f || m_workConsumption > 0.0f)
             {
                 if (m_energyBlock != null)
                 {
