@@ -314,6 +314,21 @@ namespace Balancity
                     itn = itn.Next;
                 }
             }
+
+            /// <summary>
+            /// Returns all the focus's clouds to the pool, for when the focus is dropped.
+            /// </summary>
+            public void ReleaseClouds(PolutionManager pm)
+            {
+                foreach (PolutionCloud cloud in m_clouds)
+                {
+                    pm.ReleaseCloud(cloud.m_cloud);
+                }
+                foreach (PolutionCloud cloud in m_cloudsToKill)
+                {
+                    pm.ReleaseCloud(cloud.m_cloud);
+                }
+            }
         };
 
         private LinkedList<PolutionFocus> m_polutionList = new LinkedList<PolutionFocus>();
@@ -580,13 +595,17 @@ namespace Balancity
             float dt = Time.deltaTime;
 
             // On game over clouds keep updating so they fade; in any other non-playing state foci
-            // are dropped without releasing their clouds.
+            // are dropped and their clouds go back to the pool, to be handed out again in play.
             if (MonoSingleton<MainLoop>.Instance.State == MainLoop.MainLoopState.GameOver)
             {
                 FreeClouds();
             }
             else if (MonoSingleton<MainLoop>.Instance.State != MainLoop.MainLoopState.Playing)
             {
+                foreach (PolutionFocus focus in m_polutionList)
+                {
+                    focus.ReleaseClouds(this);
+                }
                 m_polutionList.Clear();
                 return;
             }
