@@ -8,8 +8,8 @@ namespace Balancity
 	{
 
 		/// <summary>
-		/// Random.Range with ints excludes the maximum, and the loop uses &lt;=, so each type fires
-		/// count+1 times: min 1, max 3 gives 2 or 3 each.
+		/// Each type fires between the minimum and the maximum amount times, both included: min 1,
+		/// max 3 gives 1, 2 or 3 each.
 		/// </summary>
 		public class ForceMultipleDisasterStep : BaseStep
 		{
@@ -30,10 +30,10 @@ namespace Balancity
 
 			public override IEnumerator Run()
 			{
-				int count = Random.Range(m_minAmount, m_maxAmount);
+				int count = Random.Range(m_minAmount, m_maxAmount + 1);
 				for (int t = 0; t < m_types.Length; ++t)
 				{
-					for (int i = 0; i <= count; ++i) {
+					for (int i = 0; i < count; ++i) {
 					switch (m_types[t])
 					{
 						case DisasterType.Fire:
