@@ -255,14 +255,14 @@ namespace Balancity
 
 		#region SAVE_LOAD
 		/// <summary>
-		/// Every time is saved as an offset from now, because Time.time restarts after loading.
+		/// Every time is saved as an offset from now, because Time.time restarts after loading; a
+		/// start time of 0 (the quake past its warm-up) stays 0.
 		/// </summary>
 		public SavingData Save()
         {
             SavingData fsd = new SavingData();
             fsd.m_nextEarthquakeTimeStamp = m_nextEarthquakeTimeStamp - Time.time;
             fsd.m_activeEarthquake = m_activeEarthquake;
-            // 0 marks a quake past its warm-up, and stays 0.
             fsd.m_activeStartTime = m_activeStartTime != 0.0f ? m_activeStartTime - Time.time : 0.0f;
             fsd.m_activeEndTime = m_activeEndTime - Time.time;
             fsd.m_activeIntensity = m_activeIntensity;
