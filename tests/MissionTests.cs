@@ -298,6 +298,8 @@ namespace Game.Tests
             Click("Change");
             Click("Booster#1");
             Assert.Equal(new[] { Host.Scenes.CleanAirBooster }, PlayerProfile.GetSelectedBoostersList().Select(b => b.m_boosterId));
+            // The collection faded out for the choice is replaced, not kept hidden beside the new.
+            Assert.Equal(20, Object.FindObjectOfType<BoosterMenuPanel>().m_catalogueContent.GetComponentsInChildren<BoosterButton>(true).Length);
             Click("Booster#1");
             Click("Change");
             Assert.Empty(PlayerProfile.GetSelectedBoostersList());

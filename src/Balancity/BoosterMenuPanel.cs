@@ -101,15 +101,16 @@ namespace Balancity
 
 		private void RefreshCollection()
 		{
-			//--- First, CLEAR the previous spawned buttons
-			BoosterButton[] bbarr = m_catalogueContent.GetComponentsInChildren<BoosterButton>();
+			//--- First, CLEAR the previous spawned buttons, the faded-out inactive ones too
+			BoosterButton[] bbarr = m_catalogueContent.GetComponentsInChildren<BoosterButton>(true);
 			foreach(BoosterButton toDestroyButton in bbarr)
 			{
 				GameObject.Destroy(toDestroyButton.gameObject);
 			}
 
 			// Destroy only takes effect at the end of the frame, so the old buttons may still be
-			// found in the hierarchy during this frame.
+			// found in the hierarchy during this frame. A fill still running is replaced.
+			StopAllCoroutines();
 			StartCoroutine(RefreshCollectionRoutine());
 		}
 		public IEnumerator RefreshCollectionRoutine()
@@ -187,6 +188,7 @@ namespace Balancity
 			m_state = EState.browsing;
 			m_moveExchangeCollectionButton.Cancel();
 			m_moveExchangeSlotButton.Cancel();
+			m_instruction.SetActive(false);
 
 			//- First, deactivate any highlighted slot button and clear it
 			if (m_selectedSlotButton != null) { m_selectedSlotButton.ResetButton(); m_selectedSlotButton = null; }
@@ -201,7 +203,7 @@ namespace Balancity
 				}
 			}
 
-			bbarr = m_catalogueContent.GetComponentsInChildren<BoosterButton>();
+			bbarr = m_catalogueContent.GetComponentsInChildren<BoosterButton>(true);
 			foreach (BoosterButton button in bbarr)
 			{
 				GameObject.Destroy(button.gameObject);
@@ -376,7 +378,8 @@ namespace Balancity
             m_emc.m_panel = this;
 			m_moveExchangeCollectionButton.Start(m_exchangeCollectionButton.transform.position, selection.gameObject.transform.position, 0.25f, m_exchangeCollectionButton.gameObject, m_emc);
 
-			//Create exchanging dummy to replace slot button
+			//Create exchanging dummy to replace slot button, dropping the copy of a slot tapped before
+			if (m_exchangeSlotButton != null) { GameObject.Destroy(m_exchangeSlotButton.gameObject); }
 			GameObject go = GameObject.Instantiate(selection.gameObject, m_exchange.transform, true);
 			go.name = "DummySlotButton";
 			m_exchangeSlotButton = go.GetComponent<BoosterButton>();
@@ -435,13 +438,13 @@ namespace Balancity
 		{
 			m_instruction.SetActive(false);
 
-			//COLLECTION Graybuttons
-			BoosterButton[] bbarr = m_catalogueContent.GetComponentsInChildren<BoosterButton>();
+			//COLLECTION Graybuttons, faded out and inactive, fade back in
+			BoosterButton[] bbarr = m_catalogueContent.GetComponentsInChildren<BoosterButton>(true);
 			foreach (BoosterButton button in bbarr)
 			{
 				if (button != m_selectedCollectionButton)
 				{
-					button.gameObject.SetActive(true);
+					button.ActivateIn(0.25f);
 				}
 			}
 
@@ -451,6 +454,13 @@ namespace Balancity
 			{
 				button.m_buttons.SetActive(true);
 			}
+
+			//EXCHANGE Destroy the booster waiting for a slot
+			m_moveExchangeCollectionButton.Cancel();
+			if (m_exchangeCollectionButton != null) { GameObject.Destroy(m_exchangeCollectionButton.gameObject); m_exchangeCollectionButton = null; }
+
+			//Restore the state of the menu
+			m_state = EState.browsing;
 		}
 		#endregion
 
