@@ -132,13 +132,14 @@ namespace Balancity
         }
 
         private IEnumerator CloseCurrentPanelCoroutine() {
-            if (CurrentPanel != null) {
-                // The panel stays on the stack during its exit animation, so CurrentPanel still
-                // points to it until the animation ends.
-                yield return CurrentPanel.ExitTransitionCoroutine();
-                OnClosePanel(CurrentPanel);
-                CurrentPanel.OnExitPanel();
-                m_currentPanels.RemoveLast();
+            BaseMenuPanel panel = CurrentPanel;
+            if (panel != null) {
+                // The panel stays on the stack during its exit animation; a panel opened or closed
+                // meanwhile may change the top, so the animated panel itself is closed and removed.
+                yield return panel.ExitTransitionCoroutine();
+                OnClosePanel(panel);
+                panel.OnExitPanel();
+                m_currentPanels.Remove(panel);
                 // Once the last panel has been removed, subclasses are told that every panel is
                 // closed.
                 if (CurrentPanel == null) {

@@ -49,6 +49,8 @@ namespace Balancity
                 m_buyWithAdButton.onClick.RemoveAllListeners();
                 m_buyWithAdButton.onClick.AddListener(BuyWithAdd);
             }
+
+            OnAwake();
         }
 
         /// <summary>
@@ -70,6 +72,7 @@ namespace Balancity
             // Refreshed every frame so the balance reflects coins gained while the panel is open,
             // for example through the store opened by OnAddCoins.
             m_currentCoinsBalance.text = MonoSingleton<ProgressionManager>.Instance.GetCreditsCount().ToString();
+            OnUpdate();
         }
 
         protected virtual void OnUpdate() {
