@@ -17,13 +17,12 @@ public class PurchaseChallengePanel : BasePurchasePanel
         StoreConfig storeConfig = progression.GetGlobalConfig().GetStoreConfig();
         PurchaseChallengePanel panel = BaseMenuManager.Instance.InstantiatePanelPrefab(storeConfig.m_purchaseChallengePanelPrefab) as PurchaseChallengePanel;
 
-        // Charges the scenario coin value, not GetUnlockChallengeCost, so the charged amount can
-        // differ from the cost shown on the panel.
+        // Charges the challenge's unlock cost, the price shown on the panel.
         Action onBuyPressed = delegate
         {
             // UseCredits returning false means nothing was spent, and the player is sent to the
             // add-coins flow instead.
-            if (progression.UseCredits(storeConfig.m_defaultScenarioCoinsValue))
+            if (progression.UseCredits(storeConfig.GetUnlockChallengeCost(challengeInfo)))
             {
                 panel.ClosePanel();
                 // Refresh the button before loading so its state reflects the unlock.
