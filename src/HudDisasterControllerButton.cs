@@ -183,7 +183,7 @@ public class HudDisasterControllerButton : HudButton
             minX = Math.Min(renderers[i].transform.position.x, minX);
         }
 
-        // Zero when all renderers share one x; the division below then gives a non-finite value.
+        // Zero when all renderers share one x; they then all take the base alpha.
         float intervalX = maxX - minX;
 
         for (int i = 0, c = renderers.Length; i < c; ++i)
@@ -192,7 +192,10 @@ public class HudDisasterControllerButton : HudButton
             // Leftmost renderers get up to five times the base alpha and the rightmost one times,
             // so the fade sweeps left to right; e.g. alpha 0.3 gives 1 at the left edge and 0.3 at
             // the right.
-            alphaRenderer *= 1.0f + 4.0f * (1.0f - (renderers[i].transform.position.x - minX) / intervalX);
+            if (intervalX > 0.0f)
+            {
+                alphaRenderer *= 1.0f + 4.0f * (1.0f - (renderers[i].transform.position.x - minX) / intervalX);
+            }
             alphaRenderer = Math.Max(alphaRenderer, 0.0f);
             alphaRenderer = Math.Min(alphaRenderer, 1.0f);
             renderers[i].SetAlpha(alphaRenderer);

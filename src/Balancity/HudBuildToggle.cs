@@ -20,8 +20,8 @@ namespace Balancity
 		public void OnPointerExit(PointerEventData eventData)
 		{
 			// pointerEnter is the object the pointer was last over; the exit is forwarded only
-			// when that is this toggle.
-			if (eventData.pointerEnter == gameObject && m_hudBuildButtons != null)
+			// when that is this toggle or one of its child graphics.
+			if (eventData.pointerEnter != null && eventData.pointerEnter.transform.IsChildOf(transform) && m_hudBuildButtons != null)
 			{
 				m_hudBuildButtons.OnPointerExitBuildToggleButton();
 			}
