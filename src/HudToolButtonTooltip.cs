@@ -149,7 +149,8 @@ public class HudToolButtonTooltip : MonoBehaviour {
     {
         // A running animation is stopped and handed over. The new one starts at the old curve's
         // remaining time. For example, with a 0.3 s curve and 0.1 s elapsed, the reverse animation
-        // starts at 0.2 s, so the scale continues from where it was instead of jumping.
+        // starts at 0.2 s, so the scale continues from where it was instead of jumping. The same
+        // curve again goes on from its elapsed time.
         if (m_scaleAnimation != null)
         {            
             // Stopping first reports an interruption, so an earlier close callback does not
@@ -160,7 +161,7 @@ public class HudToolButtonTooltip : MonoBehaviour {
             Keyframe lastKey = oldCurve.keys[oldCurve.length - 1];
             float remainingTime = lastKey.time - m_scaleAnimation.ElapsedTime;
 
-            m_scaleAnimation = new HudTooltipAnimation(curve, m_container, remainingTime, onFinish);
+            m_scaleAnimation = new HudTooltipAnimation(curve, m_container, oldCurve == curve ? m_scaleAnimation.ElapsedTime : remainingTime, onFinish);
         }
         else
         {

@@ -41,7 +41,8 @@ namespace Balancity
                 {
                     FacebookConnection.GetProfiePicture(facebookId, (sprite) =>
                     {
-                        if (sprite != null)
+                        // The marker may be destroyed before the picture arrives.
+                        if (sprite != null && m_picture != null)
                         {
                             m_picture.sprite = sprite;
                             m_pictureReady = true;

@@ -164,6 +164,11 @@ public class BoosterIcon : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndD
 
     public void OnDrag(PointerEventData eventData)
     {
+        // Only an icon whose drag began follows the pointer.
+        if (s_boosterBeingDragged != this)
+        {
+            return;
+        }
         GameInput.TouchState state = MonoSingleton<GameInput>.Instance.GetTouchState(0);
         transform.position = state.UIPos;
     }
