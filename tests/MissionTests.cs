@@ -293,7 +293,17 @@ namespace Game.Tests
             MainMenu();
             ProgressionManager.Instance.UnlockBooster(BoosterVault.Instance.m_boosts[0]);
             Click("Boosters");
-            // The eight slots come first, then the collection.
+            // The eight slots come first, then the collection. A choice given up brings the faded
+            // collection back, and a slot tapped then is not filled.
+            Click("Booster#9");
+            Click("Change");
+            Frames(1f);
+            Click("Cancel");
+            Frames(1f);
+            GameObject collection = Object.FindObjectOfType<BoosterMenuPanel>().m_catalogueContent;
+            Assert.Equal(collection.GetComponentsInChildren<BoosterButton>(true).Length, collection.GetComponentsInChildren<BoosterButton>().Length);
+            Click("Booster#1");
+            Assert.Empty(PlayerProfile.GetSelectedBoostersList());
             Click("Booster#9");
             Click("Change");
             Click("Booster#1");

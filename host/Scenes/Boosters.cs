@@ -121,7 +121,8 @@ namespace Host
         }
 
         // The booster menu: the eight slots of the loadout over the collection; a booster tapped
-        // shows its change button, which sets it into a slot tapped next or takes it out.
+        // shows its change button, which sets it into a slot tapped next or takes it out; Cancel,
+        // beside the instruction, gives up the choice.
         static BoosterMenuPanel BoosterMenu(Transform parent)
         {
             BoosterMenuPanel panel = Host.Build.Panel<BoosterMenuPanel>("BoosterMenuPanel", parent);
@@ -133,6 +134,7 @@ namespace Host
             panel.m_catalogueContent.AddComponent<RectTransform>();
             panel.m_catalogueGrid = panel.m_catalogueContent.AddComponent<GridLayoutGroup>();
             panel.m_instruction = Host.Build.Label("Instruction", panel.transform, "boosters/choose_slot").gameObject;
+            Host.Build.Button("Cancel", panel.m_instruction.transform, "boosters/cancel", panel.CancelSelection);
             panel.m_instruction.SetActive(false);
             panel.m_exchange = Host.Build.Child("Exchange", panel.transform);
             panel.m_lockedItemSprite = Host.Build.Sprite();
