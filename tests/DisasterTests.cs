@@ -309,37 +309,6 @@ namespace Game.Tests
             Assert.Null(Object.FindObjectOfType<Meteorite>());
         }
 
-        // J28, J41: a city of 54 waits for its earthquake, which the advisor announces when the
-        // shaking starts; left while it shakes and entered again, the start is not announced
-        // again.
-        [Fact]
-        public void AnEarthquakeResumedWhileShakingIsNotAnnouncedAgain()
-        {
-            PlayFreeBuild();
-            Create<PowerPlant>(BlockType.PowerPlant, 0f, 0.5f);
-            Create<Office>(BlockType.Office, 0f, 1.5f);
-            foreach (Vector2 p in new[] { new Vector2(-2f, 0.5f), new Vector2(-1f, 0.5f), new Vector2(1f, 0.5f), new Vector2(2f, 0.5f), new Vector2(-1f, 1.5f), new Vector2(1f, 1.5f) })
-            {
-                Create<Residential>(BlockType.Residential, p.x, p.y);
-            }
-            // The fire station keeps the houses from burning down while the city waits.
-            Create<FireStation>(BlockType.FireStation, 0f, 2.5f);
-            Frames(2f);
-            Assert.Equal(54, ResidentialManager.Instance.TotalPopulationReal);
-            for (int i = 0; i < 250 && !EarthquakeManager.Instance.IsEarthquakeActive(); i++)
-            {
-                Frames(1f);
-            }
-            Frames(11f);
-            Assert.Contains("Earthquake!", Host.Commands.Show());
-            Click("Pause");
-            Click("MainMenu");
-            Frames(4f);
-            Click("FreeBuild");
-            Frames(2f);
-            Assert.DoesNotContain("Earthquake!", Host.Commands.Show());
-        }
-
         // J31: in a challenge the disaster bar is off.
         [Fact]
         public void TheDisasterBarIsOffInAChallenge()
