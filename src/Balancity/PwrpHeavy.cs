@@ -286,6 +286,7 @@ namespace Balancity
             MonoSingleton<MainLoop>.Instance.ProcessPlatforms(processor);
 
             m_status = EStatus.CreatingChains;
+            m_fillSprite.color = new Color(0f, 1f, 0f, 1f);
 
             m_createChainsRoutine = StartCoroutine(ActivateChains());
         }

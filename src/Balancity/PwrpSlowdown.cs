@@ -66,6 +66,7 @@ namespace Balancity
 
             MonoSingleton<MainLoop>.Instance.LockStateSave();
             m_active = true;
+            m_fillSprite.color = new Color(0f, 1f, 0f, 1f);
 
             sUsingSlowDown = true;
         }
@@ -95,7 +96,7 @@ namespace Balancity
 
             MonoSingleton<ProgressionManager>.Instance.SetPowerupRemainingLife(GetPowerupType(), RemainingLife);
 
-            // White marks the power-up as not running; Start set it green.
+            // White marks the power-up as not running; Start and OnStartPowerup set it green.
             m_fillSprite.color = new Color(1f, 1f, 1f, 1f);
             return ret;
         }
