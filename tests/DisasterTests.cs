@@ -259,12 +259,7 @@ namespace Game.Tests
             LevelConfig.Instance.m_meteoriteFrequencyFactor = 100f;
             Frames(5f);
             Assert.Null(Object.FindObjectOfType<Meteorite>());
-            Create<PowerPlant>(BlockType.PowerPlant, 0f, 0.5f);
-            Create<Office>(BlockType.Office, 0f, 1.5f);
-            foreach (float x in new[] { -4f, -3f, -2f, -1f, 1f, 2f, 3f })
-            {
-                Create<Residential>(BlockType.Residential, x, 0.5f);
-            }
+            BuildACityOf63();
             Frames(2f);
             Assert.Equal(63, ResidentialManager.Instance.TotalPopulationReal);
             bool fell = false;
@@ -285,6 +280,17 @@ namespace Game.Tests
             }
         }
 
+        // A power plant and an office with seven houses: 63 people, over the meteorites' minimum.
+        static void BuildACityOf63()
+        {
+            Create<PowerPlant>(BlockType.PowerPlant, 0f, 0.5f);
+            Create<Office>(BlockType.Office, 0f, 1.5f);
+            foreach (float x in new[] { -4f, -3f, -2f, -1f, 1f, 2f, 3f })
+            {
+                Create<Residential>(BlockType.Residential, x, 0.5f);
+            }
+        }
+
         // J29, J41: a city left while no meteorite is scheduled and entered again schedules one
         // once its population passes the minimum, with the wait and warning: none falls at once.
         [Fact]
@@ -292,18 +298,9 @@ namespace Game.Tests
         {
             PlayFreeBuild();
             Frames(5f);
-            Click("Pause");
-            Click("MainMenu");
-            Frames(4f);
-            Click("FreeBuild");
-            Frames(4f);
+            LeaveAndResumeFreeBuild();
             Assert.Null(Active("StartScreen"));
-            Create<PowerPlant>(BlockType.PowerPlant, 0f, 0.5f);
-            Create<Office>(BlockType.Office, 0f, 1.5f);
-            foreach (float x in new[] { -4f, -3f, -2f, -1f, 1f, 2f, 3f })
-            {
-                Create<Residential>(BlockType.Residential, x, 0.5f);
-            }
+            BuildACityOf63();
             Frames(5f);
             Assert.Equal(63, ResidentialManager.Instance.TotalPopulationReal);
             Assert.Null(Object.FindObjectOfType<Meteorite>());

@@ -74,6 +74,16 @@ namespace Game.Tests
             Frames(3f);
         }
 
+        // Leaves the free build through the pause menu and enters it again, resuming its autosave.
+        protected static void LeaveAndResumeFreeBuild()
+        {
+            Click("Pause");
+            Click("MainMenu");
+            Frames(4f);
+            Click("FreeBuild");
+            Frames(4f);
+        }
+
         // Ends the run and starts a new one on the same save folder.
         protected static void Restart()
         {

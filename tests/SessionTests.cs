@@ -76,13 +76,7 @@ namespace Game.Tests
             GiveCharges(Powerup.EPowerupType.Move, 1);
             Click("Move(Clone)");
             Assert.False(Active("Move(Clone)").GetComponent<PwrpMove>().IsPowerupActive());
-            BaseBlock block = LevelTests.BuildAt<BaseBlock>(At(-2f, 0.5f));
-            Click("Build");
-            Click("Move(Clone)");
-            Frames(0.5f);
-            Command("press " + At(-2f, 0.5f));
-            Frames(1f);
-            Command("release");
+            BaseBlock block = BlockTakenByTheClaw();
             Command("press " + LevelTests.ScreenPointOf("Claw"));
             Command("move " + LevelTests.ScreenPointOf("Claw").Split(' ')[0] + " 1200");
             Frames(0.5f);
@@ -92,13 +86,9 @@ namespace Game.Tests
             Assert.Equal(0, Charges(Powerup.EPowerupType.Move));
         }
 
-        // J32: the move power-up stopped once its claw has taken a block, before the claw is
-        // touched, leaves the block to physics again.
-        [Fact]
-        public void AMoveStoppedBeforeTheClawIsTouchedLetsTheBlockGo()
+        // Builds a block and holds the move power-up on it, so that its claw takes it.
+        static BaseBlock BlockTakenByTheClaw()
         {
-            PlayFreeBuild();
-            GiveCharges(Powerup.EPowerupType.Move, 1);
             BaseBlock block = LevelTests.BuildAt<BaseBlock>(At(-2f, 0.5f));
             Click("Build");
             Click("Move(Clone)");
@@ -106,6 +96,17 @@ namespace Game.Tests
             Command("press " + At(-2f, 0.5f));
             Frames(1f);
             Command("release");
+            return block;
+        }
+
+        // J32: the move power-up stopped once its claw has taken a block, before the claw is
+        // touched, leaves the block to physics again.
+        [Fact]
+        public void AMoveStoppedBeforeTheClawIsTouchedLetsTheBlockGo()
+        {
+            PlayFreeBuild();
+            GiveCharges(Powerup.EPowerupType.Move, 1);
+            BaseBlock block = BlockTakenByTheClaw();
             Click("Move(Clone)");
             Assert.False(Active("Move(Clone)").GetComponent<PwrpMove>().IsPowerupActive());
             Assert.False(block.GetComponent<Rigidbody2D>().isKinematic);
@@ -226,11 +227,7 @@ namespace Game.Tests
             Frames(1f);
             float approval = ApprovalRatingManager.Instance.GetRating();
             DisasterTests.TapOn(block);
-            Click("Pause");
-            Click("MainMenu");
-            Frames(4f);
-            Click("FreeBuild");
-            Frames(4f);
+            LeaveAndResumeFreeBuild();
             Assert.Null(Active("StartScreen"));
             Assert.Equal(3, MainLoop.Instance.BlocksCount);
             Assert.NotNull(UnityEngine.Object.FindObjectOfType<Chopper>());
