@@ -16,8 +16,8 @@ namespace Balancity
 			{
 				if (MonoSingleton<MainLoop>.Instance.State != MainLoop.MainLoopState.GameOver)
 				{
-					HudMenuManager hmm = (HudMenuManager)BaseMenuManager.Instance;
-					hmm.ShowMissionFinishScreen();
+					HudMenuManager hudMenuManager = (HudMenuManager)BaseMenuManager.Instance;
+					hudMenuManager.ShowMissionFinishScreen();
 					yield return null;
 				}
 			}

@@ -14,8 +14,8 @@ namespace LevelScript
 
 		public override IEnumerator Run()
 		{
-			HudMenuManager hmm = BaseMenuManager.Instance as HudMenuManager;
-			hmm.m_scrollHelper.SetActive(m_scrollHelper);
+			HudMenuManager hudMenuManager = BaseMenuManager.Instance as HudMenuManager;
+			hudMenuManager.m_scrollHelper.SetActive(m_scrollHelper);
 			yield return null;
 		}
 

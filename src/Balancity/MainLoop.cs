@@ -918,8 +918,8 @@ namespace Balancity
 
                             Vector3 pos = new Vector3(Random.Range(-1f, 1f), GameHeightToWorldPos(m_prevMaxHeight), 0);
 
-                            HudMenuManager hmm = (HudMenuManager)MonoSingleton<BaseMenuManager>.Instance;
-                            GameObject dooberGO = Instantiate(m_globalConfig.GetUIReferences().m_dooberCoin, pos, Quaternion.identity, hmm.m_dooberCanvas.transform);
+                            HudMenuManager hudMenuManager = (HudMenuManager)MonoSingleton<BaseMenuManager>.Instance;
+                            GameObject dooberGO = Instantiate(m_globalConfig.GetUIReferences().m_dooberCoin, pos, Quaternion.identity, hudMenuManager.m_dooberCanvas.transform);
 
                             if (dooberGO)
                             {

@@ -15,7 +15,7 @@ namespace LevelScript
 		{
 			Camera camera = Camera.main;
 
-			while (!m_isVIsible)
+			while (!m_isVisible)
 			{
 				Vector3 screenPoint = camera.WorldToViewportPoint(transform.position);
 				bool inZ = (screenPoint.z > 0);
@@ -31,14 +31,14 @@ namespace LevelScript
 				{
 					inY = (screenPoint.y > 0 && screenPoint.y < 1);
 				}
-				m_isVIsible = (inZ && inX && inY);
+				m_isVisible = (inZ && inX && inY);
 				yield return null;
 			}
 		}
 
 		public bool m_yNearMiddle;
 		public float m_yDistance;
-		bool m_isVIsible;
+		bool m_isVisible;
 	}
 }
 }

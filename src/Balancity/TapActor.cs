@@ -13,14 +13,14 @@ namespace Balancity
 
         private bool registered = false;
 
-        public static void RegisterTapActor(TapActor cbc)
+        public static void RegisterTapActor(TapActor tapActor)
         {
-            s_tapActorList.AddLast(cbc);
+            s_tapActorList.AddLast(tapActor);
         }
 
-        public static void UnregisterTapActor(TapActor cbc)
+        public static void UnregisterTapActor(TapActor tapActor)
         {
-            s_tapActorList.Remove(cbc);
+            s_tapActorList.Remove(tapActor);
         }
 
         /// <summary>
@@ -46,10 +46,10 @@ namespace Balancity
                 if (col == null)
                     continue;
                 GameObject tapObject = col.gameObject;
-                TapActor tc = tapObject.GetComponent<TapActor>();
-                if (tc != null)
+                TapActor tapActor = tapObject.GetComponent<TapActor>();
+                if (tapActor != null)
                 {
-                    tc.OnTap();
+                    tapActor.OnTap();
                 }
             }
             return true;

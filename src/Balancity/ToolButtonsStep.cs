@@ -79,8 +79,8 @@ namespace Balancity
 				if (m_enableDestroyButton)
 				{
 					// Reset destroy button
-					HudToolButton tsiDestroy = MonoSingleton<HudBuildButtons>.Instance.GetToolButton(HudBuildButtons.ToolMode.DestroyBlock, BlockType.Basic);
-					tsiDestroy.SetEnabled(true, false);
+					HudToolButton destroyButton = MonoSingleton<HudBuildButtons>.Instance.GetToolButton(HudBuildButtons.ToolMode.DestroyBlock, BlockType.Basic);
+					destroyButton.SetEnabled(true, false);
 				}
 
 				yield return null;
