@@ -638,9 +638,9 @@ namespace Balancity
             }
         }
 
-        public void RemoveFromToBeDestroyedOffice(Office eb)
+        public void RemoveFromToBeDestroyedOffice(Office office)
         {
-            if (m_officeBlock == eb)
+            if (m_officeBlock == office)
             {
                 m_officeBlock.UnRegisterBlock(m_workConsumption);
                 m_officeBlock = null;

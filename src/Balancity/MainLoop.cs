@@ -84,7 +84,7 @@ namespace Balancity
         bool m_loadedFromGameState = false;
 
         // Max height
-        float m_maxHeighBarAlpha = 0;
+        float m_maxHeightBarAlpha = 0;
         float m_maxHeightAnimTimer = 0;
 
         // Height Limit
@@ -933,14 +933,14 @@ namespace Balancity
 
                     }
 
-                    m_maxHeighBarAlpha += Time.deltaTime * 8.0f;
+                    m_maxHeightBarAlpha += Time.deltaTime * 8.0f;
 
-                    m_maxHeighBarAlpha = System.Math.Min(m_maxHeighBarAlpha, 1.0f);
+                    m_maxHeightBarAlpha = System.Math.Min(m_maxHeightBarAlpha, 1.0f);
                 }
                 else
                 {
-                    m_maxHeighBarAlpha -= Time.deltaTime;
-                    m_maxHeighBarAlpha = System.Math.Max(m_maxHeighBarAlpha, 0.0f);
+                    m_maxHeightBarAlpha -= Time.deltaTime;
+                    m_maxHeightBarAlpha = System.Math.Max(m_maxHeightBarAlpha, 0.0f);
                 }
             }
 
@@ -950,7 +950,7 @@ namespace Balancity
                 MonoSingleton<ProgressionManager>.Instance.MaxHeight = (int)m_targetMaxHeight;
             }
 
-            m_scenarioBasics.UpdateHeightMaxBar(new Vector3(0, GameHeightToWorldPos(m_currentMaxHeight), 0), new  Vector3(1f, scale, 1f), new Color(1f, 1, 1, m_maxHeighBarAlpha));
+            m_scenarioBasics.UpdateHeightMaxBar(new Vector3(0, GameHeightToWorldPos(m_currentMaxHeight), 0), new  Vector3(1f, scale, 1f), new Color(1f, 1, 1, m_maxHeightBarAlpha));
         }
 
         void ScrollHeightLimit()
@@ -1004,9 +1004,9 @@ namespace Balancity
                 // Played time grows by unscaled time, clamped to 0.1 s per fixed step, so pauses,
                 // slow motion and long frame hitches add at most 0.1 s. The first step after
                 // entering Playing also counts at most 0.1 s.
-                float unscaledDoubleCheck = Time.unscaledTime - m_lastUnscaledTimestamp;
-                unscaledDoubleCheck = Mathf.Clamp(unscaledDoubleCheck, 0, 0.1f);
-                m_playedTime += unscaledDoubleCheck;
+                float unscaledDelta = Time.unscaledTime - m_lastUnscaledTimestamp;
+                unscaledDelta = Mathf.Clamp(unscaledDelta, 0, 0.1f);
+                m_playedTime += unscaledDelta;
                 m_lastUnscaledTimestamp = Time.unscaledTime;
             }
 
@@ -1057,83 +1057,83 @@ namespace Balancity
         /// Clamps to the last milestone when the current milestone is past the end of the table;
         /// the check uses m_currentMilestone, not the argument.
         /// </summary>
-        int FixToMaxMilestone(int desiredMileston)
+        int FixToMaxMilestone(int desiredMilestone)
         {
 			if(MonoSingleton<LevelConfig>.Instance.m_milestoneSetup.m_milestones.Length <= m_currentMilestone)
 			{
 				return MonoSingleton<LevelConfig>.Instance.m_milestoneSetup.m_milestones.Length - 1;
 			}
-			return desiredMileston;
+			return desiredMilestone;
         }
 
-        public void RegisterBlock(BaseBlock go)
+        public void RegisterBlock(BaseBlock block)
         {
-            go.SetBlockTypeListNode(m_blockListByType[(int)go.GetBlockType()].AddLast(go));
-            go.SetBasicBlockListNode(m_buildingBlocks.AddLast(go));
+            block.SetBlockTypeListNode(m_blockListByType[(int)block.GetBlockType()].AddLast(block));
+            block.SetBasicBlockListNode(m_buildingBlocks.AddLast(block));
         }
 
         /// <summary>
         /// Either list node may be null, and removal is skipped for that list; listeners are always
         /// told, even for blocks never registered.
         /// </summary>
-        public void UnRegisterBlock(BaseBlock go)
+        public void UnRegisterBlock(BaseBlock block)
         {
-            if (go.GetBasicBlockListNode() != null)
+            if (block.GetBasicBlockListNode() != null)
             {
-                m_buildingBlocks.Remove(go.GetBasicBlockListNode());
+                m_buildingBlocks.Remove(block.GetBasicBlockListNode());
             }
-            if (go.GetBlockTypeListNode() != null)
+            if (block.GetBlockTypeListNode() != null)
             {
-                m_blockListByType[(int)go.GetBlockType()].Remove(go.GetBlockTypeListNode());
+                m_blockListByType[(int)block.GetBlockType()].Remove(block.GetBlockTypeListNode());
             }
 
             if(OnBlockUnregistered != null)
             {
-                OnBlockUnregistered(go);
+                OnBlockUnregistered(block);
             }
         }
 
-        public void RegisterBlockSmoothUpdate(BaseBlock go)
+        public void RegisterBlockSmoothUpdate(BaseBlock block)
         {
-            m_blocksSmoothUpdate.AddLast(go);
+            m_blocksSmoothUpdate.AddLast(block);
         }
 
-        public void UnregisterBlockSmoothUpdate(BaseBlock go)
+        public void UnregisterBlockSmoothUpdate(BaseBlock block)
         {
-            m_blocksToUnregisterFromSmoothUpdate.AddLast(go);
+            m_blocksToUnregisterFromSmoothUpdate.AddLast(block);
         }
 
-        public LinkedListNode<EnergyBlock> RegisterEnergyBlock(EnergyBlock pp)
+        public LinkedListNode<EnergyBlock> RegisterEnergyBlock(EnergyBlock energyBlock)
         {
-            return m_energyBlocks.AddLast(pp);
+            return m_energyBlocks.AddLast(energyBlock);
         }
 
         /// <summary>
         /// Other blocks drop their pending reference before the node leaves the list.
         /// </summary>
-        public void RemoveEnergyBlock(LinkedListNode<EnergyBlock> llnPP)
+        public void RemoveEnergyBlock(LinkedListNode<EnergyBlock> energyBlockNode)
         {
-            EnergyBlock eb = llnPP.Value;
+            EnergyBlock eb = energyBlockNode.Value;
             foreach (BaseBlock b in m_buildingBlocks)
             {
                 b.RemoveFromToBeDestroyedEnergyBlock(eb);
             }
-            m_energyBlocks.Remove(llnPP);
+            m_energyBlocks.Remove(energyBlockNode);
         }
 
-        public LinkedListNode<Office> RegisterOffice(Office pp)
+        public LinkedListNode<Office> RegisterOffice(Office office)
         {
-            return m_offices.AddLast(pp);
+            return m_offices.AddLast(office);
         }
 
-        public void RemoveOffice(LinkedListNode<Office> llnPP)
+        public void RemoveOffice(LinkedListNode<Office> officeNode)
         {
-            Office eb = llnPP.Value;
+            Office office = officeNode.Value;
             foreach (BaseBlock b in m_buildingBlocks)
             {
-                b.RemoveFromToBeDestroyedOffice(eb);
+                b.RemoveFromToBeDestroyedOffice(office);
             }
-            m_offices.Remove(llnPP);
+            m_offices.Remove(officeNode);
         }
 
         /// <summary>
@@ -1235,12 +1235,12 @@ namespace Balancity
         /// <summary>
         /// The first energy block that accepts the registration wins, in registration order.
         /// </summary>
-        public EnergyBlock FindAEnergyBlock(float xPos, float yPos, float objectRadius, int powerConsumtion)
+        public EnergyBlock FindAEnergyBlock(float xPos, float yPos, float objectRadius, int powerConsumption)
         {
             LinkedListNode<EnergyBlock> iterator = m_energyBlocks.First;
             while (iterator != null)
             {
-                if (iterator.Value.RegisterBlock(xPos, yPos, objectRadius, powerConsumtion))
+                if (iterator.Value.RegisterBlock(xPos, yPos, objectRadius, powerConsumption))
                 {
                     return iterator.Value;
                 }
@@ -1512,7 +1512,7 @@ namespace Balancity
                                 r2d.freezeRotation = psd.freezeRotation;
                                 r2d.inertia = psd.inertia;
                                 r2d.velocity = psd.velocity.Get();
-                                r2d.bodyType = (RigidbodyType2D)GameState.Int_2_RigidbodyType2D(psd.bodyType);
+                                r2d.bodyType = GameState.Int_2_RigidbodyType2D(psd.bodyType);
 
                                 if(psd.sleeping)
                                 {
