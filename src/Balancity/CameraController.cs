@@ -214,7 +214,7 @@ namespace Balancity
         /// Needs two touches on two consecutive frames: the first frame only stores the pivot and
         /// distance, so there is no jump when a second finger lands.
         /// </summary>
-        bool CameraPanAndZoom(bool limitHorizontally = false, bool limiteVeritcally = false)
+        bool CameraPanAndZoom(bool limitHorizontally = false, bool limitVertically = false)
         {
             bool posChanged = false;
             if (MonoSingleton<GameInput>.Instance.TouchCount == 2)
@@ -244,7 +244,7 @@ namespace Balancity
                         
                         // Despite the names, these pin the camera to 0 on that axis, which locks
                         // panning along it.
-                        if (limiteVeritcally)
+                        if (limitVertically)
                         {
                             m_originalPos.y = 0;
                         }
@@ -294,7 +294,7 @@ namespace Balancity
         /// Amplitude scales linearly with the hit energy and is capped at 1, so
         /// m_kineticForFullAmplitude must be nonzero.
         /// </summary>
-        public void BuildingHitSHake(float kineticEnergy)
+        public void BuildingHitShake(float kineticEnergy)
         {
             float amp = kineticEnergy / m_kineticForFullAmplitude;
             if (amp > 1.0f)

@@ -157,7 +157,7 @@ public class GameInput : MonoSingleton<GameInput>
         return released;
     }
 
-    public bool IMIsMainTouchJusPressed()
+    public bool IMIsMainTouchJustPressed()
     {
         bool pressed = false;
         if (Input.touchCount > 0)

@@ -123,7 +123,7 @@ namespace Balancity
             {
                 // Shake strength is the collision kinetic energy, half of mass times relative
                 // speed squared; collisions without a rigidbody do not shake.
-                cameraController.BuildingHitSHake(0.5f * col.rigidbody.mass * col.relativeVelocity.sqrMagnitude);
+                cameraController.BuildingHitShake(0.5f * col.rigidbody.mass * col.relativeVelocity.sqrMagnitude);
             }
         }
     }
