@@ -176,8 +176,7 @@ namespace Balancity
             {
                 get
                 {
-                    GoalBase newBase = GoalsVault.Instance.GetGoalById(m_goalBaseId);
-                    return newBase;
+                    return GoalsVault.Instance.GetGoalById(m_goalBaseId);
                 }
             }
 

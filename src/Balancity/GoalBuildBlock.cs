@@ -24,9 +24,8 @@ namespace Balancity
         {
             // Random.Range with ints excludes the max, so the target is m_countMin up to
             // m_countMax - 1; with both at 1 it is always 1.
-            GoalTrackerBuildBlock goalTracker = new GoalTrackerBuildBlock(this, m_blockType, m_level,
+            return new GoalTrackerBuildBlock(this, m_blockType, m_level,
                 UnityEngine.Random.Range(m_countMin, m_countMax), m_overrideDescriptionId);
-            return goalTracker;
         }
 
         [Serializable]
@@ -58,7 +57,7 @@ namespace Balancity
             /// <summary>
             /// Restores a tracker with all its counters, used by Clone.
             /// </summary>
-            public GoalTrackerBuildBlock(string goalBaseId, EGoalProgress lastProgressState, BlockType blockType, int level, int targetCount, int count, int previousCOunt,
+            public GoalTrackerBuildBlock(string goalBaseId, EGoalProgress lastProgressState, BlockType blockType, int level, int targetCount, int count, int previousCount,
                 int startCount, string overrideDescriptionId, bool manualCount)
                 : base(goalBaseId, lastProgressState)
             {
@@ -66,7 +65,7 @@ namespace Balancity
                 m_level = level;
                 m_targetCount = targetCount;
                 m_count = count;
-                m_previousCount = previousCOunt;
+                m_previousCount = previousCount;
                 m_startCount = startCount;
                 m_overrideDescriptionId = overrideDescriptionId;
                 m_manualCount = manualCount;

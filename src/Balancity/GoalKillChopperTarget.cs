@@ -20,8 +20,7 @@ namespace Balancity
             // Unity's integer Random.Range excludes the maximum, so a min of 2 and a max of 4
             // gives 2 or 3; when min equals max it returns min, which is how the default 1/1 gives
             // exactly one.
-            GoalTrackerKillChopperTarget goalTracker = new GoalTrackerKillChopperTarget(this, UnityEngine.Random.Range(m_countMin, m_countMax), m_type, m_localizationKey);
-            return goalTracker;
+            return new GoalTrackerKillChopperTarget(this, UnityEngine.Random.Range(m_countMin, m_countMax), m_type, m_localizationKey);
         }
 
         [Serializable]
@@ -63,8 +62,7 @@ namespace Balancity
 
             public override GoalTracker Clone()
             {
-                GoalTrackerKillChopperTarget goalTrackerKillChopperTarget = new GoalTrackerKillChopperTarget(this.GoalBaseId, this.LastProgressState, m_targetCount, m_count, m_previousCount, m_type, m_localizationKey);
-                return goalTrackerKillChopperTarget;
+                return new GoalTrackerKillChopperTarget(this.GoalBaseId, this.LastProgressState, m_targetCount, m_count, m_previousCount, m_type, m_localizationKey);
             }
 
             /// <summary>

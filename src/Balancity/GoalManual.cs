@@ -11,8 +11,7 @@ namespace Balancity
 
         public override GoalTracker CreateTracker()
         {
-            GoalTrackerManual goalTracker = new GoalTrackerManual(this, m_localizationDescriptionKey);
-            return goalTracker;
+            return new GoalTrackerManual(this, m_localizationDescriptionKey);
         }
 
         [Serializable]
@@ -40,8 +39,7 @@ namespace Balancity
 
             public override GoalTracker Clone()
             {
-                GoalTrackerManual goalTrackerManual = new GoalTrackerManual(this.GoalBaseId, this.LastProgressState, m_localizationKey, m_finished);
-                return goalTrackerManual;
+                return new GoalTrackerManual(this.GoalBaseId, this.LastProgressState, m_localizationKey, m_finished);
             }
 
             ~GoalTrackerManual()
@@ -83,8 +81,7 @@ namespace Balancity
             {
                 if (!string.IsNullOrEmpty(m_localizationKey))
                 {
-                    var desc = I2.Loc.LocalizationManager.GetTermTranslation(m_localizationKey);
-                    return desc;
+                    return I2.Loc.LocalizationManager.GetTermTranslation(m_localizationKey);
                 }
 
                 // This placeholder is shown when no key is set, so the missing asset setup is

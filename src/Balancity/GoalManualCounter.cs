@@ -18,8 +18,7 @@ namespace Balancity
         {
             // The integer Range excludes the maximum; with the default 1/1 the target is exactly
             // 1.
-            GoalTrackerManualCounter goalTracker = new GoalTrackerManualCounter(this, UnityEngine.Random.Range(m_countMin, m_countMax), m_overrideDescriptionId);
-            return goalTracker;
+            return new GoalTrackerManualCounter(this, UnityEngine.Random.Range(m_countMin, m_countMax), m_overrideDescriptionId);
         }
 
         [Serializable]
@@ -33,11 +32,11 @@ namespace Balancity
             private string m_overrideDescriptionId;
 
             public GoalTrackerManualCounter(string goalBaseId, EGoalProgress lastProgressState, int targetCount,
-                int count, int previousCOunt, int startCount, string overrideDescriptionId) : base(goalBaseId, lastProgressState)
+                int count, int previousCount, int startCount, string overrideDescriptionId) : base(goalBaseId, lastProgressState)
             {
                 m_targetCount = targetCount;
                 m_count = count;
-                m_previousCount = previousCOunt;
+                m_previousCount = previousCount;
                 m_startCount = startCount;
                 m_overrideDescriptionId = overrideDescriptionId;
             }
@@ -56,8 +55,7 @@ namespace Balancity
 
             public override GoalTracker Clone()
             {
-                GoalTrackerManualCounter goalTrackerManualCounter = new GoalTrackerManualCounter(this.GoalBaseId, this.LastProgressState, m_targetCount, m_count, m_previousCount, m_startCount, m_overrideDescriptionId);
-                return goalTrackerManualCounter;
+                return new GoalTrackerManualCounter(this.GoalBaseId, this.LastProgressState, m_targetCount, m_count, m_previousCount, m_startCount, m_overrideDescriptionId);
             }
 
             ~GoalTrackerManualCounter()

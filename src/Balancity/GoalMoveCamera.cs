@@ -8,8 +8,7 @@ namespace Balancity
     {
         public override GoalTracker CreateTracker()
         {
-            GoalTrackerMoveCamera goalTracker = new GoalTrackerMoveCamera(this);
-            return goalTracker;
+            return new GoalTrackerMoveCamera(this);
         }
 
         /// <summary>
@@ -29,8 +28,7 @@ namespace Balancity
 
             public override GoalTracker Clone()
             {
-                GoalTrackerMoveCamera goalTracker = new GoalTrackerMoveCamera(this.GoalBaseId, this.LastProgressState);
-                return goalTracker;
+                return new GoalTrackerMoveCamera(this.GoalBaseId, this.LastProgressState);
             }
 
             public override void OnStart()
@@ -40,9 +38,6 @@ namespace Balancity
 
             protected override EGoalProgress CheckWinningConditions()
             {
-                // maxHeight is read but never used in the decision below.
-                float maxHeight = MainLoop.Instance.MaxHeight;
-
                 // This has no intermediate progress state; it only returns Playing or
                 // JustCompleted.
                 if (Balancity.LevelScript.WaitCameraStep.Ready)

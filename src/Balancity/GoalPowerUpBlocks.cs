@@ -13,8 +13,7 @@ namespace Balancity
 
         public override GoalTracker CreateTracker()
         {
-            GoalTrackerPoweredBlocks goalTracker = new GoalTrackerPoweredBlocks(this, m_targetAllPoweredBlocks, m_targetPoweredBlocksCount);
-            return goalTracker;
+            return new GoalTrackerPoweredBlocks(this, m_targetAllPoweredBlocks, m_targetPoweredBlocksCount);
         }
 
         [Serializable]
@@ -46,8 +45,7 @@ namespace Balancity
 
             public override GoalTracker Clone()
             {
-                GoalTrackerPoweredBlocks goalTrackerPoweredBlocks = new GoalTrackerPoweredBlocks(this.GoalBaseId, this.LastProgressState, m_targetCount, m_lastCount, m_targetIsAllBlocks);
-                return goalTrackerPoweredBlocks;
+                return new GoalTrackerPoweredBlocks(this.GoalBaseId, this.LastProgressState, m_targetCount, m_lastCount, m_targetIsAllBlocks);
             }
             public override void OnStart()
             {

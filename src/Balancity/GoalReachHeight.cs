@@ -15,8 +15,7 @@ namespace Balancity
         {
             // The start height is the city's MaxHeight at creation, and it is also the first
             // progress baseline.
-            GoalTrackerReachHeight goalTracker = new GoalTrackerReachHeight(this, MainLoop.Instance.MaxHeight, UnityEngine.Random.Range(m_minTargetHeight, m_maxTargetHeight));
-            return goalTracker;
+            return new GoalTrackerReachHeight(this, MainLoop.Instance.MaxHeight, UnityEngine.Random.Range(m_minTargetHeight, m_maxTargetHeight));
         }
 
         [Serializable]
@@ -42,8 +41,7 @@ namespace Balancity
 
             public override GoalTracker Clone()
             {
-                GoalTrackerReachHeight t = new GoalTrackerReachHeight(GoalBaseId, LastProgressState, m_heightStart, m_heightTarget, m_heightLastProgress);
-                return t;
+                return new GoalTrackerReachHeight(GoalBaseId, LastProgressState, m_heightStart, m_heightTarget, m_heightLastProgress);
             }
 
 

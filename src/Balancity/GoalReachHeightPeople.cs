@@ -17,11 +17,10 @@ namespace Balancity
         {
             // Both baselines are snapshots of the city at creation, so progress counts only growth
             // from that point.
-            GoalTrackerReachHeightPeople goalTracker = new GoalTrackerReachHeightPeople(this,
+            return new GoalTrackerReachHeightPeople(this,
                 MainLoop.Instance.MaxHeight, UnityEngine.Random.Range(m_minTargetHeight, m_maxTargetHeight),
                 ResidentialManager.Instance.TotalPopulationReal,
                 UnityEngine.Random.Range(m_minTargetPopulation, m_maxTargetPopulation));
-            return goalTracker;
         }
 
         [Serializable]
@@ -63,10 +62,9 @@ namespace Balancity
 
             public override GoalTracker Clone()
             {
-                GoalTrackerReachHeightPeople t = new GoalTrackerReachHeightPeople(GoalBaseId, LastProgressState,
+                return new GoalTrackerReachHeightPeople(GoalBaseId, LastProgressState,
                     m_heightStart, m_heightTarget, m_heightLastProgress, m_populationStart, m_populationTarget,
                     m_populationLastProgress);
-                return t;
             }
 
             public override void OnStart()

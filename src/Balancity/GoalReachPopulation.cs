@@ -14,10 +14,9 @@ namespace Balancity
         public override GoalTracker CreateTracker()
         {
             // The population at creation is both the start value and the first progress baseline.
-            GoalTrackerReachPopulation goalTracker = new GoalTrackerReachPopulation(
+            return new GoalTrackerReachPopulation(
                 this, ResidentialManager.Instance.TotalPopulationReal,
                 UnityEngine.Random.Range(m_minTargetPopulation, m_maxTargetPopulation));
-            return goalTracker;
         }
 
         [Serializable]
@@ -44,9 +43,8 @@ namespace Balancity
 
             public override GoalTracker Clone()
             {
-                GoalTrackerReachPopulation t = new GoalTrackerReachPopulation(GoalBaseId, LastProgressState,
+                return new GoalTrackerReachPopulation(GoalBaseId, LastProgressState,
                     m_populationStart, m_populationTarget, m_populationLastProgress);
-                return t;
             }
 
 
