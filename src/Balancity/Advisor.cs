@@ -62,15 +62,15 @@ public class Advisor : MonoSingleton<Advisor> {
 
     public void ShowChopperMissingText(ChopperTarget.Type type)
     {
-		string termName = I2.Loc.LocalizationManager.GetTermTranslation(ChopperMissingTermPrefix + type.ToString());
+		string translatedText = I2.Loc.LocalizationManager.GetTermTranslation(ChopperMissingTermPrefix + type.ToString());
 
-		ShowText(termName, false, WaitMode.WaitForDefaultTime);
+		ShowText(translatedText, false, WaitMode.WaitForDefaultTime);
 	}
 
     public void ShowMeteoriteText()
     {
-        string termName = I2.Loc.LocalizationManager.GetTermTranslation(MeteoriteWarningTerm);
-        ShowText(termName, true, WaitMode.WaitForDefaultTime);
+        string translatedText = I2.Loc.LocalizationManager.GetTermTranslation(MeteoriteWarningTerm);
+        ShowText(translatedText, true, WaitMode.WaitForDefaultTime);
     }
 
     public void ShowChopperEventText(ChopperTarget.Type type)
@@ -80,8 +80,8 @@ public class Advisor : MonoSingleton<Advisor> {
         if (ProgressionManager.Instance.HasShownFTUEBlockText(type.ToString()))
             return;
 
-		string termName = I2.Loc.LocalizationManager.GetTermTranslation(ChopperEventTermPrefix + type.ToString());
-        if (ShowText(termName, false, WaitMode.WaitForDefaultTime)) {
+		string translatedText = I2.Loc.LocalizationManager.GetTermTranslation(ChopperEventTermPrefix + type.ToString());
+        if (ShowText(translatedText, false, WaitMode.WaitForDefaultTime)) {
             ProgressionManager.Instance.AddShownFTUEBlockText(type.ToString());
         }
     }

@@ -272,7 +272,7 @@ namespace Balancity
         // Use this for initialization
         public void Start () {
             HudMenuManager hudMgr = HudMenuManager.Instance as HudMenuManager;
-            GameObject container = hudMgr.m_powerupButtons as GameObject;
+            GameObject container = hudMgr.m_powerupButtons;
 
             m_powerups.Clear();
 

@@ -297,16 +297,16 @@ namespace Balancity
         /// </summary>
         private IEnumerator ActivateChains()
         {
-            float w = 0.25f;
-            yield return new WaitForSeconds(w);
+            float delay = 0.25f;
+            yield return new WaitForSeconds(delay);
 
             int doWait = 0;
-            foreach (ChainHolder go in m_chains)
+            foreach (ChainHolder ch in m_chains)
             {
-                go.m_go.SetActive(true);
+                ch.m_go.SetActive(true);
                 if (doWait < 0)
                 {
-                    yield return new WaitForSeconds(w);
+                    yield return new WaitForSeconds(delay);
 
                     if (m_status != EStatus.CreatingChains)
                         break;

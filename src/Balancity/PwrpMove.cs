@@ -98,8 +98,6 @@ namespace Balancity
 
             MonoSingleton<MainLoop>.Instance.LockStateSave();
 
-            GameInput.TouchState ts = m_input.GetTouchState(0);
-
             // A restart while the chopper is still leaving continues from where it is instead of
             // jumping back to the start.
             if (m_state != EState.HideChopper)
@@ -158,7 +156,7 @@ namespace Balancity
         protected override bool OnEndPowerup()
         {
             // Ending before any block was grabbed returns false; any later state returns true.
-            bool bCancelPowerup = m_state != EState.WaitingForSelect;
+            bool useCharge = m_state != EState.WaitingForSelect;
 
             m_soundMovingRef.Stop();
 
@@ -194,7 +192,7 @@ namespace Balancity
 
             m_soundFadeOut = 1.0f;
 
-            return bCancelPowerup;
+            return useCharge;
         }
 
         /// <summary>
@@ -221,11 +219,11 @@ namespace Balancity
         public override bool OnUpdatePowerup(float dt)
         {
             GameInput.TouchState ts = m_input.GetTouchState(0);
-            Vector2 relPos = ts.UIPos;
+            Vector2 touchPos = ts.UIPos;
 
             m_blockInputTimer -= dt;
 
-            Vector3 realEventPos = new Vector3(relPos.x, relPos.y, 0);
+            Vector3 realEventPos = new Vector3(touchPos.x, touchPos.y, 0);
             Vector3 eventPos = Camera.main.ScreenToWorldPoint(realEventPos);
 
             switch (m_state)
