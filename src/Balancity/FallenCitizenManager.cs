@@ -38,10 +38,10 @@ namespace Balancity {
         {
             CheckHelpMeCry();
 
-            var hmm = (HudMenuManager)MonoSingleton<BaseMenuManager>.Instance;
+            var hudMenuManager = (HudMenuManager)MonoSingleton<BaseMenuManager>.Instance;
             // Called every physics step, so the health alert clears on the same step the last
             // citizen is unregistered.
-            hmm.DisplayHealthAlert(m_citizens.Count > 0);
+            hudMenuManager.DisplayHealthAlert(m_citizens.Count > 0);
         }
 
         private void CheckHelpMeCry()

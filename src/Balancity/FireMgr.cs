@@ -116,9 +116,9 @@ namespace Balancity {
                 MonoSingleton<ProgressionManager>.Instance.UnlockAchievement(m_neroAchievement);
             }
                         
-            var hmm = (HudMenuManager)MonoSingleton<BaseMenuManager>.Instance;
+            var hudMenuManager = (HudMenuManager)MonoSingleton<BaseMenuManager>.Instance;
             // Runs every physics step, so the alert follows the live fire count.
-            hmm.DisplayFireAlert(m_fires.Count > 0);
+            hudMenuManager.DisplayFireAlert(m_fires.Count > 0);
         }
 
         public void UnregisterFire(Fire fire)

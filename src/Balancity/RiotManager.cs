@@ -89,8 +89,8 @@ namespace Balancity {
                 StartRiotSound();
             }
 
-            var hmm = (HudMenuManager)MonoSingleton<BaseMenuManager>.Instance;
-            hmm.DisplayRiotAlert(m_riots.Count > 0);
+            var hudMenuManager = (HudMenuManager)MonoSingleton<BaseMenuManager>.Instance;
+            hudMenuManager.DisplayRiotAlert(m_riots.Count > 0);
         }
 
         public void LookAtARiot()

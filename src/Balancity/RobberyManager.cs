@@ -90,8 +90,8 @@ namespace Balancity
             CheckNewRobbery();
             CheckHelpMeCry();
 
-            HudMenuManager hmm = (HudMenuManager)MonoSingleton<BaseMenuManager>.Instance;
-            hmm.DisplayCrimeAlert(m_robberies.Count > 0);
+            HudMenuManager hudMenuManager = (HudMenuManager)MonoSingleton<BaseMenuManager>.Instance;
+            hudMenuManager.DisplayCrimeAlert(m_robberies.Count > 0);
         }
         #endregion
 
