@@ -110,7 +110,7 @@ namespace Balancity
         void CreateExplosion()
         {
             AudioManager.Instance.PlayClip2d(m_explosionAudioClip);
-            var explosion = (GameObject)Instantiate(ScenarioBasics.Instance.GetBlockExplosionFX(), transform.position, Quaternion.identity);
+            var explosion = Instantiate(ScenarioBasics.Instance.GetBlockExplosionFX(), transform.position, Quaternion.identity);
             GameObject.Destroy(explosion, 2);
             BaseBlock.Shockwave(m_transform.position, m_shockwaveRadius, m_shockwaveMagnitude);
         }

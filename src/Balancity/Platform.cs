@@ -117,7 +117,7 @@ namespace Balancity
         void OnCollisionEnter2D(Collision2D col)
         {
 
-            CameraController cameraController = ((Camera)Camera.main).GetComponent<CameraController>();
+            CameraController cameraController = Camera.main.GetComponent<CameraController>();
 
             if(col.rigidbody != null)
             {

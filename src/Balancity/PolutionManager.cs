@@ -350,7 +350,7 @@ namespace Balancity
 
                 Vector3 probePos = new Vector3(0, 0, pos.z);
 
-                float polutionAmount = ((PowerPlant)(b)).m_polutionFactor;
+                float polutionAmount = plant.m_polutionFactor;
 
                 // Every probe adds the full amount, so a plant's effect on one cell grows with how
                 // many probes land in it.

@@ -241,13 +241,13 @@ namespace Balancity
         /// </summary>
         private Robbery SpawnRobberyAtPlatform(Platform plat, Vector3 criminalPos, Vector3 citizenPos)
         {
-            GameObject criminal = Instantiate(m_criminalPrefab, criminalPos, plat.transform.rotation) as GameObject;
+            GameObject criminal = Instantiate(m_criminalPrefab, criminalPos, plat.transform.rotation);
             if (criminal == null)
                 return null;
 
             criminal.transform.parent = plat.transform;
 
-            GameObject citizen = Instantiate(m_citizenPrefab[Random.Range(0, m_citizenPrefab.Length)], citizenPos, plat.transform.rotation) as GameObject;
+            GameObject citizen = Instantiate(m_citizenPrefab[Random.Range(0, m_citizenPrefab.Length)], citizenPos, plat.transform.rotation);
             if (citizen == null)
                 return null;
 
