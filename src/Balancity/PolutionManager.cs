@@ -16,8 +16,8 @@ namespace Balancity
 
             public override bool ProcessBlock(BaseBlock b)
             {
-                float nearbDistance = MonoSingleton<ProgressionManager>.Instance.GetGlobalConfig().PowerPlantNearbyDistance;
-                float maxDistance2 = nearbDistance * nearbDistance;
+                float nearbyDistance = MonoSingleton<ProgressionManager>.Instance.GetGlobalConfig().PowerPlantNearbyDistance;
+                float maxDistance2 = nearbyDistance * nearbyDistance;
                 Vector3 blockPos = b.transform.position;
 
                 if(Welsarex.Math.GetIsInDistance2(blockPos.x, blockPos.y, m_pos.x, m_pos.y, maxDistance2))
@@ -60,9 +60,9 @@ namespace Balancity
             float powerResult = pollutionAmount * cfg.PowerPlantBasePenalty * polutionFactor;
             powerResult = Mathf.Min(cfg.PowerPlantsMaxPenalty, powerResult);
 
-            int nerbyTrees = MonoSingleton<MainLoop>.Instance.GetCountOfNearbyBlocksByType(BlockType.Tree, pos.x, pos.y, cfg.TreeNearbyDistance, false);
+            int nearbyTrees = MonoSingleton<MainLoop>.Instance.GetCountOfNearbyBlocksByType(BlockType.Tree, pos.x, pos.y, cfg.TreeNearbyDistance, false);
 
-            float treeResult = nerbyTrees * cfg.TreeBaseBonus;
+            float treeResult = nearbyTrees * cfg.TreeBaseBonus;
             treeResult = Mathf.Min(cfg.TreesMaxBonus, treeResult);
 
             int publicTransportsResult = MonoSingleton<MainLoop>.Instance.GetCountOfNearbyBlocksByType(BlockType.TrainStation, pos.x, pos.y, cfg.TrainNearbyDistance, false);
@@ -345,8 +345,8 @@ namespace Balancity
                 Vector3 pos = plant.GetWorldPivot();
 
                 float cellWidth = MonoSingleton<ProgressionManager>.Instance.GetGlobalConfig().PolutionPlantCellWidth;
-                float nearbDistance = MonoSingleton<ProgressionManager>.Instance.GetGlobalConfig().PowerPlantNearbyDistance; ;
-                float maxDistance2 = nearbDistance * nearbDistance;
+                float nearbyDistance = MonoSingleton<ProgressionManager>.Instance.GetGlobalConfig().PowerPlantNearbyDistance; ;
+                float maxDistance2 = nearbyDistance * nearbyDistance;
 
                 Vector3 probePos = new Vector3(0, 0, pos.z);
 
@@ -354,9 +354,9 @@ namespace Balancity
 
                 // Every probe adds the full amount, so a plant's effect on one cell grows with how
                 // many probes land in it.
-                for (probePos.x = pos.x - nearbDistance; probePos.x <= pos.x + nearbDistance; probePos.x += cellWidth)
+                for (probePos.x = pos.x - nearbyDistance; probePos.x <= pos.x + nearbyDistance; probePos.x += cellWidth)
                 {
-                    for (probePos.y = pos.y - nearbDistance; probePos.y <= pos.y + nearbDistance; probePos.y += cellWidth)
+                    for (probePos.y = pos.y - nearbyDistance; probePos.y <= pos.y + nearbyDistance; probePos.y += cellWidth)
                     {
                         Vector3 d = pos - probePos;
                         float dis2 = d.sqrMagnitude;
@@ -531,9 +531,9 @@ namespace Balancity
 
                 cloud = GameObject.Instantiate(m_cloudsPrefabs[random]);
 
-                float random2 = Random.Range(0.6f, 1.4f);
+                float randomScale = Random.Range(0.6f, 1.4f);
 
-                cloud.transform.localScale *= random2;
+                cloud.transform.localScale *= randomScale;
 
                 SpriteRenderer rend = cloud.GetComponent<SpriteRenderer>();
 
@@ -541,11 +541,11 @@ namespace Balancity
                 {
                     Color c = rend.color;
 
-                    float random3 = Random.Range(0.6f, 1.0f);
+                    float randomShade = Random.Range(0.6f, 1.0f);
 
-                    c.r *= random3;
-                    c.g *= random3;
-                    c.b *= random3;
+                    c.r *= randomShade;
+                    c.g *= randomShade;
+                    c.b *= randomShade;
 
                     rend.color = c;
                 }
@@ -556,14 +556,14 @@ namespace Balancity
             cloud.transform.position = pos;
             cloud.SetActive(true);
 
-            SpriteRenderer fazeinrend = cloud.GetComponent<SpriteRenderer>();
+            SpriteRenderer fadeInRend = cloud.GetComponent<SpriteRenderer>();
 
-            if (fazeinrend != null)
+            if (fadeInRend != null)
             {
-                Color c = fazeinrend.color;
+                Color c = fadeInRend.color;
 
                 c.a = 0;
-                fazeinrend.color = c;
+                fadeInRend.color = c;
             }
 
             return cloud;
