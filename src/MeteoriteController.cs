@@ -123,7 +123,7 @@ public class MeteoriteController
 
         m_impacted = true;
 
-        CreatioAudioImpact();
+        CreateImpactAudio();
 
         // Finished is set only when the impact particles end, which keeps the manager from
         // cleaning up the effect too early.
@@ -145,7 +145,7 @@ public class MeteoriteController
         GameObject.Destroy(m_meteoriteEntity.gameObject);
     }
     
-    void CreatioAudioImpact()
+    void CreateImpactAudio()
     {
         // Replaces any earlier impact sound, so one controller never has two impact sounds at
         // once.
