@@ -69,9 +69,9 @@ namespace Balancity {
         /// </summary>
         public void Save(SavingData riotData)
         {
-            var r = transform.position;
-            riotData.m_posX = r.x;
-            riotData.m_posY = r.y;
+            var pos = transform.position;
+            riotData.m_posX = pos.x;
+            riotData.m_posY = pos.y;
             riotData.m_timeToSetFire = m_timeToSetFire - Time.time;
         }
 

@@ -284,8 +284,8 @@ namespace Balancity {
                 // The riot is reattached to whatever platform lies under its saved position.
                 Platform plat = MonoSingleton<MainLoop>.Instance.GetPlatformUnderPos(pos);
 
-                var rr = SpawnRiotAtPlatform(plat, pos);
-                rr.Load(riotData);
+                var riot = SpawnRiotAtPlatform(plat, pos);
+                riot.Load(riotData);
             }
         }
     }

@@ -37,12 +37,12 @@ namespace Balancity {
         public void Save(SavingData robberyData)
         {
             // Needs m_citizen to be set before saving.
-            var p = transform.position;
-            var p2 = m_citizen.transform.position;
-            robberyData.m_criminalPosX = p.x;
-            robberyData.m_criminalPosY = p.y;
-            robberyData.m_citizenPosX = p2.x;
-            robberyData.m_citizenPosY = p2.y;
+            var criminalPos = transform.position;
+            var citizenPos = m_citizen.transform.position;
+            robberyData.m_criminalPosX = criminalPos.x;
+            robberyData.m_criminalPosY = criminalPos.y;
+            robberyData.m_citizenPosX = citizenPos.x;
+            robberyData.m_citizenPosY = citizenPos.y;
         }
 
         public void Load(SavingData robberyData)

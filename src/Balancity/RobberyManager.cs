@@ -314,11 +314,11 @@ namespace Balancity
                 if (plat == null)
                     continue;
 
-                Robbery fr = SpawnRobberyAtPlatform(plat, criminalPos, citizenPos);
-                if (fr == null)
+                Robbery robbery = SpawnRobberyAtPlatform(plat, criminalPos, citizenPos);
+                if (robbery == null)
                     continue;
 
-                fr.Load(sd);
+                robbery.Load(sd);
             }
         }
 
