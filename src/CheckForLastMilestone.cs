@@ -3,7 +3,7 @@ using Balancity;
 
 public class CheckForLastMilestone : StateMachineBehaviour {
 
-	MilestoneCelebration mc;
+	MilestoneCelebration m_milestoneCelebration;
 
 	/// <summary>
 	/// Caches the component on first entry; the animator object must carry a MilestoneCelebration
@@ -12,10 +12,10 @@ public class CheckForLastMilestone : StateMachineBehaviour {
 	override public void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
 	{
 
-		if(mc==null)
-			mc = animator.gameObject.GetComponent<MilestoneCelebration>();
+		if(m_milestoneCelebration==null)
+			m_milestoneCelebration = animator.gameObject.GetComponent<MilestoneCelebration>();
 
-		animator.SetBool("IsLastMilestone",mc.IsTheLastMilestone);
+		animator.SetBool("IsLastMilestone",m_milestoneCelebration.IsTheLastMilestone);
 
 		// Set after the bool so transitions reading the trigger see the current IsLastMilestone
 		// value.

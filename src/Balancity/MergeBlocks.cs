@@ -18,21 +18,21 @@ namespace Balancity
         private static Collider2D[] s_results = new Collider2D[1];
         static BaseBlock[] s_neighbours;
         
-        int m_chckIndx = 0;
+        int m_checkIndex = 0;
         int m_overlapTests = 0;
 
         public void CheckBlocksThatCanMerge( LinkedList<BaseBlock> blockList )
         {
             // The list may have shrunk since the last frame, so checking starts over.
-            if( m_chckIndx >= blockList.Count )
+            if( m_checkIndex >= blockList.Count )
             {
-                m_chckIndx = 0;
+                m_checkIndex = 0;
             }
 
             m_overlapTests = 0;
 
             // Skips the blocks already checked in earlier frames of this pass.
-            int i = m_chckIndx;
+            int i = m_checkIndex;
             foreach( BaseBlock bb in blockList )
             {
                 if( i > 0 )
@@ -48,7 +48,7 @@ namespace Balancity
                     return; //  Block checking ended, continue on the next frame.
                 }
 
-                m_chckIndx++;
+                m_checkIndex++;
 
                 // Caps physics queries per frame; the limit is checked only after a whole block,
                 // so it can be exceeded.

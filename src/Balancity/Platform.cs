@@ -7,7 +7,7 @@ namespace Balancity
         /// <summary>
         /// One-slot buffer so the downward raycast reports only the nearest hit without allocating.
         /// </summary>
-        private RaycastHit2D[] sHitResult = new RaycastHit2D[1];
+        private RaycastHit2D[] m_hitResult = new RaycastHit2D[1];
 
         private Collider2D m_collider;
         private Transform m_transform;
@@ -86,7 +86,7 @@ namespace Balancity
         {
             // Cast along gravity and only against this platform's layer; the first hit must be
             // this platform itself, otherwise something else is on top and the spot is rejected.
-            int hits = Physics2D.RaycastNonAlloc(floatingPosOverPlatform, Physics2D.gravity, sHitResult, 1000000, 1 << gameObject.layer);
+            int hits = Physics2D.RaycastNonAlloc(floatingPosOverPlatform, Physics2D.gravity, m_hitResult, 1000000, 1 << gameObject.layer);
 
             if (hits == 0)
             {
@@ -94,13 +94,13 @@ namespace Balancity
                 return false;
             }
 
-            if(sHitResult[0].collider.gameObject != gameObject)
+            if(m_hitResult[0].collider.gameObject != gameObject)
             {
                 resultPos = new Vector2();
                 return false;
             }
 
-            resultPos = sHitResult[0].point;
+            resultPos = m_hitResult[0].point;
             return true;
         }
 
