@@ -249,15 +249,14 @@ public class GameOverSequence : MonoBehaviour {
         grayscaleEffect.enabled = true;
         // Shares the music slowdown duration so the grey fade and the slowdown end together.
         float totalEffectTime = m_gameOverMusicSlowdownTine;
-        float dt = 0.0f;
-        while (dt < totalEffectTime)
+        float elapsedTime = 0.0f;
+        while (elapsedTime < totalEffectTime)
         {
             yield return null;
-            dt += Time.deltaTime;
+            elapsedTime += Time.deltaTime;
             // Ramps from 0 to 1, e.g. 0.5 halfway through. It is then clamped to exactly 1, since
             // the last step can overshoot.
-            float magnitude = dt / totalEffectTime;
-            grayscaleEffect.m_magnitude = magnitude;
+            grayscaleEffect.m_magnitude = elapsedTime / totalEffectTime;
         }
         grayscaleEffect.m_magnitude = 1.0f;
     }
