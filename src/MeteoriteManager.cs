@@ -122,11 +122,10 @@ public class MeteoriteManager : MonoSingleton<MeteoriteManager>
             return;
         }
 
-        float time = Time.time;
         // A higher frequency factor shortens the wait: with a range of 20 to 40 and a factor of 2,
         // the next spawn is 10 to 20 seconds away. CanCreateMeteorite has already ruled out a
         // factor of 0.
-        m_nextMeteoriteTimeStamp = time + Random.Range(m_meteoriteWaitingRange.x, m_meteoriteWaitingRange.y) / LevelConfig.Instance.m_meteoriteFrequencyFactor;
+        m_nextMeteoriteTimeStamp = Time.time + Random.Range(m_meteoriteWaitingRange.x, m_meteoriteWaitingRange.y) / LevelConfig.Instance.m_meteoriteFrequencyFactor;
         m_showAdvisor = true;
     }
 

@@ -69,9 +69,7 @@ namespace Balancity
         #region INIT
         private void CalculateNextEarthquakeTime()
         {
-            float t = Time.time;
-
-            m_nextEarthquakeTimeStamp = t + Random.Range(m_earthquakeWaitTime.x, m_earthquakeWaitTime.y) / MonoSingleton<LevelConfig>.Instance.m_earthquakesFrequencyFactor;
+            m_nextEarthquakeTimeStamp = Time.time + Random.Range(m_earthquakeWaitTime.x, m_earthquakeWaitTime.y) / MonoSingleton<LevelConfig>.Instance.m_earthquakesFrequencyFactor;
         }
 
 
@@ -184,8 +182,7 @@ namespace Balancity
             if (resPopulation < m_minPopulationForEarthquakes)
                 return;
 
-            float currTime = Time.time;
-            if (m_nextEarthquakeTimeStamp > currTime)
+            if (m_nextEarthquakeTimeStamp > Time.time)
                 return;
 
             if (!MonoSingleton<LevelConfig>.Instance.m_earthquakesEnabled)

@@ -68,9 +68,7 @@ namespace Balancity
         /// </summary>
         private void CalculateNextRobberyTime()
         {
-            float t = Time.time;
-
-            m_nextRobberyTimeStamp = t + Random.Range(m_robberyTimerRange.x, m_robberyTimerRange.y) / MonoSingleton<LevelConfig>.Instance.m_robberiesFrequencyFactor;
+            m_nextRobberyTimeStamp = Time.time + Random.Range(m_robberyTimerRange.x, m_robberyTimerRange.y) / MonoSingleton<LevelConfig>.Instance.m_robberiesFrequencyFactor;
         }
 
 
@@ -171,8 +169,7 @@ namespace Balancity
             if (resPopulation < m_minPopulationForRobbery)
                 return;
 
-            float currTime = Time.time;
-            if (m_nextRobberyTimeStamp > currTime)
+            if (m_nextRobberyTimeStamp > Time.time)
                 return;
 
             if (!MonoSingleton<LevelConfig>.Instance.m_robberiesEnabled)
