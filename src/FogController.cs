@@ -59,12 +59,12 @@ public class FogController : MonoBehaviour
     {
         // The fogs placed in the scene are moved as they are, with the speeds set in the
         // inspector.
-        for (int x = 0, y = m_initialFog.Length; x < y; x++)
+        for (int i = 0, count = m_initialFog.Length; i < count; i++)
         {
-            m_activeFogs.Add(m_initialFog[x]);
+            m_activeFogs.Add(m_initialFog[i]);
         }
 
-        for (int x = 0, y = m_fogsToSpawn; x < y; x++)
+        for (int i = 0, count = m_fogsToSpawn; i < count; i++)
         {
             // Spawned fog is parented to this object but positioned in world x; y and z copy this
             // object's position. It starts from half the left limit, or from the left limit when
@@ -86,9 +86,9 @@ public class FogController : MonoBehaviour
     private void UpdateFogs()
     {
         // The count is read once; fogs added during the loop are not moved until the next frame.
-        for (int x = 0, y = m_activeFogs.Count; x < y; x++)
+        for (int i = 0, count = m_activeFogs.Count; i < count; i++)
         {
-            FogEntity target = m_activeFogs[x];
+            FogEntity target = m_activeFogs[i];
 
             Vector3 fogPosition = target.Fog.transform.position;
 
