@@ -75,7 +75,7 @@ namespace Balancity
 		public AnimationCurve m_filterOut;
 		
 		[NonSerialized]	
-		private HudGoalsContainer m_hgc;
+		private HudGoalsContainer m_goalsContainer;
 
 		[NonSerialized]	
 		private GoalBase m_goalBase;
@@ -148,8 +148,8 @@ namespace Balancity
 			{
 				// Progress fraction of the current move; reaching 1 snaps to the target and enters
 				// the queued state.
-				float escalar = m_moveCurrentTime / m_moveTimeLenght;
-				if(escalar >= 1.0f)
+				float progress = m_moveCurrentTime / m_moveTimeLenght;
+				if(progress >= 1.0f)
 				{
 					// Zero length stops further updates until the next MoveTo, so the state change
 					// happens once.
@@ -161,9 +161,9 @@ namespace Balancity
 				{
 					if(m_moveAnimationFilter != EFilter.None)
 					{
-						escalar = (m_moveAnimationFilter == EFilter.SlasticOut ? m_filterOut : m_filterIn).Evaluate(escalar);
+						progress = (m_moveAnimationFilter == EFilter.SlasticOut ? m_filterOut : m_filterIn).Evaluate(progress);
 					}
-					m_moveActualPosition = m_moveStartPosition + escalar * (m_moveDesiredPosition - m_moveStartPosition);
+					m_moveActualPosition = m_moveStartPosition + progress * (m_moveDesiredPosition - m_moveStartPosition);
 				}
 			}
 		}
@@ -179,7 +179,7 @@ namespace Balancity
 			m_goalBase = gb;
 			m_goalTracker = gt;
 			
-			m_hgc = hgc;
+			m_goalsContainer = hgc;
 			
 			// Resets position and timers so a reused widget starts hidden with no pending move.
 			ChangeToClosedState();
@@ -392,10 +392,10 @@ namespace Balancity
 			UpdateMovement(Time.deltaTime);
 			
 			// position the x of the object here
-			var pos = gameObject.GetComponent<RectTransform>();
-			var anchoredPosition = pos.anchoredPosition;
+			var rectTransform = gameObject.GetComponent<RectTransform>();
+			var anchoredPosition = rectTransform.anchoredPosition;
 			anchoredPosition.x = m_moveActualPosition;
-			pos.anchoredPosition = anchoredPosition;
+			rectTransform.anchoredPosition = anchoredPosition;
 			
 			// Calculate the alpha for the second text
 			float maxDistance = (m_justShowProgressPosition - m_hiddenPosition);
@@ -482,7 +482,7 @@ namespace Balancity
 
 		public void OnTapOpenButton()
 		{
-			m_hgc.OnTapOpenButton();
+			m_goalsContainer.OnTapOpenButton();
 		}
 
 		/// <summary>
@@ -537,12 +537,12 @@ namespace Balancity
 				// for the doober canvas.
 				origin = camera.ScreenToWorldPoint(origin);
 				origin.z = 0.0f;
-				HudMenuManager hmm =  BaseMenuManager.Instance as HudMenuManager;
+				HudMenuManager hudMenuManager =  BaseMenuManager.Instance as HudMenuManager;
 				
 				// COINS
 				if(m_goalBase.m_rewardCoins > 0)
 				{
-					var doober = Instantiate(ProgressionManager.Instance.GetGlobalConfig().GetUIReferences().m_dooberCoin, origin, Quaternion.identity, hmm.m_dooberCanvas.transform);
+					var doober = Instantiate(ProgressionManager.Instance.GetGlobalConfig().GetUIReferences().m_dooberCoin, origin, Quaternion.identity, hudMenuManager.m_dooberCanvas.transform);
 					if(doober)
 					{
 						var d = doober.GetComponent<Doober>();
@@ -559,7 +559,7 @@ namespace Balancity
 
 				if (m_hasDeliveredReward)
 				{
-					var rewardVFX = Instantiate(m_getRewardVFXPrefab, origin, Quaternion.identity, hmm.m_dooberCanvas.transform);
+					var rewardVFX = Instantiate(m_getRewardVFXPrefab, origin, Quaternion.identity, hudMenuManager.m_dooberCanvas.transform);
 					if(rewardVFX)
 					{
 						// The effect removes itself after three seconds.
