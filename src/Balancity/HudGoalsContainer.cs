@@ -442,18 +442,18 @@ namespace Balancity
             // Next is saved before removing a node so the walk can go on after the list changes.
             for (LinkedListNode<HudGoalDescription> node = m_unactiveGoalDescriptions.First; node != null;)
             {
-                LinkedListNode<HudGoalDescription> temp = node.Next;
+                LinkedListNode<HudGoalDescription> next = node.Next;
                 if (node.Value.gameObject.activeSelf)
                 {
                     m_activeGoalDescriptions.AddLast(node.Value);
                     m_unactiveGoalDescriptions.Remove(node);
                 }
-                node = temp;
+                node = next;
             }
 
             for(LinkedListNode<HudGoalDescription> node = m_activeGoalDescriptions.First; node != null;)
             {
-                LinkedListNode<HudGoalDescription> temp = node.Next;
+                LinkedListNode<HudGoalDescription> next = node.Next;
                 if(!node.Value.gameObject.activeSelf)
                 {
                     transform = node.Value.GetComponent<RectTransform>();
@@ -466,7 +466,7 @@ namespace Balancity
                     m_unactiveGoalDescriptions.AddLast(node.Value);
                     m_activeGoalDescriptions.Remove(node);
                 }
-                node = temp;
+                node = next;
             }
 
             // Active descriptions stack down from the template height in list order, e.g. the
@@ -481,17 +481,17 @@ namespace Balancity
 
                 // Slides 100 units per second toward its slot; it snaps when within one frame's
                 // step or when more than 1.5 spacings away.
-                float deltaTime = Time.deltaTime * 100;
+                float step = Time.deltaTime * 100;
                 if (diff > 0)
                 {
-                    current += deltaTime;
+                    current += step;
                 }
                 else if (diff < 0)
                 {
-                    current -= deltaTime;
+                    current -= step;
                 }
 
-                if (System.Math.Abs(diff) <= deltaTime || System.Math.Abs(diff) >= 1.5f * m_distanceBetweenGoals)
+                if (System.Math.Abs(diff) <= step || System.Math.Abs(diff) >= 1.5f * m_distanceBetweenGoals)
                 {
                     current = dest;
                 }
