@@ -285,8 +285,8 @@ namespace Balancity
                     m_ghostBlock == null)
                 {
                     GameInput.TouchState touchState = m_input.GetTouchState(0);
-                    Vector2 dirty = touchState.WorldPos();
-                    Vector3 worldPos = new Vector3(dirty.x, dirty.y);
+                    Vector2 touchPos = touchState.WorldPos();
+                    Vector3 worldPos = new Vector3(touchPos.x, touchPos.y);
                     CreateGhostBlock(ref worldPos);
                     m_buildWorldPositionValid = false;
                 }
@@ -604,12 +604,12 @@ namespace Balancity
 
         private GameObject SpawnNewButtonHighlight(Transform button)
         {
-            var urq = (GameObject)(Instantiate(MonoSingleton<HudBuildButtons>.Instance.m_buttonNewHighlight));
-            RectTransform trans = urq.GetComponent<RectTransform>();
+            var highlight = Instantiate(MonoSingleton<HudBuildButtons>.Instance.m_buttonNewHighlight);
+            RectTransform trans = highlight.GetComponent<RectTransform>();
             // The highlight is parented to the button and centred on it.
             trans.parent = button;
             trans.anchoredPosition = new Vector2(0, 0);
-            return urq;
+            return highlight;
         }
 
         // Used for multiple buttons at the same time
@@ -664,7 +664,7 @@ namespace Balancity
         /// Shared non-allocating hit buffer for the overlap queries. Only the first 5 hits are ever
         /// seen.
         /// </summary>
-        private Collider2D[] results = new Collider2D[5];
+        private Collider2D[] m_results = new Collider2D[5];
         private bool m_tooManyFingers;
         private bool m_showBuildingToolsAfterDrag;
 
@@ -746,16 +746,16 @@ namespace Balancity
                 cursorFixAmount /= 0.1f;
                 cursorFixAmount = Math.Min(cursorFixAmount, 1.0f);
 
-                float phoneHealinessRatio = Screen.dpi;
+                float dpiRatio = Screen.dpi;
                 // Screen.dpi is 0 when Unity cannot find it. The fallback makes the ratio 1.
-                if (phoneHealinessRatio <= 0.0f)
-                    phoneHealinessRatio = 240f;
+                if (dpiRatio <= 0.0f)
+                    dpiRatio = 240f;
 
-                phoneHealinessRatio /= 240.0f; // my iphone 5 has 240 dpi
-                phoneHealinessRatio *= cursorFixAmount;                
+                dpiRatio /= 240.0f; // my iphone 5 has 240 dpi
+                dpiRatio *= cursorFixAmount;                
 
-                uiPos.x += m_draggCursorFix.x * phoneHealinessRatio;
-                uiPos.y += m_draggCursorFix.y * phoneHealinessRatio;
+                uiPos.x += m_draggCursorFix.x * dpiRatio;
+                uiPos.y += m_draggCursorFix.y * dpiRatio;
 
                 worldPos = GameInput.TouchState.UIToWorldPos(uiPos.x, uiPos.y, 0f);
 
@@ -818,18 +818,18 @@ namespace Balancity
             float minRadius = m_currentToolMode == ToolMode.DestroyBlock ? m_touchRadiusDestroy : m_touchRadiusBuild;
             // The touch radius scales with camera zoom so it keeps a steady on-screen size.
             // Demolish uses a larger radius than build.
-            int numTargets = Physics2D.OverlapCircleNonAlloc(worldPos, MonoSingleton<CameraController>.Instance.GetCurrentZoom() * minRadius, results, m_blocksLayerMask.value);
+            int numTargets = Physics2D.OverlapCircleNonAlloc(worldPos, MonoSingleton<CameraController>.Instance.GetCurrentZoom() * minRadius, m_results, m_blocksLayerMask.value);
             if (numTargets > 0)
             {
-                Collider2D tappedCollider = results[0];
+                Collider2D tappedCollider = m_results[0];
                 // When several blocks are in the circle, an exact point test picks the one under
                 // the touch. Otherwise the first circle hit is kept.
                 if (numTargets > 1)
                 {
-                    int numTargets2 = Physics2D.OverlapPointNonAlloc(worldPos, results, m_blocksLayerMask.value);
+                    int numTargets2 = Physics2D.OverlapPointNonAlloc(worldPos, m_results, m_blocksLayerMask.value);
                     if (numTargets2 > 0)
                     {
-                        tappedCollider = results[0];
+                        tappedCollider = m_results[0];
                     }
                 }
                 tappedBlock = tappedCollider.GetComponent<BaseBlock>();
@@ -995,7 +995,6 @@ namespace Balancity
                     {
                         float blockAngle = block.GetAngle();
 
-                        Vector3 blockCenter = block.transform.position;
                         // Blocks tilted beyond ±1 are left out. Their axis-aligned bounds do not
                         // match their edges.
                         if (Mathf.Abs(Mathf.DeltaAngle(0f, blockAngle)) > 1.0f)
@@ -1015,7 +1014,7 @@ namespace Balancity
             {
                 float snapXLeft = worldPos.x - ioSnapDistance;
                 // Rejects a snapped point that lands inside an existing block.
-                int numTargets = Physics2D.OverlapPointNonAlloc(new Vector2(snapXLeft, worldPos.y), results, m_blocksLayerMask.value);
+                int numTargets = Physics2D.OverlapPointNonAlloc(new Vector2(snapXLeft, worldPos.y), m_results, m_blocksLayerMask.value);
                 if (numTargets == 0)
                 {
                     worldPos.x = snapXLeft;
@@ -1325,7 +1324,6 @@ namespace Balancity
                     {
                         float blockAngle = block.GetAngle();
 
-                        Vector3 blockCenter = block.transform.position;
                         if (Mathf.Abs(Mathf.DeltaAngle(0f, blockAngle)) > 1.0f)
                             continue;
 
@@ -1341,7 +1339,7 @@ namespace Balancity
 
             if (ioAbsoluteSnapDistance < minSnap)
             {
-                int numTargets = Physics2D.OverlapPointNonAlloc(new Vector2(worldPos.x - ioSnapDistance, worldPos.y), results, m_blocksLayerMask.value);
+                int numTargets = Physics2D.OverlapPointNonAlloc(new Vector2(worldPos.x - ioSnapDistance, worldPos.y), m_results, m_blocksLayerMask.value);
 
                 // Have to cancel everything -> cannot build overlapping
                 if (numTargets != 0)
@@ -1401,7 +1399,7 @@ namespace Balancity
         /// </summary>
         private GameObject InstantiateGhostBlock(GameObject prefab, Vector3 pos, ArrayList componentsToRemove, out BaseBlock blockScript, out Collider2D[] colliders, out SpriteRenderer[] sprites)
         {
-            var ghostBlock = Instantiate(prefab, pos, Quaternion.identity) as GameObject;
+            var ghostBlock = Instantiate(prefab, pos, Quaternion.identity);
             blockScript = ghostBlock.GetComponent<BaseBlock>();
             colliders = ghostBlock.GetComponentsInChildren<Collider2D>();
             sprites = ghostBlock.GetComponentsInChildren<SpriteRenderer>();
@@ -1459,7 +1457,7 @@ namespace Balancity
                 float ghostBlockAreaSize = blockScript.m_ghostBlockAreaSize;
                 if (ghostBlockAreaSize > 0.0f)
                 {
-                    m_ghostBlockArea = Instantiate(m_buildAreaPrefab, worldPos + m_ghostBlockPivot, Quaternion.identity) as GameObject;
+                    m_ghostBlockArea = Instantiate(m_buildAreaPrefab, worldPos + m_ghostBlockPivot, Quaternion.identity);
                     // Markers are parented to the ghost so they follow it and are destroyed with
                     // it.
                     m_ghostBlockArea.transform.parent = m_ghostBlock.transform;
@@ -1467,7 +1465,7 @@ namespace Balancity
                 }
             }
 
-            m_ghostBlockDenied = Instantiate(m_buildDeniedPrefab, worldPos + m_ghostBlockPivot, Quaternion.identity) as GameObject;
+            m_ghostBlockDenied = Instantiate(m_buildDeniedPrefab, worldPos + m_ghostBlockPivot, Quaternion.identity);
             m_ghostBlockDenied.transform.parent = m_ghostBlock.transform;
             m_ghostBlockDenied.transform.localScale = new Vector3(2, 2, 2);
 
