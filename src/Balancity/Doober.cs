@@ -107,9 +107,9 @@ namespace Balancity
 
                     // The target is turned into world space every frame, so the popup keeps
                     // following the counter while the camera moves.
-                    Vector3 pScreen = cam.ScreenToWorldPoint(m_uiEnd);
+                    Vector3 worldTarget = cam.ScreenToWorldPoint(m_uiEnd);
 
-                    Vector3 newPos = m_wStart + (pScreen - m_wStart) * perc;
+                    Vector3 newPos = m_wStart + (worldTarget - m_wStart) * perc;
 
                     transform.position = newPos;
 

@@ -29,14 +29,14 @@ namespace Balancity
             if (m_goalBase != null && m_goalBase.m_rewardCoins > 0)
             {
                 Vector3 position = transform.position;
-                HudMenuManager instance = (HudMenuManager) MonoSingleton<BaseMenuManager>.Instance;
-                var dooberObj = Instantiate((Object)MonoSingleton<ProgressionManager>.Instance.GetGlobalConfig().GetUIReferences().m_dooberCoin, position,
-                    Quaternion.identity, instance.m_dooberCanvas.transform);
+                HudMenuManager hudMenuManager = (HudMenuManager) MonoSingleton<BaseMenuManager>.Instance;
+                var dooberObj = Instantiate(MonoSingleton<ProgressionManager>.Instance.GetGlobalConfig().GetUIReferences().m_dooberCoin, position,
+                    Quaternion.identity, hudMenuManager.m_dooberCanvas.transform);
                 if (dooberObj)
                 {
-                    Doober component = ((GameObject) dooberObj).GetComponent<Doober>();
-                    if (component != null)
-                        component.Set(position, MonoSingleton<HudInfo>.Instance.CoinUIPos, m_goalBase.m_rewardCoins);
+                    Doober doober = dooberObj.GetComponent<Doober>();
+                    if (doober != null)
+                        doober.Set(position, MonoSingleton<HudInfo>.Instance.CoinUIPos, m_goalBase.m_rewardCoins);
                 }
             }
 
