@@ -60,7 +60,7 @@ namespace Balancity
 
 		MoveGameObject m_moveExchangeCollectionButton = new MoveGameObject();
 		MoveGameObject m_moveExchangeSlotButton = new MoveGameObject();
-		ExchangeMoveCallback m_emc = new ExchangeMoveCallback();
+		ExchangeMoveCallback m_exchangeMoveCallback = new ExchangeMoveCallback();
 
 
 		//----------------------------------
@@ -77,22 +77,22 @@ namespace Balancity
 			}
 
 			//- Slot buttons (Set each slot button what booster logic reference it has)
-			List<BoosterBase> bb = PlayerProfile.GetSelectedBoostersList();
+			List<BoosterBase> selectedBoosters = PlayerProfile.GetSelectedBoostersList();
 			BoosterButton[] bbarr = m_selectionGrid.GetComponentsInChildren<BoosterButton>();
-			int i2 = 0;
+			int slotIndex = 0;
 			foreach (BoosterButton button in bbarr)
 			{
 				// Slots beyond the equipped list, or all slots when the list is null, are set as
 				// empty.
-				if (bb != null && i2 < bb.Count)
+				if (selectedBoosters != null && slotIndex < selectedBoosters.Count)
 				{
-					button.SetAsSlotButton(bb[i2]);
+					button.SetAsSlotButton(selectedBoosters[slotIndex]);
 				}
 				else
 				{
 					button.SetAsSlotButton(null);
 				}
-				i2++;
+				slotIndex++;
 			}
 
 			//- Collection buttons (filled with booster logics buttons)
@@ -360,9 +360,9 @@ namespace Balancity
 			m_exchangeCollectionButton.SetAsCollectionButton(m_selectedCollectionButton.BoosterRef);
 
 			//Move the exchanging button to exchange holder
-			m_emc.m_case = ExchangeMoveCallback.ECase.PlayerSelectedFromCollection;
-			m_emc.m_panel = this;
-			m_moveExchangeCollectionButton.Start(go.transform.position, m_exchange.transform.position, 0.25f, go, m_emc);
+			m_exchangeMoveCallback.m_case = ExchangeMoveCallback.ECase.PlayerSelectedFromCollection;
+			m_exchangeMoveCallback.m_panel = this;
+			m_moveExchangeCollectionButton.Start(go.transform.position, m_exchange.transform.position, 0.25f, go, m_exchangeMoveCallback);
 
 			//Remove the original from collection
 			GameObject.Destroy(m_selectedCollectionButton.gameObject);
@@ -374,9 +374,9 @@ namespace Balancity
 			m_selectedSlotButtonForExchange = selection;
 
 			//Move current exchange collection button to this slot
-            m_emc.m_case = ExchangeMoveCallback.ECase.PlayerSelectedSlot;
-            m_emc.m_panel = this;
-			m_moveExchangeCollectionButton.Start(m_exchangeCollectionButton.transform.position, selection.gameObject.transform.position, 0.25f, m_exchangeCollectionButton.gameObject, m_emc);
+            m_exchangeMoveCallback.m_case = ExchangeMoveCallback.ECase.PlayerSelectedSlot;
+            m_exchangeMoveCallback.m_panel = this;
+			m_moveExchangeCollectionButton.Start(m_exchangeCollectionButton.transform.position, selection.gameObject.transform.position, 0.25f, m_exchangeCollectionButton.gameObject, m_exchangeMoveCallback);
 
 			//Create exchanging dummy to replace slot button, dropping the copy of a slot tapped before
 			if (m_exchangeSlotButton != null) { GameObject.Destroy(m_exchangeSlotButton.gameObject); }
