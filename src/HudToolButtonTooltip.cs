@@ -256,12 +256,12 @@ public class HudToolButtonTooltip : MonoBehaviour {
             case HudToolButton.EToolButtonStatus.Locked:                
                 // For a Locked tool, the message names the challenge that rewards this unlockable.
                 // With no such challenge, a generic not-implemented message is shown.
-                MissionsConfig.ChallengeInfo unlockable = MonoSingleton<ProgressionManager>.Instance.GetGlobalConfig().MissionsConfiguration.GetChallengeWithReward(button.Unlockable);
-                if (unlockable != null) {
+                MissionsConfig.ChallengeInfo challenge = MonoSingleton<ProgressionManager>.Instance.GetGlobalConfig().MissionsConfiguration.GetChallengeWithReward(button.Unlockable);
+                if (challenge != null) {
                     string message = LocalizationManager.GetTermTranslation("block_button_requisite");
                     // The block_button_requisite term must contain a {0} placeholder, which takes
                     // the translated challenge name.
-                    return string.Format(message, LocalizationManager.GetTermTranslation("Challenges/" + unlockable.m_levelUID));
+                    return string.Format(message, LocalizationManager.GetTermTranslation("Challenges/" + challenge.m_levelUID));
                 }
                 return LocalizationManager.GetTermTranslation("block_button_not_implemented");
             case HudToolButton.EToolButtonStatus.LockedByChallengeOrScenario:

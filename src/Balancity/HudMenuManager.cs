@@ -40,7 +40,7 @@ namespace Balancity
         /// Animated credits readout; it is fed the current credits count each frame from
         /// OnBaseMenuUpdate.
         /// </summary>
-        private DynamicText<int> m_maxCredits = new DynamicText<int>();
+        private DynamicText<int> m_credits = new DynamicText<int>();
 
         public float m_milestoneCelebrationStartDelay = 0.5f;
 
@@ -170,13 +170,13 @@ namespace Balancity
         {
             // "[CREDITS]" is the placeholder token that is replaced by the number, and 0 is the
             // starting value.
-            m_maxCredits.InitializeWithGameObject(m_hudCreditsText, "[CREDITS]", 0, m_bipSound, 0.5f);
-            m_maxCredits.FormatType = DynamicTextFormat.CommaSeparated;
+            m_credits.InitializeWithGameObject(m_hudCreditsText, "[CREDITS]", 0, m_bipSound, 0.5f);
+            m_credits.FormatType = DynamicTextFormat.CommaSeparated;
         }
 
         protected override void OnBaseMenuUpdate()
         {
-            m_maxCredits.Update(ProgressionManager.Instance.GetCreditsCount());
+            m_credits.Update(ProgressionManager.Instance.GetCreditsCount());
         }
 
         public void OpenStartScreen()

@@ -31,8 +31,8 @@ namespace Balancity
                 // 3 is subtracted so the count covers purchased slots only. Cost is looked up for
                 // the next purchase, e.g. 5 unlocked slots means 2 bought and tier 3 is priced.
                 int buildSlotUnlocksCount = ProgressionManager.Instance.GetUnlockedBuildSlots() - 3;
-                StoreConfig globalConfig = ProgressionManager.Instance.GetGlobalConfig().GetStoreConfig();
-                m_cost = globalConfig.GetUnlockBoosterCost(buildSlotUnlocksCount + 1);
+                StoreConfig storeConfig = ProgressionManager.Instance.GetGlobalConfig().GetStoreConfig();
+                m_cost = storeConfig.GetUnlockBoosterCost(buildSlotUnlocksCount + 1);
 				text.text = m_cost.ToString();
 			}
 		}

@@ -240,23 +240,23 @@ namespace Balancity
         {
             HideWorkingScreen();
 
-            foreach (StoreConfig.StoreOfferItem i in m_purchaseOffer.m_items)
+            foreach (StoreConfig.StoreOfferItem item in m_purchaseOffer.m_items)
             {
-                switch (i.m_type)
+                switch (item.m_type)
                 {
                     case StoreConfig.EItemType.Coins:
-                        MonoSingleton<ProgressionManager>.Instance.AddCredits(i.m_amount);
-                        Services.Telemetry.BuyCoins(i.m_amount, GameServices.GameStore.GetLastPurchasedProduct());
+                        MonoSingleton<ProgressionManager>.Instance.AddCredits(item.m_amount);
+                        Services.Telemetry.BuyCoins(item.m_amount, GameServices.GameStore.GetLastPurchasedProduct());
                         break;
                     case StoreConfig.EItemType.Powerup:
-                        MonoSingleton<ProgressionManager>.Instance.AddPowerups(i.m_powerupType, i.m_amount);
+                        MonoSingleton<ProgressionManager>.Instance.AddPowerups(item.m_powerupType, item.m_amount);
                         // PowerupMgr may not exist outside a game scene, so the refresh is skipped
                         // there.
                         if (MonoSingleton<PowerupMgr>.Instance != null)
                         {
                             MonoSingleton<PowerupMgr>.Instance.UpdatePowerupValues();
                         }
-                        Services.Telemetry.BuyPowerup(i.m_powerupType.ToString(), i.m_amount, 0);
+                        Services.Telemetry.BuyPowerup(item.m_powerupType.ToString(), item.m_amount, 0);
                         break;
                     case StoreConfig.EItemType.MayorTip:
                         MonoSingleton<ProgressionManager>.Instance.SetTokenMayorTips();
