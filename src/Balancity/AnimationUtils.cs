@@ -9,15 +9,13 @@ namespace Balancity
 		/// their values reversed. Tangents are not kept.
 		/// </summary>
 		public static AnimationCurve InvertAnimationCurve(AnimationCurve original) {
-			AnimationCurve newCurve;
 			var keys = new Keyframe[original.length];
 			float maxTime = original.keys[original.length-1].time;
 			for (int i=0, j=original.length; i < j; i++) {
 				Keyframe _key = original.keys[j-1-i];
 				keys[i] = new Keyframe(maxTime - _key.time , _key.value);
 			}
-			newCurve = new AnimationCurve(keys);
-			return newCurve;
+			return new AnimationCurve(keys);
 		}
 	}
 }

@@ -11,7 +11,7 @@ namespace Balancity
         /// </summary>
         public static DebugLine CreateInfo(BaseBlock parent, Color color)
         {
-            GameObject ins = (GameObject)Instantiate(MonoSingleton<CheatsManager>.Instance.m_debugLinePrefab, parent.GetWorldPivot(), Quaternion.identity);
+            GameObject ins = Instantiate(MonoSingleton<CheatsManager>.Instance.m_debugLinePrefab, parent.GetWorldPivot(), Quaternion.identity);
             ins.transform.SetParent(MonoSingleton<CheatsManager>.Instance.transform);
 
             DebugLine result = ins.GetComponent<DebugLine>();

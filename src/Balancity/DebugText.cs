@@ -12,7 +12,7 @@ namespace Balancity
         /// </summary>
         public static DebugText CreateInfo(BaseBlock parent, Color color)
         {
-            GameObject ins = (GameObject)Instantiate(MonoSingleton<CheatsManager>.Instance.m_debugTextPrefab, parent.GetWorldPivot(), Quaternion.identity);
+            GameObject ins = Instantiate(MonoSingleton<CheatsManager>.Instance.m_debugTextPrefab, parent.GetWorldPivot(), Quaternion.identity);
             ins.transform.SetParent(MonoSingleton<CheatsManager>.Instance.transform);
 
             DebugText result = ins.GetComponent<DebugText>();
