@@ -220,19 +220,19 @@ namespace Balancity
         /// if it is already open.
         /// </summary>
         public BaseMenuPanel InstantiatePanelPrefab(GameObject panelPrefab) {
-            BaseMenuPanel prefab;
-            if (!m_panelPrefabsDictionary.TryGetValue(panelPrefab, out prefab)) {
+            BaseMenuPanel panel;
+            if (!m_panelPrefabsDictionary.TryGetValue(panelPrefab, out panel)) {
                 GameObject instantiatedPanel = GameObject.Instantiate(panelPrefab);
                 if (instantiatedPanel == null) {
                     return null;
                 }
-                prefab = instantiatedPanel.GetComponent<BaseMenuPanel>();
-                if (prefab == null) {
+                panel = instantiatedPanel.GetComponent<BaseMenuPanel>();
+                if (panel == null) {
                     return null;
                 }
-                m_panelPrefabsDictionary.Add(panelPrefab, prefab);
+                m_panelPrefabsDictionary.Add(panelPrefab, panel);
             }
-            return prefab;
+            return panel;
         }
     }
 }

@@ -18,8 +18,8 @@ public class Hint : MonoBehaviour {
         System.Random rand = new System.Random();
         // The index runs from 0 to m_hintsCount - 1, and a new hint is picked each time the object
         // is enabled.
-        int rand1 = rand.Next(m_hintsCount);
-		string termName = HintsTermPrefix + rand1.ToString("00");
+        int hintIndex = rand.Next(m_hintsCount);
+		string termName = HintsTermPrefix + hintIndex.ToString("00");
 		string hintText = I2.Loc.LocalizationManager.GetTermTranslation(termName);
         m_text.text = hintText;
 	}

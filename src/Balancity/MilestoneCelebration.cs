@@ -174,7 +174,7 @@ namespace Balancity
         void CreateImages()
         {
             m_milestoneImages = new UnityEngine.UI.Image[m_milestoneCount];
-            bool lineInstantiated = false;
+            bool lockedTemplateUsed = false;
             for (int i = 0; i < m_milestoneCount; i++)
             {
                 // CreateImages runs before m_oldMilestone is set on the first entry, so this
@@ -183,18 +183,18 @@ namespace Balancity
                 {
                     m_milestoneImages[i] = m_imageNewMilestone;
                 }
-                else if (lineInstantiated == false)
+                else if (lockedTemplateUsed == false)
                 {
                     m_milestoneImages[i] = m_imageLockedMilestone;
-                    lineInstantiated = true;
+                    lockedTemplateUsed = true;
                 }
                 else
                 {
-                    GameObject lineHorizontalInstance = GameObject.Instantiate(m_imageLockedMilestone.gameObject, m_imageLockedMilestone.transform.parent);
-                    if (lineHorizontalInstance == null)
+                    GameObject lockedImageInstance = GameObject.Instantiate(m_imageLockedMilestone.gameObject, m_imageLockedMilestone.transform.parent);
+                    if (lockedImageInstance == null)
                         return;
 
-                    m_milestoneImages[i] = lineHorizontalInstance.GetComponent<UnityEngine.UI.Image>();
+                    m_milestoneImages[i] = lockedImageInstance.GetComponent<UnityEngine.UI.Image>();
                 }
 
                 // Sibling order is forced to match milestone order, since clones are appended at
@@ -245,8 +245,8 @@ namespace Balancity
 
         public void StartNewHeightTargetChange()
         {
-            int startingPercentage = m_milestones[m_oldMilestone].m_maxHeight;
-            int endingPercentage = m_milestones[m_newMilestone].m_maxHeight;
+            int startingHeight = m_milestones[m_oldMilestone].m_maxHeight;
+            int endingHeight = m_milestones[m_newMilestone].m_maxHeight;
 
             int startingTarget = m_milestones[m_oldMilestone].m_maxPopulation;
             int endingTarget = m_milestones[m_newMilestone].m_maxPopulation;
@@ -256,8 +256,8 @@ namespace Balancity
             m_updateNewHeightTextCoroutine = StartCoroutine(UpdateDynamicTextCoroutine
             (
                 m_textNewHeightLimit,
-                startingPercentage,
-                endingPercentage,
+                startingHeight,
+                endingHeight,
                 m_textNextTarget,
                 startingTarget,
                 endingTarget,

@@ -30,12 +30,12 @@ namespace Balancity
             base.OnEnterPanel();
             m_progression = MonoSingleton<ProgressionManager>.Instance;
             m_mainLoop = MonoSingleton<MainLoop>.Instance;
-            bool rewind = m_mainLoop.CanRewind();
-            m_rewindCoinsButton.interactable = rewind;
-            m_rewindPowerupButton.interactable = rewind;
+            bool canRewind = m_mainLoop.CanRewind();
+            m_rewindCoinsButton.interactable = canRewind;
+            m_rewindPowerupButton.interactable = canRewind;
             // Video rewind also needs the video cooldown to allow it and an ad loaded in the
             // rewind zone.
-            m_rewindVideoButton.interactable = rewind && m_progression.CanUseVideoAdAgain() && Ads.IsReady(Ads.AdType.RewardedVideo, gameOverRewindAdZoneName);
+            m_rewindVideoButton.interactable = canRewind && m_progression.CanUseVideoAdAgain() && Ads.IsReady(Ads.AdType.RewardedVideo, gameOverRewindAdZoneName);
 
             m_rewindCostsText.text = m_progression.GetGlobalConfig().GetStoreConfig().m_rewindCost.ToString();
             int rewindPowerupAmount = m_progression.GetPowerupCount(Powerup.EPowerupType.Rewind);
