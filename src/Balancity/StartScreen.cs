@@ -80,11 +80,11 @@ namespace Balancity
 		
 		public BoosterSlot FindCollectionSlotFor( BoosterBase bb )
 		{
-			foreach( var i in m_collectionBoosterSlots )
+			foreach( var slot in m_collectionBoosterSlots )
 			{
-				if( i.BoosterBase == bb )
+				if( slot.BoosterBase == bb )
 				{
-					return i;
+					return slot;
 				}
 			}
 
@@ -213,17 +213,17 @@ namespace Balancity
 
 			if( m_selectBoostersIcons != null )
 			{
-				foreach( var si in m_selectBoostersIcons )
+				foreach( var icon in m_selectBoostersIcons )
 				{
-					Destroy( si.gameObject );
+					Destroy( icon.gameObject );
 				}
 			}
 
 			if( m_selectBoosterSlots != null )
 			{
-				foreach( var i in m_selectBoosterSlots )
+				foreach( var slot in m_selectBoosterSlots )
 				{
-					Destroy( i.gameObject );
+					Destroy( slot.gameObject );
 				}
 			}
 
@@ -351,11 +351,11 @@ namespace Balancity
 					m_myAnimator.Play( m_clipCloseFromCollection.name );
 
 					// Icons left in the collection animate in place while the close clip plays.
-					foreach( var i in m_collectionBoosterSlots )
+					foreach( var slot in m_collectionBoosterSlots )
 					{
-						if( i.Icon != null )
+						if( slot.Icon != null )
 						{
-							i.Icon.MoveTo( i.Icon.transform.position, 1f, 1f, 0f, 0.25f );
+							slot.Icon.MoveTo( slot.Icon.transform.position, 1f, 1f, 0f, 0.25f );
 						}
 					}
 					break;
@@ -367,19 +367,19 @@ namespace Balancity
 
 			float boostIconOffset = 0;
 			// Select each booster
-			foreach( var i in m_selectBoosterSlots )
+			foreach( var slot in m_selectBoosterSlots )
 			{
-				if( i == null )
+				if( slot == null )
 				{
 					continue;
 				}
 
-				if( i.Icon != null )
+				if( slot.Icon != null )
 				{
-					PlayerProfile.AddSelectedBoosterId( i.Icon.BoosterBase.m_boosterId );
+					PlayerProfile.AddSelectedBoosterId( slot.Icon.BoosterBase.m_boosterId );
 					// Each icon starts 0.05 s after the previous one, so the third icon's delay is
 					// 0.35.
-					i.Icon.MoveTo( MonoSingleton<HudBuildButtons>.Instance.GetBuildButton().transform.position, 0.5f, 1f, 0.25f + 0.05f * boostIconOffset, 0.25f );
+					slot.Icon.MoveTo( MonoSingleton<HudBuildButtons>.Instance.GetBuildButton().transform.position, 0.5f, 1f, 0.25f + 0.05f * boostIconOffset, 0.25f );
 					boostIconOffset++;
 				}
 

@@ -65,11 +65,11 @@ public class BoosterIcon : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndD
 
     float m_moveDelayTime;
 
-    public void MoveTo(Vector3 pos, float scale, float opacity, float delay, float t)
+    public void MoveTo(Vector3 pos, float scale, float opacity, float delay, float duration)
     {
         m_moveStartPos = transform.position;
         m_moveTargetPos = pos;
-        m_moveInterpolator.Set(0f, 1f, t, null);
+        m_moveInterpolator.Set(0f, 1f, duration, null);
 
         m_moveStartScale = new Vector3(transform.localScale.x, transform.localScale.y, transform.localScale.z);
         m_moveTargetScale = new Vector3(scale, scale, scale);
@@ -317,11 +317,11 @@ public class BoosterSlot : MonoBehaviour, IDropHandler
  
         if (m_boosterBase != null && m_boosterBase.m_icon != null)
         {
-            var _icon = GetComponent<Image>();
-            _icon.sprite = m_boosterBase.m_icon;
+            var image = GetComponent<Image>();
+            image.sprite = m_boosterBase.m_icon;
             // Collection slots show their booster's icon greyed at half brightness as a
             // placeholder behind the draggable icon.
-            _icon.color = new Color(0.5f, 0.5f, 0.5f, 1f);
+            image.color = new Color(0.5f, 0.5f, 0.5f, 1f);
             if (isLocked)
             {
                 m_boosterLockLogo.SetActive(true);
