@@ -47,7 +47,7 @@ namespace Balancity
             // The ad button is optional in the prefab.
             if (m_buyWithAdButton != null) {
                 m_buyWithAdButton.onClick.RemoveAllListeners();
-                m_buyWithAdButton.onClick.AddListener(BuyWithAdd);
+                m_buyWithAdButton.onClick.AddListener(BuyWithAd);
             }
 
             OnAwake();
@@ -86,7 +86,7 @@ namespace Balancity
             }            
         }
 
-        protected void BuyWithAdd()
+        protected void BuyWithAd()
         {
             if (m_onBuyWithAdPressed != null)
             {

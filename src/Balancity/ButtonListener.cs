@@ -14,10 +14,10 @@ public class ButtonListener : MonoBehaviour {
 	private Button m_btn = null;
 	private void Start() {
 		m_btn = GetComponent<Button>();
-		m_btn.onClick.AddListener(SetPlaySound);
+		m_btn.onClick.AddListener(PlaySound);
 	}
 
-	private void SetPlaySound() {
+	private void PlaySound() {
 		BaseMenuManager.Instance.PlayButtonSound(m_type);
 	}
 }

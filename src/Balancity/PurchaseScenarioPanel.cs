@@ -24,7 +24,7 @@ public class PurchaseScenarioPanel : BasePurchasePanel
         if(m_buyWithAdButton != null)
         {
             m_buyWithAdButton.onClick.RemoveAllListeners();
-            m_buyWithAdButton.onClick.AddListener(BuyWithAdd);
+            m_buyWithAdButton.onClick.AddListener(BuyWithAd);
         }
     }
 

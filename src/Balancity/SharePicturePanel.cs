@@ -107,15 +107,15 @@ namespace Balancity
 
             // Use the Android API to get a file URI for the image on the filesystem
             AndroidJavaClass uriClass = new AndroidJavaClass("android.net.Uri");
-            AndroidJavaObject uriObject = new AndroidJavaObject("java.io.File", imageFileName);
-            AndroidJavaObject uriObject2 = uriClass.CallStatic<AndroidJavaObject>("fromFile", uriObject);
+            AndroidJavaObject fileObject = new AndroidJavaObject("java.io.File", imageFileName);
+            AndroidJavaObject uriObject = uriClass.CallStatic<AndroidJavaObject>("fromFile", fileObject);
             // The image is attached only if the file exists; otherwise just the text is shared.
-            bool fileExists = uriObject.Call<bool>("exists");
+            bool fileExists = fileObject.Call<bool>("exists");
 
             // Add the image URI so the image can be shared
             if (fileExists)
             {
-                intentObject.Call<AndroidJavaObject>("putExtra", intentClass.GetStatic<string>("EXTRA_STREAM"), uriObject2);
+                intentObject.Call<AndroidJavaObject>("putExtra", intentClass.GetStatic<string>("EXTRA_STREAM"), uriObject);
             }
 
             // Wrap Intent in Chooser and start the activity
