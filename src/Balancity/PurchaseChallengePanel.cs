@@ -37,17 +37,17 @@ public class PurchaseChallengePanel : BasePurchasePanel
         bool showBuyButton = false;
         // The video button is enabled only when an ad can be used again, one is ready for this
         // zone, and this challenge is the next locked one.
-        bool showVideoAddButton = Balancity.Services.Ads.CanUseVideoAdAgain()
-                                && Balancity.Services.Ads.IsReady(Balancity.Services.Ads.AdType.RewardedVideo, "unlockChallenge");
-        showVideoAddButton &= string.Equals(challengeInfo.m_levelUID, ProgressionManager.Instance.GetNextLockedChallenge().m_levelUID);
+        bool showVideoAdButton = Balancity.Services.Ads.CanUseVideoAdAgain()
+                                && Balancity.Services.Ads.IsReady(Balancity.Services.Ads.AdType.RewardedVideo, ChallengeButton.kUnlockChallengeAdZoneName);
+        showVideoAdButton &= string.Equals(challengeInfo.m_levelUID, ProgressionManager.Instance.GetNextLockedChallenge().m_levelUID);
         Action onBuyWithAdPressed = delegate
         {
             // Availability is checked again at press time because ad readiness or cooldown may
             // have changed since the panel opened.
             if (Balancity.Services.Ads.CanUseVideoAdAgain() 
-            && Balancity.Services.Ads.IsReady(Balancity.Services.Ads.AdType.RewardedVideo, "unlockChallenge"))
+            && Balancity.Services.Ads.IsReady(Balancity.Services.Ads.AdType.RewardedVideo, ChallengeButton.kUnlockChallengeAdZoneName))
             {                                    
-                Balancity.Services.Ads.Show(Balancity.Services.Ads.AdType.RewardedVideo, "unlockChallenge", (res) =>
+                Balancity.Services.Ads.Show(Balancity.Services.Ads.AdType.RewardedVideo, ChallengeButton.kUnlockChallengeAdZoneName, (res) =>
                 {     
                     // A false result leaves the panel open and records no ad use.
                     if(res)
@@ -64,7 +64,7 @@ public class PurchaseChallengePanel : BasePurchasePanel
             }
         };
 
-        panel.SetupChallengeInfo(challengeInfo, onBuyPressed, onBuyWithAdPressed, showBuyButton, showVideoAddButton);
+        panel.SetupChallengeInfo(challengeInfo, onBuyPressed, onBuyWithAdPressed, showBuyButton, showVideoAdButton);
         BaseMenuManager.Instance.OpenPanel(panel);
     }
 
