@@ -51,7 +51,7 @@ namespace Welsarex
 			m_currentTime += dt;
 			if (m_timeLenght > 0)
 			{
-				m_currentFactor = (float)(m_currentTime / m_timeLenght);
+				m_currentFactor = m_currentTime / m_timeLenght;
 				if (m_currentFactor < 1.0f)
 				{
 					if (m_curve != null)

@@ -32,7 +32,7 @@ namespace Welsarex
 			if (m_timeLenght > 0)
 			{
 				m_time += dt;
-				var factor = (float)(m_time/m_timeLenght);
+				var factor = m_time/m_timeLenght;
 				if (factor > 1)
 				{
 					factor = 1;

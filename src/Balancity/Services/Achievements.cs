@@ -35,7 +35,7 @@ namespace Balancity.Services
             {
                 // Integer steps are cast to double first so 3 of 4 reports 75 instead of 0; a zero
                 // step count would divide by zero.
-                Social.ReportProgress(achievement.ID, (double)steps / (double)achievement.m_stepsToGet * 100.0d, AchievementCallback);
+                Social.ReportProgress(achievement.ID, (double)steps / achievement.m_stepsToGet * 100.0d, AchievementCallback);
             }
         }
 

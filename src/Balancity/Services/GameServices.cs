@@ -41,7 +41,7 @@ namespace Balancity.Services
                 {
                     return string.Empty;
                 }
-                return ((IUserProfile)Social.localUser).userName;
+                return Social.localUser.userName;
             }
         }
 
