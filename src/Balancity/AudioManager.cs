@@ -106,8 +106,7 @@ namespace Balancity
                 while (music != null && fadeOutProgress > 0)
                 {               
                     fadeOutProgress -= Time.unscaledDeltaTime;
-                    var newVolume = fadeOutProgress / fadeOutTime;
-                    music.volume = newVolume;
+                    music.volume = fadeOutProgress / fadeOutTime;
                     yield return null;
                 }
             }

@@ -167,8 +167,7 @@ namespace Balancity
 			
 			foreach (MissionsConfig.ChallengeInfo ci in missionsConfig.GetChallengesInfo())
 			{
-				string name = ci.m_levelUID;
-				if (ProgressionManager.Instance.HasFinishedLevel(name))
+				if (ProgressionManager.Instance.HasFinishedLevel(ci.m_levelUID))
 				{
 					CacheChallengeUnlockables(ci);
 				}

@@ -51,8 +51,7 @@ namespace Welsarex
 			
 			m_alias 			 = alias;
 			m_lastSet 			 = initialValue;
-			string realTranslation = m_translatedTerm;
-			SetText(realTranslation.Replace(m_alias , FormatValue(m_lastSet, m_formatType)));
+			SetText(m_translatedTerm.Replace(m_alias , FormatValue(m_lastSet, m_formatType)));
 			m_audio 			 = audio;
 			m_pitch 			 = pitch;
 		}
@@ -60,9 +59,8 @@ namespace Welsarex
 		{
 			InitializeWithGameObject(txtComponent,alias,initialValue, audio ,pitch);
 			m_lastSetTarget = target;
-			string realTranslation = m_translatedTerm;
 			var test2 = FormatValue(m_lastSet, m_formatType) + " / " + FormatValue(target, m_formatType);
-			SetText(realTranslation.Replace(m_alias , test2));
+			SetText(m_translatedTerm.Replace(m_alias , test2));
 		}
 		public bool Update(ValueType newValue)
 		{
@@ -75,8 +73,7 @@ namespace Welsarex
 						source.pitch *= m_pitch;
 				}
 				m_lastSet = newValue;
-				string realTranslation = m_translatedTerm;
-				SetText(realTranslation.Replace(m_alias , FormatValue(m_lastSet, m_formatType)));
+				SetText(m_translatedTerm.Replace(m_alias , FormatValue(m_lastSet, m_formatType)));
 												
 				return true;
 			}
@@ -96,9 +93,8 @@ namespace Welsarex
 					}
 					m_lastSet = newValue;
 					m_lastSetTarget = targetValue;
-					string realTranslation = m_translatedTerm;
 					var test2 = FormatValue(m_lastSet, m_formatType) + " / " + FormatValue(targetValue, m_formatType);
-					SetText(realTranslation.Replace(m_alias , test2));
+					SetText(m_translatedTerm.Replace(m_alias , test2));
 				}	
 			}
 		}
