@@ -221,11 +221,11 @@ namespace Balancity
 
                 if (b.IsRegisteredInSmoothUpdate)
                 {
-                    BlockSmoothData bsmood = new BlockSmoothData();
-                    bsmood.blockID = b.BlockID;
-                    bsmood.desiredScale.Set(b.DesiredScale);
-                    bsmood.scaleGrowSpeed.Set(b.ScaleGrowSpeed);
-                    m_blocksSmoothData.Add( bsmood );
+                    BlockSmoothData smoothData = new BlockSmoothData();
+                    smoothData.blockID = b.BlockID;
+                    smoothData.desiredScale.Set(b.DesiredScale);
+                    smoothData.scaleGrowSpeed.Set(b.ScaleGrowSpeed);
+                    m_blocksSmoothData.Add( smoothData );
                 }
             }
 

@@ -52,34 +52,34 @@ namespace Balancity
 		public GoalBase[] m_goals;
 		public int m_maxGoals;
 
-		public string GetNewGoalsId(GoalBase bb)
+		public string GetNewGoalsId(GoalBase goal)
 		{
-			string goaldId = bb.name;
+			string goalId = goal.name;
 
-			if (goaldId == null || goaldId.Length < 1)
+			if (goalId == null || goalId.Length < 1)
 			{
-				goaldId = "NewGoal";
+				goalId = "NewGoal";
 			}
 
 			foreach (GoalBase baseGoal in m_goals)
 			{
-				if (baseGoal != null && baseGoal.name != null && baseGoal.name.Equals(goaldId))
+				if (baseGoal != null && baseGoal.name != null && baseGoal.name.Equals(goalId))
 				{
-					goaldId = goaldId + "_" + UnityEngine.Random.Range(1, 200000);
+					goalId = goalId + "_" + UnityEngine.Random.Range(1, 200000);
 					break;
 				}
 			}
 
-			return goaldId;
+			return goalId;
 		}
 
-		public GoalBase GetGoalById(string bid)
+		public GoalBase GetGoalById(string goalId)
 		{
-			foreach (GoalBase b in m_goals)
+			foreach (GoalBase goal in m_goals)
 			{
-				if (b != null && b.m_goalId != null && b.m_goalId.Equals(bid))
+				if (goal != null && goal.m_goalId != null && goal.m_goalId.Equals(goalId))
 				{
-					return b;
+					return goal;
 				}
 			}
 

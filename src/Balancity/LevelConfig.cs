@@ -258,8 +258,8 @@ namespace Balancity
 
 				// UnlockGoal components on the step's object start their goals, each after its own
 				// delay, before the step itself runs.
-				UnlockGoal[] uga = step.gameObject.GetComponents<UnlockGoal>();
-				foreach(UnlockGoal ug in uga){
+				UnlockGoal[] unlockGoals = step.gameObject.GetComponents<UnlockGoal>();
+				foreach(UnlockGoal ug in unlockGoals){
 					if(ug != null){
 						if (ug.m_delay > 0)
 						{

@@ -124,9 +124,9 @@ namespace Balancity
         public int GetFinishedChallengesCount()
         {
             int result = 0;
-            foreach(ChallengeInfo callengeInfo in m_challenges)
+            foreach(ChallengeInfo challengeInfo in m_challenges)
             {
-                if(ProgressionManager.Instance.HasFinishedLevel(callengeInfo.m_levelUID))
+                if(ProgressionManager.Instance.HasFinishedLevel(challengeInfo.m_levelUID))
                 {
                     result++;
                 }

@@ -43,9 +43,9 @@ namespace Welsarex
 		public void InitializeWithGameObject(Text txtComponent, string alias, ValueType initialValue , AudioClip audio, float pitch)
 		{
 			m_text = txtComponent;
-			var txt = m_text.gameObject.GetComponent<Localize>();
-			if (txt != null)
-				m_translatedTerm = LocalizationManager.GetTermTranslation(txt.Term);
+			var localize = m_text.gameObject.GetComponent<Localize>();
+			if (localize != null)
+				m_translatedTerm = LocalizationManager.GetTermTranslation(localize.Term);
 			else
 				m_translatedTerm = m_text.text;
 			
@@ -59,8 +59,8 @@ namespace Welsarex
 		{
 			InitializeWithGameObject(txtComponent,alias,initialValue, audio ,pitch);
 			m_lastSetTarget = target;
-			var test2 = FormatValue(m_lastSet, m_formatType) + " / " + FormatValue(target, m_formatType);
-			SetText(m_translatedTerm.Replace(m_alias , test2));
+			var valueAndTarget = FormatValue(m_lastSet, m_formatType) + " / " + FormatValue(target, m_formatType);
+			SetText(m_translatedTerm.Replace(m_alias , valueAndTarget));
 		}
 		public bool Update(ValueType newValue)
 		{
@@ -93,8 +93,8 @@ namespace Welsarex
 					}
 					m_lastSet = newValue;
 					m_lastSetTarget = targetValue;
-					var test2 = FormatValue(m_lastSet, m_formatType) + " / " + FormatValue(targetValue, m_formatType);
-					SetText(m_translatedTerm.Replace(m_alias , test2));
+					var valueAndTarget = FormatValue(m_lastSet, m_formatType) + " / " + FormatValue(targetValue, m_formatType);
+					SetText(m_translatedTerm.Replace(m_alias , valueAndTarget));
 				}	
 			}
 		}
