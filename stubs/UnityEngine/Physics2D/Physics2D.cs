@@ -263,10 +263,10 @@ namespace UnityEngine
             {
                 order[i] = i;
             }
-            Array.Sort(order, (a, b2) =>
+            Array.Sort(order, (a, b) =>
             {
-                int cmp = arr[a].distance.CompareTo(arr[b2].distance);
-                return cmp != 0 ? cmp : a.CompareTo(b2);
+                int cmp = arr[a].distance.CompareTo(arr[b].distance);
+                return cmp != 0 ? cmp : a.CompareTo(b);
             });
             RaycastHit2D[] sorted = new RaycastHit2D[arr.Length];
             for (int i = 0; i < order.Length; i++)
