@@ -214,18 +214,18 @@ namespace UnityEngine
             map[source] = copy;
             foreach (Component c in source.m_components)
             {
-                Component cc;
-                if (c is Transform srcT)
+                Component componentCopy;
+                if (c is Transform sourceTransform)
                 {
-                    cc = copy.ReplaceTransform(srcT);
+                    componentCopy = copy.ReplaceTransform(sourceTransform);
                 }
                 else
                 {
-                    cc = (Component)c.ShallowCopy();
-                    cc.ResetEngineState(copy);
-                    copy.m_components.Add(cc);
+                    componentCopy = (Component)c.ShallowCopy();
+                    componentCopy.ResetEngineState(copy);
+                    copy.m_components.Add(componentCopy);
                 }
-                map[c] = cc;
+                map[c] = componentCopy;
             }
             foreach (Transform child in source.transform.m_children)
             {
