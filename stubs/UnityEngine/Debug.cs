@@ -12,11 +12,11 @@ namespace UnityEngine
     {
         public static Logger unityLogger { get; } = new Logger();
 
-        static void Write(string kind, object message)
+        static void Write(string prefix, object message)
         {
             if (unityLogger.logEnabled)
             {
-                Console.WriteLine(kind + (message == null ? "Null" : message.ToString()));
+                Console.WriteLine(prefix + (message == null ? "Null" : message.ToString()));
             }
         }
 

@@ -20,7 +20,7 @@ namespace UnityEngine
         static readonly List<Touch> s_touches = new List<Touch>();
         static readonly HashSet<KeyCode> s_keysDown = new HashSet<KeyCode>();
         static int s_keyFrame = -1;
-        static readonly bool[] s_mouse = new bool[3];
+        static readonly bool[] s_mouseHeld = new bool[3];
         static readonly bool[] s_mouseDown = new bool[3];
         static int s_mouseFrame = -1;
 
@@ -62,8 +62,8 @@ namespace UnityEngine
         // Stand-in only: mouse button state from the next frame on.
         public static void SetMouseButton(int button, bool pressed)
         {
-            s_mouseDown[button] = pressed && !s_mouse[button];
-            s_mouse[button] = pressed;
+            s_mouseDown[button] = pressed && !s_mouseHeld[button];
+            s_mouseHeld[button] = pressed;
             s_mouseFrame = Time.frameCount + 1;
         }
 
@@ -75,7 +75,7 @@ namespace UnityEngine
             s_mouseFrame = -1;
             for (int i = 0; i < 3; i++)
             {
-                s_mouse[i] = s_mouseDown[i] = false;
+                s_mouseHeld[i] = s_mouseDown[i] = false;
             }
         }
     }
